@@ -1,0 +1,26 @@
+using Networking;
+using Networking.Attributes;
+using Newtonsoft.Json;
+
+/// <summary>
+/// Singular share-ride, unlike the plural share-rides requests; the body must be a JSON array of
+/// PlayerInfo.
+/// </summary>
+[Path("api/share-ride/")]
+public class GetShareRidePlayersRequest : RequestBase<GetShareRidePlayersRequest.PostObject, GetShareRidePlayersRequest.ResponceObject> {
+	[System.Serializable]
+	public class PostObject{
+	}
+	public override bool IsAuthorize => true;
+	[System.Serializable]
+	public class ResponceObject{
+		public PlayerInfo[] sharePlayerInfos;
+	}
+	public override ResponceObject DeserializeDataToResponseObject{
+		get{
+			var responceObject = new ResponceObject();
+			responceObject.sharePlayerInfos = JsonConvert.DeserializeObject<PlayerInfo[]>(Data);
+			return responceObject;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour; Unity still calls its empty Update every frame.
+/// </summary>
+public class OverlayPanel : MonoBehaviour {
+
+    private void Start() {
+    }
+
+    private void Update() {
+
+    }
+}

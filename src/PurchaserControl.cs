@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing and inherits Purchaser's behaviour unchanged.
+/// </summary>
+public class PurchaserControl : Purchaser
+{
+}

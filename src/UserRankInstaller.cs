@@ -1,0 +1,11 @@
+using Zenject;
+
+public class UserRankInstaller : MonoInstaller
+{
+    /// <summary>
+    /// Adds no bindings.
+    /// </summary>
+    public override void InstallBindings()
+    {
+    }
+}
