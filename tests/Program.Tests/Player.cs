@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Program.Tests
+{
+    /// <summary>Runs the program's own start with a command script, as a user would, and returns what it printed.</summary>
+    public static class Player
+    {
+        public static string Run(params string[] commands)
+        {
+            var script = Path.GetTempFileName();
+            File.WriteAllLines(script, commands);
+            var output = new StringWriter();
+            var previous = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Scenes.GameMain.Main(new[] { script });
+            }
+            finally
+            {
+                Console.SetOut(previous);
+                File.Delete(script);
+            }
+            return output.ToString();
+        }
+
+        /// <summary>A fresh persistentDataPath, as on a first launch.</summary>
+        public static string FreshData()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("PROGRAM_DATA", dir);
+            return dir;
+        }
+    }
+}
