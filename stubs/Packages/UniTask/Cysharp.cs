@@ -138,9 +138,7 @@ namespace Cysharp.Threading.Tasks
 
     public static class UnityAsyncExtensions
     {
-        // Extension point: once UnityEngine.Networking.UnityWebRequestAsyncOperation exists, awaiting it gives the request
-        // (UniTask v2 throws UnityWebRequestException there when the request ends in an error):
-        // public static UniTask<UnityWebRequest>.Awaiter GetAwaiter(this UnityWebRequestAsyncOperation operation) =>
-        //     new UniTask<UnityWebRequest>(Waits.Operation(operation, () => operation.webRequest)).GetAwaiter();
+        public static UniTask<UnityEngine.Networking.UnityWebRequest>.Awaiter GetAwaiter(this UnityEngine.Networking.UnityWebRequestAsyncOperation operation) =>
+            new UniTask<UnityEngine.Networking.UnityWebRequest>(Waits.Operation(operation, () => operation.webRequest)).GetAwaiter();
     }
 }

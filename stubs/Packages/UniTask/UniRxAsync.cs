@@ -134,8 +134,7 @@ namespace UniRx.Async
 
         public static UniTask.Awaiter GetAwaiter(this UnityEngine.Coroutine coroutine) => new UniTask(Waits.Coroutine(coroutine)).GetAwaiter();
 
-        // Extension point: once UnityEngine.Networking.UnityWebRequestAsyncOperation exists, awaiting it gives the request:
-        // public static UniTask<UnityWebRequest>.Awaiter GetAwaiter(this UnityWebRequestAsyncOperation operation) =>
-        //     new UniTask<UnityWebRequest>(Waits.Operation(operation, () => operation.webRequest)).GetAwaiter();
+        public static UniTask<UnityEngine.Networking.UnityWebRequest>.Awaiter GetAwaiter(this UnityEngine.Networking.UnityWebRequestAsyncOperation operation) =>
+            new UniTask<UnityEngine.Networking.UnityWebRequest>(Waits.Operation(operation, () => operation.webRequest)).GetAwaiter();
     }
 }
