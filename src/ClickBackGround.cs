@@ -1,4 +1,3 @@
-using Michsky.UI.Shift;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

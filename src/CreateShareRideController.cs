@@ -5,7 +5,6 @@ using Networking;
 using Newtonsoft.Json;
 using RBLib;
 using RBLib.UI;
-using Simple_Popup_System;
 using UniRx.Async;
 using UnityEngine;
 using UnityEngine.Events;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using UniRx.Async;
-using DanielLochner.Assets;
 using WELVOVEX;
 using Galvivio;
 using Networking;

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Zenject;
 using UniRx;
 using UniRx.Async;
-using QPFramework;
 using jp.co.galvivio.Application.RoomManagement;
 using Networking;
 

@@ -8,7 +8,6 @@ using Zenject;
 using WELVOVEX;
 using UnityEngine;
 using jp.co.galvivio.Application.RoomManagement;
-using LatLonObjects;
 using UniRx.Async;
 
 /// <summary>

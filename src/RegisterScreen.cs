@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UniRx.Async;
-using SMS;
 using Networking.Api;
 using Networking.Api.Spec;
 using static Networking.Api.Spec.PostRegisterRequest;

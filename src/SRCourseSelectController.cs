@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Rendering;
 using DIMaster;
-using RCore.Inspector;
 using UniRx.Async;
 using UniRx;
 using System.Linq;
