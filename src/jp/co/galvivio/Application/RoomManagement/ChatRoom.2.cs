@@ -2,7 +2,6 @@ using Colyseus;
 using Colyseus.Schema;
 using System;
 using UnityEngine;
-using jp.co.galvivio.Application.VoiceChat;
 using NativeWebSocket;
 
 namespace jp.co.galvivio.Application.RoomManagement

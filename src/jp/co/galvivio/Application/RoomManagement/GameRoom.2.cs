@@ -4,7 +4,6 @@ using UnityEngine;
 using Colyseus.Schema;
 using LucidSightTools;
 using Newtonsoft.Json;
-using Fbs;
 using UnityEngine.SceneManagement;
 using jp.co.galvivio.Application.RoomManagement.Lobby;
 

@@ -23,7 +23,7 @@ namespace jp.co.galvivio.Application.RoomManagement
         private CancellationTokenSource joinRoomCancellation;
         public RoomData currentRoom;
         public Action<string> OnPublisherRemovePlayer;
-        public Action<global::Player> OnPublisherAddPlayer;
+        public Action<Player> OnPublisherAddPlayer;
         public Action<Entity> OnPublisherRemoveEnity;
         public Action<Entity> OnPublisherAddEnity;
         public Action<Entity> OnPublisherUpdateEnity;
@@ -175,7 +175,7 @@ namespace jp.co.galvivio.Application.RoomManagement
             }
         }
 
-        private void OnAddPlayer(string key, global::Player player)
+        private void OnAddPlayer(string key, Player player)
         {
             LSLog.Log("GameRoom OnAddPlayer: " + player.name + "\n" + JsonConvert.SerializeObject(player));
             // Subscribers run before the player is added, so GetUsers called inside the callback
@@ -184,7 +184,7 @@ namespace jp.co.galvivio.Application.RoomManagement
             users.Add(player);
         }
 
-        private void OnRemovePlayer(string key, global::Player player)
+        private void OnRemovePlayer(string key, Player player)
         {
             LSLog.Log("GameRoom OnRemovePlayer: " + player.name + "\n" + JsonConvert.SerializeObject(player));
             // Subscribers run before the player is removed, so GetUsers still includes this player
@@ -213,12 +213,12 @@ namespace jp.co.galvivio.Application.RoomManagement
         {
             LSLog.Log("OnUpdateAttributeHandler: ");
         }
-        private void OnAddRanking(string key, global::Player player)
+        private void OnAddRanking(string key, Player player)
         {
             LSLog.Log("OnAddRanking: " + key + "\n" + JsonConvert.SerializeObject(player));
         }
 
-        private void OnUpdateRanking(string key, global::Player player)
+        private void OnUpdateRanking(string key, Player player)
         {
             LSLog.Log("OnUpdateRanking: " + key + "\n" + JsonConvert.SerializeObject(player));
             OnRankingChange?.Invoke(key, player.sessionId);

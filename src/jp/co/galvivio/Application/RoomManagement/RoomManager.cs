@@ -1,4 +1,3 @@
-using Fbs;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -12,7 +11,7 @@ namespace jp.co.galvivio.Application.RoomManagement
     /// Singleton holding one wrapper per room type. The static helpers below all go through
     /// Instance.
     /// </summary>
-    public class RoomManager : SingletonMonoBehaviour<RoomManager>
+    public partial class RoomManager : SingletonMonoBehaviour<RoomManager>
     {
         public static Action OnApplicationQuitEvent;
 
