@@ -5,7 +5,6 @@ using System.Linq;
 using Cysharp.Threading.Tasks;
 using RBLib;
 using jp.co.galvivio.Application.RoomManagement;
-using LucidSight;
 using ScriptableObjects;
 using SSM.Bicycle;
 using UniRx;

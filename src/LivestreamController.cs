@@ -5,7 +5,6 @@ using System.IO;
 using System.Collections.Concurrent;
 using System.Linq;
 using DIMaster;
-using LucidSight;
 using Newtonsoft.Json;
 using Networking.Api;
 using UniRx;

@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using jp.co.galvivio.Application.RM.Models;
-using jp.co.galvivio.Application.RoomManagement.RoomManager;
+using static jp.co.galvivio.Application.RoomManagement.RoomManager;
 using UniRx.Async;
 
 /// <summary>

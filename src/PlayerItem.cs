@@ -80,7 +80,7 @@ public class PlayerItem : MonoBehaviour
     [HideInInspector]
     public Button btnSelect;
 
-    public RoomManagement.Player player;
+    public Player player;
 
     public Button btnLike;
 
@@ -286,7 +286,7 @@ public class PlayerItem : MonoBehaviour
             nickname.color = color;
         }
 
-        public void SetData(RoomManagement.Player player, int index)
+        public void SetData(Player player, int index)
         {
             this.player = player;
             SetNamePlayer(player.name);
