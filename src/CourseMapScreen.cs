@@ -6,7 +6,7 @@ using jp.co.galvivio.Application;
 using jp.co.galvivio.Application.RoomManagement;
 using jp.co.galvivio.Application.UserData;
 using Mapbox.Utils;
-using Networking.Api;
+using static Networking.Api;
 using Newtonsoft.Json;
 using OnlineMaps;
 using RBLib.ExtensionMethods;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using jp.co.galvivio.Application.RoomManagement;
 using Networking;
-using Networking.Models;
 using Galvivio;
 using UniRx.Async;
 using UniTask = UniRx.Async.UniTask;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using jp.co.galvivio.Application.RoomManagement;
 using Networking;
-using Networking.Models;
 using UniRx.Async;
 using UnityEngine;
 using UnityEngine.Networking;

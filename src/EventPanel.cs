@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using Networking.Api;
+using static Networking.Api;
 using RBLib;
 using UnityEngine;
 using UnityEngine.UI;

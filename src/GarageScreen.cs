@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WELVOVEX;
-using Networking.Api;
+using static Networking.Api;
 using RBLib;
 using UniRx.Async;
 using UnityEngine;

@@ -23,4 +23,13 @@ public class GetShareRidePlayersRequest : RequestBase<GetShareRidePlayersRequest
 			return responceObject;
 		}
 	}
+	public class ShareRideInfos{
+		/// <summary>
+		/// Status of a share ride, sent as a number (the status query parameter of the share-ride lists).
+		/// </summary>
+		public enum Status{
+			INVALID = 0,
+			VALID = 1
+		}
+	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 using System.IO;
 using System;
 using Mapbox.Json;
-using Networking.Api;
+using static Networking.Api;
 using RBLib;
 using UnityEngine.UI;
 using ModestTree;

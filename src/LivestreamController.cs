@@ -7,7 +7,7 @@ using System.Linq;
 using DIMaster;
 using LucidSight;
 using Newtonsoft.Json;
-using Networking.Api;
+using static Networking.Api;
 using UniRx;
 using UniRx.Async;
 using UnityEngine;

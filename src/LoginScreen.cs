@@ -1,6 +1,6 @@
 using UniRx.Async;
 using jp.co.galvivio.Application.RoomManagement;
-using Networking.Api;
+using static Networking.Api;
 using RBLib;
 using UnityEngine;
 using UnityEngine.UI;

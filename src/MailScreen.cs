@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx.Async;
-using Networking.Api;
+using static Networking.Api;
 using System.Linq;
 using UnityEngine.UI;
 

@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using jp.co.galvivio.Application.RoomManagement;
-using Networking.Api;
+using static Networking.Api;
 
 public class MapFreeRideScreen : CourseMapScreen
 {

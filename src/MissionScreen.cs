@@ -9,7 +9,7 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using Networking.Api;
+using static Networking.Api;
 
 /// <summary>
 /// Lists missions in three tabs by scope ("DAY", "LIMIT", "TOTAL") from

@@ -1,6 +1,6 @@
 using Cysharp.Threading.Tasks;
 using UnityEngine;
-using Networking.Api;
+using static Networking.Api;
 
 public class PlayerDetailScreen : MonoBehaviour
 {

@@ -9,11 +9,11 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UniRx.Async;
 using SMS;
-using Networking.Api;
-using Networking.Api.Spec;
-using static Networking.Api.Spec.PostRegisterRequest;
-using static Networking.Api.Spec.BicycleStoreResponse;
-using static Networking.Api.Spec.AvatarStoreResponse;
+using static Networking.Api;
+using Networking.v1_0;
+using static Networking.v1_0.PostRegisterRequest;
+using static Networking.v1_0.StoreInfo.BicycleStoreResponse;
+using static Networking.v1_0.StoreInfo.AvatarStoreResponse;
 using UnityEngine.Events;
 
 public class RegisterScreen : MonoBehaviour

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Networking.Api;
-using Networking.Api.Spec;
+using static Networking.Api;
+using Networking.v1_0;
 using UI;
 using UI.FriendScreen;
 using UI.SettingScreen;

@@ -5,7 +5,7 @@ using System;
 using DG.Tweening;
 using DIMaster;
 using Networking;
-using Networking.Api;
+using static Networking.Api;
 using RBLib;
 using UI.Dates;
 using UniRx.Async;

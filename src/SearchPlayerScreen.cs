@@ -1,6 +1,6 @@
 using UniRx.Async;
 using System.Collections.Generic;
-using Networking.Api;
+using static Networking.Api;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
 using UniRx.Async;
-using Networking.Api;
+using static Networking.Api;
 
 /// <summary>
 /// Premium users see the time until the nearest share ride. Others see a cover button that offers

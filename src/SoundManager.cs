@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
-using Networking.Api;
+using static Networking.Api;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;

@@ -2,12 +2,11 @@ using System;
 using System.Collections;
 using AddressableUtils.Preset;
 using WELVOVEX;
-using Networking.Api;
+using static Networking.Api;
 using UniRx.Async;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using Application = Networking.Api.Application;
 using jp.co.galvivio.Application.RoomManagement;
 using Screen = UnityEngine.Screen;
 public class StartScreen : MonoBehaviour

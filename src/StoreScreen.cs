@@ -7,7 +7,7 @@ using Zenject;
 using WELVOVEX;
 using Vuplex.WebView;
 using System;
-using Networking.Api;
+using static Networking.Api;
 
 public class StoreScreen : MonoBehaviour, IDisposable
 {

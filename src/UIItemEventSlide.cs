@@ -1,5 +1,4 @@
-using Jalvovel.Networking.Api;
-using Networking.Api;
+using static Networking.Api;
 using System.Collections;
 using UniRx.Async;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using Networking.Api;
+using static Networking.Api;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System.ComponentModel.Design.Serialization;
-using System.Runtime.InteropServices.WindowsRuntime;
 using UnityEngine;
 
 /// <summary>

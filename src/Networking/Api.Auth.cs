@@ -4,10 +4,7 @@ using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
 using UnityEngine;
 using Networking.v1_0;
-using DIMaster;
 using System.Net;
-using Mirabo;
-using Mirabo.Extensions;
 using Newtonsoft.Json;
 
 namespace Networking
@@ -42,11 +39,11 @@ namespace Networking
                     // The body is parsed whenever one exists, but its message is used only for 403
                     // and 400. Other statuses return the transport error text.
                     var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
-                    var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
+                    var errorResponse = (int)req.ErrorCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
 
                     // This check runs second, so for 400 the body message replaces whatever the
                     // 403 check chose.
-                    errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_400 ? errorMessage : errorResponse;
+                    errorResponse = (int)req.ErrorCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_400 ? errorMessage : errorResponse;
                     return new Tuple<bool, string>(false, errorResponse);
                 }
             }

@@ -5,8 +5,6 @@ using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
 using UnityEngine;
 using Networking.v1_0;
-using DIMaster;
-using Networking.v1_0.Challenge;
 
 
 namespace Networking

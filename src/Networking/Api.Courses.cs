@@ -1,6 +1,5 @@
 using System;
 using System.Net.Http;
-using Mirabo;
 using Networking.v1_0;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -6,8 +6,6 @@ using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
 using UnityEngine;
 using Networking.v1_0;
-using DIMaster;
-using Networking.v1_0.PlayMode;
 
 namespace Networking
 {

@@ -5,9 +5,7 @@ using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
 using UnityEngine;
 using Networking.v1_0;
-using DIMaster;
 using Networking.v1_0.Rank;
-using Mirabo;
 using Newtonsoft.Json;
 
 namespace Networking

@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
 using UnityEngine;
 using Networking.v1_0;
-using DIMaster;
 
 namespace Networking
 {

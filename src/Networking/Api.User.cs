@@ -4,10 +4,7 @@ using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
 using UnityEngine;
 using Networking.v1_0;
-using DIMaster;
 using Mirabo.Extensions;
-using MissionSummaryDatas = Networking.v1_0.Mission.PlayerMissionSummary.MissionSummaryDatas;
-using Networking.v1_0.MailInfo;
 
 namespace Networking
 {

@@ -3,7 +3,7 @@ using Networking.Attributes;
 using UnityEngine;
 using UnityEngine.Networking;
 
-namespace Api.Examples
+namespace Networking.Examples
 {
     // https://docs.unity3d.com/2017.3/Documentation/Manual/JSONSerialization.html
     [System.Serializable]

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Colyseus;
 using jp.co.galvivio.Application.Auth;
 using LucidSight.Runtime.ColyseusSDK.DataModels;
-using Networking.Api;
+using static Networking.Api;
 using UnityEngine;
 
 namespace jp.co.galvivio.Application.RoomManagement.Lobby

@@ -1,0 +1,33 @@
+using System;
+
+/// <summary>
+/// One finished ride as the server keeps it: the player, the course, the totals (time in
+/// milliseconds, distance in metres), the per-second series, the ranking and best times, and the
+/// outfit a ghost of the ride wears. The icon id comes from BaseData.
+/// </summary>
+[Serializable]
+public partial class ResultGame : BaseData
+{
+    public int id;
+    public int userId;
+    public int courseId;
+    public Course course;
+    public string playerName;
+    public string iconUrl;
+    public int gender;
+    public int avatarId;
+    public int bicycleId;
+    public int helmetId;
+    public float time;
+    public float mileages;
+    public float calories;
+    public float[] speed;
+    public float[] power;
+    public float[] cadence;
+    public float[] heartRate;
+    public float[] lacticAcid;
+    public int ranking;
+    public float? bestTime;
+    public float? lastBestTime;
+    public string createdAt;
+}

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// State shared by the scenes for the whole run: the logged-in user, the lists the server sent
+/// (cached by the Api calls on success) and the player's choices between scenes.
+/// The part that stands on the screens' and other features' types is in RuntimeData.2.cs.
+/// </summary>
+public static partial class RuntimeData
+{
+    /// <summary>
+    /// The logged-in user with the token pair and profile; null before login and after logout.
+    /// </summary>
+    public static UserData user;
+
+    public static Platforms RuntimePlatform = Application.platform.ToPlatforms();
+
+    public static WELVOVEX.AppVersionInfo appVersion;
+
+    /// <summary>
+    /// Registration through an OAuth sign-in: the address comes from the provider.
+    /// </summary>
+    public static bool isOauthRegister;
+    public static string OauthMail;
+
+    /// <summary>
+    /// true while the profile shows an active subscription.
+    /// </summary>
+    public static bool isPremium => user?.info?.subscription?.status == SubscriptionStatus.ACTIVE;
+
+    public static bool isProRacing;
+    public static int currentMode;
+
+    /// <summary>
+    /// Page size of the course lists; set before they are asked for.
+    /// </summary>
+    public static int courseCount;
+
+    public static Bicycle[] bicycleStores;
+    public static Avatar[] avatarStores;
+    public static Helmet[] helmetStores;
+    public static SpecialItem[] specialItems;
+    public static Plan[] subscriptionPlans;
+    public static RankingPoint[] rankingPoints;
+    public static SoundAdmin[] soundAdmins;
+    public static ListPlace listPlaces;
+    public static Mail[] mails;
+
+    /// <summary>
+    /// Ids of the players who were ready in the share ride's lobby, host first.
+    /// </summary>
+    public static List<int> playerJoinRaceShareRide = new List<int>();
+    public static float joinRoomTrackingTime;
+    public static List<string> iconList = new List<string>();
+}
