@@ -6,7 +6,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 using DIMaster;
 using Newtonsoft.Json;
-using Networking.Api;
+using static Networking.Api;
 using UniRx;
 using UniRx.Async;
 using UnityEngine;

@@ -1,13 +1,14 @@
 namespace WELVOVEX
 {
-	/// <summary>
-	/// What the update panel offers for an AppVersionInfo: the store page for a new application, the asset
-	/// download, or (set by StartScreen) a newer asset version for this build.
-	/// </summary>
-	public enum UpdateMode
-	{
-		Store,
-		Assset,
-		Version
-	}
+    /// <summary>
+    /// What AppVersionInfo asks of the client, sent as a number: nothing, a new build from the
+    /// store, a download of the asset bundles, or the version step of the title screen.
+    /// </summary>
+    public enum UpdateMode
+    {
+        None = 0,
+        Store = 1,
+        Assset = 2,
+        Version = 3
+    }
 }
