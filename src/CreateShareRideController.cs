@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Networking;
 using Newtonsoft.Json;
 using RBLib;
-using RBLib.UI;
 using Simple_Popup_System;
 using UniRx.Async;
 using UnityEngine;

@@ -14,7 +14,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using RBLib.Global.IO;
 using Vuplex.WebView;
 using Newtonsoft.Json.Linq;
 using Vimeo;

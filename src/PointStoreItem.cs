@@ -1,5 +1,4 @@
 using System.Linq;
-using OniUI;
 using WELVOVEX;
 using Message;
 using UnityEngine;

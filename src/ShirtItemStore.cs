@@ -1,4 +1,3 @@
-using OniUI;
 using System.Linq;
 using WELVOVEX;
 using Message;

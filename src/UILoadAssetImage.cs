@@ -1,5 +1,4 @@
 using System;
-using BrariVan;
 using RBLib.ExtensionMethods;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using WELVOVEX;
-using OniUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -18,6 +18,7 @@ namespace Scenes
         public static void Register()
         {
             Engine.RegisterScene("TitleScene", 0, TitleScene.Build);
+            Popups.Register();
         }
     }
 }
