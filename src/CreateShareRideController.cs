@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Networking;
 using Newtonsoft.Json;
 using RBLib;
-using RBLib.UI;
 using UniRx.Async;
 using UnityEngine;
 using UnityEngine.Events;
