@@ -1,4 +1,6 @@
+using UnityEngine;
 using UnityEngine.Host;
+using Zenject;
 
 namespace Scenes
 {
@@ -18,6 +20,18 @@ namespace Scenes
         public static void Register()
         {
             Engine.RegisterScene("TitleScene", 0, TitleScene.Build);
+            Engine.RegisterPrefab(ProjectContext.ResourcePath, () =>
+            {
+                var go = new GameObject("ProjectContext");
+                go.AddComponent<ProjectContext>();
+                go.AddComponent<CommonInstaller>();
+                go.AddComponent<ConfigDataInstaller>();
+                go.AddComponent<MasterAssetLoaderInstaller>();
+                go.AddComponent<RemoteResourceInstaller>();
+                go.AddComponent<RepositoryInstaller>();
+                go.AddComponent<UserRankInstaller>();
+                return go;
+            });
         }
     }
 }

@@ -7,6 +7,7 @@ namespace Scenes
     {
         public static void Build()
         {
+            Scenes.Build.Object<Zenject.SceneContext>("SceneContext");
             Scenes.Build.CameraAndEvents();
             var canvas = Scenes.Build.Canvas();
             var forget = Scenes.Build.Object("ForgetPasswordScreen", canvas, false);

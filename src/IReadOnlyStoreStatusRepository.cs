@@ -1,0 +1,10 @@
+using WELVOVEX;
+
+public interface IReadOnlyStoreStatusRepository
+{
+    IReadOnlyReactiveProperty<bool> NewStoreItemReactiveProperty { get; }
+
+    bool HasNewStoreItem { get; }
+
+    bool Get(StoreItemType type, int masterStoreItemId);
+}
