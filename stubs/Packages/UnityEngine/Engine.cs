@@ -740,7 +740,11 @@ namespace UnityEngine.Host
         }
 
         /// <summary>Posts work to the main thread, to run between frames.</summary>
-        public static void Post(Action action) => context?.Post(_ => action(), null);
+        public static void Post(Action action)
+        {
+            if (running) context.Post(_ => action(), null);
+            else action();
+        }
 
         sealed class MainThreadContext : SynchronizationContext
         {
