@@ -15,7 +15,6 @@ using Newtonsoft.Json;
 using UnityEngine.Networking;
 using Vuplex.WebView;
 using System.Linq;
-using UnityEngine.Android;
 
 public class LoginScreen : MonoBehaviour
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using UI;
-using UI.LoginScene;
-using UI.RegisterScreen;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

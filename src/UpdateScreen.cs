@@ -23,6 +23,20 @@ public class UpdateScreen : MonoBehaviour
     private CancellationTokenSource m_cancellationTokenSource;
 
     private const string ASSET_URL = "http://203.0.113.10";
+    /// <summary>
+    /// The asset host: the assetDomain setting of StreamingAssets/ApiConfig.json; a config set by
+    /// hand (the tests') has its assets under assets/ of its Domain. ASSET_URL when none is set.
+    /// </summary>
+    private static string AssetUrl
+    {
+        get
+        {
+            var settings = Networking.Api.Config as Networking.ApiStreamingAssetsConfig;
+            var domain = Networking.Api.Config.Domain;
+            var host = settings != null ? settings.AssetDomain : string.IsNullOrEmpty(domain) ? null : domain + "assets";
+            return string.IsNullOrEmpty(host) ? ASSET_URL : host.TrimEnd('/');
+        }
+    }
     private const string WIN_STORE_URL = "https://builds.example/build/VRoad_{0}_win.zip";
     private const string MAC_STORE_URL = "https://builds.example/build/VRoad_{0}_mac.zip";
     private const string ANDROID_STORE_URL = "https://play.google.com/store/apps/details?id=YOUR_ANDROID_PACKAGE_ID";
@@ -163,7 +177,7 @@ public class UpdateScreen : MonoBehaviour
 
     private async UniTask DownloadFileAsync(AssetBundleInfo assetBundleInfo, CancellationToken ct = default)
     {
-        var url = $"{ASSET_URL}/AssetBundle/{GetTargetPath()}/{assetBundleInfo.path}";
+        var url = $"{AssetUrl}/AssetBundle/{GetTargetPath()}/{assetBundleInfo.path}";
         var path = GetAssetPath(assetBundleInfo.path);
         if (path == null)
         {
@@ -193,7 +207,7 @@ public class UpdateScreen : MonoBehaviour
 
     public async UniTask DownloadCategory(CancellationToken ct = default)
     {
-        var url = $"{ASSET_URL}/AssetBundle/{GetTargetPath()}/{RuntimeData.appVersion.assetHash}/{RuntimeData.appVersion.assetVersion}.bundle";
+        var url = $"{AssetUrl}/AssetBundle/{GetTargetPath()}/{RuntimeData.appVersion.assetHash}/{RuntimeData.appVersion.assetVersion}.bundle";
         var path = GetAssetPath(RuntimeData.appVersion.assetHash, RuntimeData.appVersion.assetVersion+".bundle");
         if (path == null)
         {

@@ -20,6 +20,8 @@ namespace Scenes
         public static void Register()
         {
             Engine.RegisterScene("TitleScene", 0, TitleScene.Build);
+            Engine.RegisterScene("Register", 1, Scenes.Register.Build);
+            Engine.RegisterScene("TopScene", 2, TopScene.Build);
             Popups.Register();
             Engine.RegisterPrefab(ProjectContext.ResourcePath, () =>
             {
