@@ -559,9 +559,3 @@ public class BLEManager : SingletonMonoBehaviour<BLEManager>
         }
     }
 }
-
-[System.Serializable]
-public class DevicesDataList
-{
-    public ConnectedDeviceData[] allDevicesData;
-}

@@ -335,7 +335,7 @@ public class ConnectDeviceScreen : MonoBehaviour
     [ContextMenu("TestPopup")]
     private void ShowTestPopup()
     {
-         uIPopupOverlayFull =   SingletonMonoBehaviour<UIPopupManager>.Instance.ShowPopup<UIPopupOverlayFull>("PopupOverlayFull");
+         uIPopupOverlayFull =   SingletonMonoBehaviour<UIPopupManager>.Instance.ShowPopup<UIPopupOverlayFull>("PopupOverlayFull", "");
          uIPopupOverlayFull.SetNameDevice("Ha ha tesst thooi");
     }
 

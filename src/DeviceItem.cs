@@ -128,7 +128,7 @@ public class DeviceItem : UIScrollItemBase
         switch (((ConnectedDeviceData) CurrentData).isConnected)
         {
             case (int) ConnectionStatus.Disconnected:
-                uIPopupOverlayFull = SingletonMonoBehaviour<UIPopupManager>.Instance.ShowPopup<UIPopupOverlayFull>("PopupOverlayFull");
+                uIPopupOverlayFull = SingletonMonoBehaviour<UIPopupManager>.Instance.ShowPopup<UIPopupOverlayFull>("PopupOverlayFull", "");
                 uIPopupOverlayFull.SetNameDevice(text.text);
                 ((ConnectedDeviceData) CurrentData).isConnected = (int) ConnectionStatus.Connecting;
                 SingletonMonoBehaviour<BLEManager>.Instance.ConnectDevice(deviceData.deviceName);

@@ -120,7 +120,7 @@ namespace ArduinoBluetoothAPI
             {
                 if (syncDataThread == null)
                 {
-                    syncDataThread = new Thread(SyncData);
+                    syncDataThread = new Thread(SyncData) { IsBackground = true };
                     syncDataThread.Start();
                 }
             }
@@ -670,7 +670,7 @@ namespace ArduinoBluetoothAPI
                 OnScanEnded?.Invoke(instances[instanceIndex], listDevices);
                 // Cleared only after the OnScanEnded handlers return.
                 scanThread = null;
-            });
+            }) { IsBackground = true };
             scanThread.Start();
             return true;
         }
@@ -1136,7 +1136,7 @@ namespace ArduinoBluetoothAPI
                 }
                 Debug.Log("connectThread null: ");
                 connectThread = null;
-            });
+            }) { IsBackground = true };
 
             connectThread.Start();
         }
