@@ -72,6 +72,7 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask) { hit = default; return false; }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => false;
         public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0];
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask) => new RaycastHit[0];
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => new RaycastHit[0];
     }
 
@@ -136,6 +137,7 @@ namespace UnityEngine
         public bool flipY { get; set; }
         public Vector2 size { get; set; }
     }
+    public class ParticleSystemRenderer : Renderer { }
     public class TrailRenderer : Renderer { public float time { get; set; } public void Clear() { } }
 
     public enum LineAlignment { View, TransformZ }
