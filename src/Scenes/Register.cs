@@ -35,7 +35,7 @@ namespace Scenes
             };
             steps[0].SetActive(true);
 
-            B.Set(B.Add(screen, "RegisterScreen"), "listScreenNewAccount", steps,
+            B.Set(screen.AddComponent<RegisterScreen>(), "listScreenNewAccount", steps,
                 "btnBack", B.Button("btnBack", screen.transform, "戻る"), "btnNext", B.Button("btnNext", screen.transform, "次へ"),
                 "btnDefault", B.Button("btnDefault", screen.transform, "デフォルト", false),
                 "btnRegister", B.Button("btnRegister", screen.transform, "登録", false),
@@ -80,7 +80,7 @@ namespace Scenes
             var step = B.Object("NewAccount2Screen", parent, false);
             var nationality = B.Dropdown("dpNationality", step.transform);
             nationality.AddOptions(new System.Collections.Generic.List<string>(Countries));
-            B.Set(B.Add(step, "NewAccount2Screen"), "dpYear", B.Dropdown("dpYear", step.transform), "dpMonth", B.Dropdown("dpMonth", step.transform),
+            B.Set(step.AddComponent<NewAccount2Screen>(), "dpYear", B.Dropdown("dpYear", step.transform), "dpMonth", B.Dropdown("dpMonth", step.transform),
                 "dpDay", B.Dropdown("dpDay", step.transform), "dpNationality", nationality);
             return step;
         }
@@ -88,7 +88,7 @@ namespace Scenes
         static GameObject Body(Transform parent)
         {
             var step = B.Object("NewAccount2_1Screen", parent, false);
-            B.Set(B.Add(step, "NewAccount2_1Screen"), "dpheight", B.Dropdown("dpheight", step.transform), "dpWeight", B.Dropdown("dpWeight", step.transform));
+            B.Set(step.AddComponent<NewAccount2_1Screen>(), "dpheight", B.Dropdown("dpheight", step.transform), "dpWeight", B.Dropdown("dpWeight", step.transform));
             return step;
         }
 
