@@ -63,7 +63,7 @@ namespace UniTaskStandIn
             {
                 Run(detached);
                 if (detached.Count > 0) return;
-                timer.Dispose();
+                timer?.Dispose(); // a tick queued before the timer was disposed may still come
                 timer = null;
             }
         }
