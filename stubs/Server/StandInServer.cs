@@ -85,12 +85,20 @@ namespace StandIn.Server
             var assets = builder.Configuration["assets"] ?? Path.Combine(AppContext.BaseDirectory, "assets");
 
             var app = builder.Build();
+            // The web view's pages come as Domain + "/api/...": the client's domain ends with a slash, so one is dropped.
+            app.Use((http, next) =>
+            {
+                if (http.Request.Path.Value?.StartsWith("//") == true) http.Request.Path = http.Request.Path.Value.Substring(1);
+                return next();
+            });
+            app.UseRouting();
             var server = new StandInServer(app, new State(seed, assets, log));
             AuthRoutes.Map(server);
             StoreRoutes.Map(server);
             CourseRoutes.Map(server);
             ShareRideRoutes.Map(server);
             ContentRoutes.Map(server);
+            SignInRoutes.Map(server);
             app.MapFallback((HttpContext http) => Error(404, "Not Found: " + http.Request.Path));
 
             app.StartAsync().GetAwaiter().GetResult();
