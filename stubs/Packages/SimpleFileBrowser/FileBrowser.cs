@@ -32,6 +32,8 @@ namespace SimpleFileBrowser
         static bool showAllFiles = true;
         static GameObject dialog;
 
+        static FileBrowser() => UnityEngine.Host.Engine.Resetting += () => SetFilters(true);
+
         public static bool IsOpen => dialog != null;
 
         public static void SetFilters(bool showAllFilesFilter, params Filter[] filters)

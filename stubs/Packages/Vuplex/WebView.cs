@@ -49,6 +49,8 @@ namespace Vuplex.WebView
         static CookieContainer cookies = new CookieContainer();
         static HttpClient client = NewClient();
 
+        static Web() => UnityEngine.Host.Engine.Resetting += ClearAllData;
+
         static HttpClient NewClient() => new HttpClient(new HttpClientHandler { AllowAutoRedirect = true, CookieContainer = cookies });
 
         internal static HttpClient Client => client;
@@ -82,11 +84,17 @@ namespace Vuplex.WebView
         /// <summary>The page's text (HTML), as last loaded.</summary>
         public string Html { get; private set; } = "";
 
-        public void LoadUrl(string url) => Load(url, null).ContinueWith(t => { if (t.IsFaulted) Debug.LogException(t.Exception); });
+        public void LoadUrl(string url) => Navigate(url, null);
+
+        internal async void Navigate(string url, HttpContent form)
+        {
+            try { await Load(url, form); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
 
         public Task WaitForNextPageLoadToFinish() => nextLoad.Task;
 
-        internal async Task Load(string url, HttpContent form)
+        async Task Load(string url, HttpContent form)
         {
             var load = ++loads;
             Raise(ProgressChangeType.Started, 0);
@@ -181,16 +189,15 @@ namespace Vuplex.WebView
             }
         }
 
-        void Submit(WebViewPage loaded, string target, bool post, List<KeyValuePair<string, string>> values)
+        static void Submit(WebViewPage loaded, string target, bool post, List<KeyValuePair<string, string>> values)
         {
-            var content = new FormUrlEncodedContent(values);
             if (post)
             {
-                loaded.Load(target, content).ContinueWith(t => { if (t.IsFaulted) Debug.LogException(t.Exception); });
+                loaded.Navigate(target, new FormUrlEncodedContent(values));
                 return;
             }
-            var query = content.ReadAsStringAsync().Result;
-            loaded.LoadUrl(target.Split('?')[0] + "?" + query);
+            var query = string.Join("&", values.Select(v => Uri.EscapeDataString(v.Key) + "=" + Uri.EscapeDataString(v.Value)));
+            loaded.Navigate(target.Split('?')[0] + "?" + query, null);
         }
 
         T AddChild<T>(string name) where T : Component
