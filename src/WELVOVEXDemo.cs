@@ -45,6 +45,8 @@ public class WELVOVEXDemo : MonoBehaviour
 
     private void Start()
     {
+        _apiUrl = VoiceChatConfig.ApiUrl;
+        _syncUrl = VoiceChatConfig.SyncUrl;
         _usernameInputField.text = PlayerPrefs.GetString("username");
         _passwordInputField.text = PlayerPrefs.GetString("password");
         _loginButton.onClick.AddListener(OnLoginButtonClicked);
@@ -212,7 +214,7 @@ public class WELVOVEXDemo : MonoBehaviour
         };
         var json = JsonConvert.SerializeObject(body);
         var request = UnityWebRequest.Post(
-            "http://dev.voiceroom.example:2600/rooms",
+            VoiceChatConfig.RoomsUrl,
             null as string
         );
         request.SetRequestHeader(

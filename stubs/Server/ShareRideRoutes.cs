@@ -1,4 +1,5 @@
-// Stand-in for the game's REST server: share rides (list, create, edit, delete, join, leave, players) and voice-room creation.
+// Stand-in for the game's REST server: share rides (list, create, edit, delete, join, leave, players), voice-room creation
+// and the voice demo's login (the voice host's own token pair and profile, under /voice).
 using System.Text.Json.Nodes;
 
 namespace StandIn.Server
@@ -82,6 +83,16 @@ namespace StandIn.Server
                 ride["voiceRoom"] = new JsonObject { ["type"] = c.Body.Str("type") ?? "voice", ["visitorNumber"] = c.Body.Int("visitorNumber") };
                 return new JsonObject { ["id"] = ride.Int("id"), ["type"] = c.Body.Str("type") ?? "voice" };
             });
+
+            // The voice demo signs in at the voice host: the same accounts, its token pair in snake case.
+            s.Post("voice/api/login", c =>
+            {
+                var user = c.State.UserByEmail(c.Body.Str("email"));
+                if (user == null || user.Str("password") != c.Body.Str("password")) throw new ApiError(401, "メールアドレスまたはパスワードが正しくありません");
+                return new JsonObject { ["access_token"] = c.State.NewToken(user), ["refresh_token"] = Guid.NewGuid().ToString("N") };
+            }, auth: false);
+
+            s.Get("voice/api/profile", c => c.State.Profile(c.User));
         }
 
         static DateTime StartAt(JsonObject ride) => J.ParseDate(ride.Str("startAt")) ?? DateTime.MinValue;
