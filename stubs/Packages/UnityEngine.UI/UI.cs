@@ -269,8 +269,19 @@ namespace UnityEngine.UI
         public OnValidateInput onValidateInput { get; set; }
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
-        public ContentType contentType { get; set; }
+        ContentType content;
+        public ContentType contentType
+        {
+            get => content;
+            set
+            {
+                content = value;
+                if (value == ContentType.Password || value == ContentType.Pin) inputType = InputType.Password;
+                else if (value != ContentType.Custom) inputType = value == ContentType.Autocorrected ? InputType.AutoCorrect : InputType.Standard;
+            }
+        }
         public InputType inputType { get; set; }
+        bool Masked => inputType == InputType.Password;
         public LineType lineType { get; set; }
         public CharacterValidation characterValidation { get; set; }
         public TouchScreenKeyboardType keyboardType { get; set; }
@@ -293,12 +304,15 @@ namespace UnityEngine.UI
             if (characterLimit > 0 && input.Length > characterLimit) input = input.Substring(0, characterLimit);
             if (value == input) return;
             value = input;
-            if (textComponent != null) textComponent.text = contentType == ContentType.Password || inputType == InputType.Password ? new string(asteriskChar, input.Length) : input;
+            ForceLabelUpdate();
             if (notify) onValueChanged.Invoke(value);
         }
         public void ActivateInputField() => focused = true;
         public void DeactivateInputField() => focused = false;
-        public void ForceLabelUpdate() { }
+        public void ForceLabelUpdate()
+        {
+            if (textComponent != null) textComponent.text = Masked ? new string(asteriskChar, value.Length) : value;
+        }
         public void MoveTextEnd(bool shift) => caretPosition = value.Length;
         public override void Select() { base.Select(); focused = true; }
         public virtual void OnPointerClick(PointerEventData eventData) => ActivateInputField();
@@ -322,7 +336,7 @@ namespace UnityEngine.UI
             onEndEdit.Invoke(value);
             onSubmit.Invoke(value);
         }
-        string IHostDescribe.Describe() => "[input: \"" + (contentType == ContentType.Password || inputType == InputType.Password ? new string('*', value.Length) : value) + "\"]";
+        string IHostDescribe.Describe() => "[input: \"" + (Masked ? new string('*', value.Length) : value) + "\"]";
     }
 
 
