@@ -1,5 +1,4 @@
 using System.Linq;
-using Message;
 using WELVOVEX;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,7 +7,6 @@ using static Networking.Api;
 using RBLib;
 using UnityEngine;
 using UnityEngine.UI;
-using Util.GameJsonData;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -3,7 +3,6 @@ using Networking.Attributes;
 using Networking;
 using Newtonsoft.Json;
 using UnityEngine;
-using UI.Popup.Mission;
 
 #region GET IMAGE LIST
 [Path("api/images/ads/display")]

@@ -1,6 +1,5 @@
 using System.Linq;
 using WELVOVEX;
-using Message;
 using UnityEngine;
 using UnityEngine.UI;
 

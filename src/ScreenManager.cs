@@ -222,7 +222,7 @@ public class ScreenManager : SingletonMonoBehaviour<ScreenManager>
     public void OpenPlayerDetailScreen(bool active)
     {
         // The detail data is filled in before the screen is activated.
-        playerDetailScreen.GetComponent<PlayerInformationController>().SetupData();
+        playerDetailScreen.GetComponent<PlayerInformationController>().SetupData(true);
         playerDetailScreen.SetActive(active);
         isGarage = false;
         ShowHidePlayerImage(true);

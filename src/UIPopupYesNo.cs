@@ -12,10 +12,10 @@ public class UIPopupYesNo : UIPopupBase
 {
     #region PUBLIC
 
-    public static UIPopupYesNo Open(string message, Action OnClickYesCB = null, Action OnClickNoCB = null)
+    public static UIPopupYesNo Open(string message, Action action = null, Action OnClickNoCB = null)
     {
         // Created by name, so the single-popup check in CreatePopup does not apply.
-        UIPopupYesNo popup = UIPopupManager.CreatePopupByName<UIPopupYesNo>("PopupYesNo", message, OnClickYesCB);
+        UIPopupYesNo popup = UIPopupManager.CreatePopupByName<UIPopupYesNo>("PopupYesNo", message, action);
         popup.OnClickNoCB = OnClickNoCB;
 
         return popup;

@@ -7,5 +7,7 @@ namespace Vimeo
         public string uri;
         public string name;
         public string description;
+        /// <summary>The link of the video's picture, as the list gives it ("" when none).</summary>
+        public string thumbnail = "";
     }
 }
