@@ -3,7 +3,6 @@
 /// </summary>
 public enum AdsType
 {
-    NONE = 0,
-    LINK = 1,
-    MISSION = 2
+    LINK = 0,
+    MISSION = 1
 }

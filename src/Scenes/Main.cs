@@ -17,10 +17,26 @@ namespace Scenes
             return Engine.Run(args);
         }
 
+        /// <summary>
+        /// Registers a scene whose builder file may still be on the README's not-built list: the scene is there
+        /// once its builder builds.
+        /// </summary>
+        static void RegisterBuilt(string scene, int buildIndex)
+        {
+            var builder = typeof(GameMain).Assembly.GetType("Scenes." + scene);
+            if (builder != null)
+            {
+                Engine.RegisterScene(scene, buildIndex, (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), builder.GetMethod("Build")));
+            }
+        }
+
         public static void Register()
         {
             Engine.RegisterScene("TitleScene", 0, TitleScene.Build);
+            Engine.RegisterScene("TopScene", 2, TopScene.Build);
+            RegisterBuilt("HomeScene", 3);
             Popups.Register();
+            CharacterAssets.Register();
             Engine.RegisterPrefab(ProjectContext.ResourcePath, () =>
             {
                 var go = new GameObject("ProjectContext");

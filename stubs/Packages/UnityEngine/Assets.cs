@@ -272,6 +272,8 @@ namespace UnityEngine
                     return typeof(Component).IsAssignableFrom(type) ? (Object)prefab.GetComponent(type) : prefab;
                 if (type != typeof(Object)) return null;
             }
+            var registered = Engine.LoadAsset(path);
+            if (registered != null && type.IsInstanceOfType(registered)) return registered;
             if (type == typeof(Object) || type == typeof(TextAsset))
             {
                 var file = TextFile(path);

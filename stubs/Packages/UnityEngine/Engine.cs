@@ -77,6 +77,24 @@ namespace UnityEngine.Host
             prefabBuilders[path] = build;
             prefabs.Remove(path);
         }
+        /// <summary>
+        /// Registers an asset that code loads by path and that is neither a prefab nor art (a ScriptableObject, an
+        /// animator controller). A path ending in '/' registers every path below it; build gets the full path.
+        /// </summary>
+        public static void RegisterAsset(string path, Func<string, Object> build)
+        {
+            assetBuilders[path] = build;
+            assets.Clear();
+        }
+        internal static Object LoadAsset(string path)
+        {
+            if (assets.TryGetValue(path, out var ready) && ready != null) return ready;
+            var key = assetBuilders.ContainsKey(path) ? path
+                : assetBuilders.Keys.Where(k => k.EndsWith("/") && path.StartsWith(k)).OrderByDescending(k => k.Length).FirstOrDefault();
+            return key == null ? null : assets[path] = assetBuilders[key](path);
+        }
+        static readonly Dictionary<string, Func<string, Object>> assetBuilders = new Dictionary<string, Func<string, Object>>();
+        static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         internal static bool HasScene(string name) => sceneBuilders.ContainsKey(name);
         internal static string SceneName(int index) => sceneBuilders.FirstOrDefault(kv => kv.Value.index == index).Key;
         internal static int SceneIndex(string name) => sceneBuilders.TryGetValue(name, out var e) ? e.index : -1;

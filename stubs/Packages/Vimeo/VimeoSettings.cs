@@ -36,7 +36,7 @@ namespace Vimeo
                 yield return request.SendWebRequest();
                 if (request.result == UnityWebRequest.Result.Success)
                 {
-                    try { videos = Parse(request.downloadHandler.text); }
+                    try { videos = Parse(request.downloadHandler.text, videoListUrl); }
                     catch (Exception e) { Debug.LogWarning("Vimeo: can't read the video list: " + e.Message); }
                 }
                 else
@@ -49,9 +49,10 @@ namespace Vimeo
 
         /// <summary>
         /// Reads a list as the Vimeo API gives it ({"data": [video, ...]}) or a bare array. A video has "uri"
-        /// ("/videos/ID"), "name", "description" and a picture in "pictures" ("base_link", or the last of "sizes").
+        /// ("/videos/ID"), "name", "description" and a picture in "pictures" ("base_link", or the last of "sizes");
+        /// a picture link without a host is taken from where the list came from.
         /// </summary>
-        public static List<VimeoVideo> Parse(string json)
+        public static List<VimeoVideo> Parse(string json, string listUrl = null)
         {
             var root = JToken.Parse(json);
             var items = root is JArray array ? array : root["data"] as JArray ?? new JArray();
@@ -67,10 +68,15 @@ namespace Vimeo
                     id = (string)item["id"] ?? uri.Substring(uri.LastIndexOf('/') + 1),
                     name = (string)item["name"],
                     description = (string)item["description"],
-                    thumbnail = (string)pictures?["base_link"] ?? (string)sizes?.Last?["link"] ?? (string)item["thumbnail"] ?? "",
+                    thumbnail = Absolute((string)pictures?["base_link"] ?? (string)sizes?.Last?["link"] ?? (string)item["thumbnail"] ?? "", listUrl),
                 });
             }
             return videos;
+        }
+
+        static string Absolute(string link, string listUrl)
+        {
+            return link.StartsWith("/") && Uri.TryCreate(listUrl, UriKind.Absolute, out var list) ? new Uri(list, link).ToString() : link;
         }
     }
 }
