@@ -9,8 +9,8 @@ namespace Scenes
     /// (BottomHomeManager), and on the home screen the event banner, the event calendar and the daily
     /// mission progress. Each screen is a root under the canvas with a CanvasGroup for the fades.
     /// The screens of later jobs whose classes don't build yet are plain objects that still open:
-    /// profile, garage, player search, ranking, connect device, free ride, share ride, race, event and
-    /// training.
+    /// profile, garage, player search, ranking, free ride, share ride, race, event and training. The
+    /// connect-device screen is joined by Scenes.DeviceScreen.
     /// </summary>
     public static class HomeScene
     {
@@ -60,7 +60,8 @@ namespace Scenes
             Refs.Set(screenManager, "storeScreen", store);
             Refs.Set(screenManager, "rankingScreen", Refs.Screen("RankingScreen", canvas));
             Refs.Set(screenManager, "connectDeviceScreen", Refs.Screen("ConnectDeviceScreen", canvas));
-            Refs.Set(screenManager, "connectDevicePopup", Refs.Screen("ConnectDevicePopup", canvas));
+            var devicePopup = Refs.Set(screenManager, "connectDevicePopup", Refs.Screen("ConnectDevicePopup", canvas));
+            DeviceScreen.Join(devicePopup);
             Refs.Set(screenManager, "freerideScreen", freeRide);
             Refs.Set(screenManager, "sharerideScreen", Refs.Screen("MapShareRideScreen", canvas));
             Refs.Set(screenManager, "raceScreen", race);
