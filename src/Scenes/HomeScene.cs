@@ -19,6 +19,8 @@ namespace Scenes
             Scenes.Build.Object<Zenject.SceneContext>("SceneContext");
             Scenes.Build.CameraAndEvents();
             Scenes.Build.Object<DownloadImageManager>("DownloadImageManager");
+            // The options' gift code and subscription go through IAPManager (its class comes with the store's job).
+            Refs.Add(Scenes.Build.Object("IAPManager"), "IAPManager");
             var canvas = Scenes.Build.Canvas();
 
             // The rider model's render and the garage's backdrop, shown behind some screens.
