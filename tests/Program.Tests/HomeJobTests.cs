@@ -56,7 +56,7 @@ namespace Program.Tests
             var output = Player.Run(Steps(Home("jiro@example.com", "password3"), "click TemplateScreen/btnOption", "wait 1",
                 "click Canvas/OptionScreen/btnPolicy", "click Canvas/OptionScreen/btnService",
                 "click Canvas/OptionScreen/btnLicense", "wait 1", "show Canvas/LicenseScreen", "click Canvas/LicenseScreen/btnBack", "wait 1",
-                "click TemplateScreen/btnOption", "wait 1", "click Canvas/OptionScreen/btnDelete", "wait 0.5",
+                "click TemplateScreen/btnOption", "wait 1", "click Canvas/OptionScreen/btnDelete", "wait 0.5", "show PopupManager",
                 "click PopupYesNo(Clone)/buttonYes", "wait 2", "scene"));
             Assert.Contains("OpenURL: http://service.example/privacypolicy/", output);
             Assert.Contains("OpenURL: https://service.example/terms/", output);
