@@ -33,9 +33,8 @@ namespace Scenes
         public static void Register()
         {
             Engine.RegisterScene("TitleScene", 0, TitleScene.Build);
-            Engine.RegisterScene("TopScene", 2, TopScene.Build);
-            RegisterBuilt("HomeScene", 3);
             Popups.Register();
+            RegisterBuilt("HomeScene", 3);
             CharacterAssets.Register();
             Engine.RegisterPrefab(ProjectContext.ResourcePath, () =>
             {
