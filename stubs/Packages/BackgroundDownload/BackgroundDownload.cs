@@ -1,5 +1,5 @@
-// Stand-in for Unity's background download package (downloads the OS keeps running while the app sleeps):
-// nothing is ever started in the background here, so the list is empty.
+// Stand-in for Unity's Background Download package: downloads that the OS would carry on while the app sleeps.
+// Nothing here starts one, so the list of unfinished downloads left from an earlier run is always empty.
 using System;
 using System.Collections.Generic;
 
