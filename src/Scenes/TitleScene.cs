@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Vuplex.WebView;
@@ -81,9 +82,11 @@ namespace Scenes
         static void Singletons()
         {
             var sound = B.Object<SoundManager>("SoundManager");
-            sound.musicClips = new[] { Resources.Load<AudioClip>("Sounds/BGM_Title"), Resources.Load<AudioClip>("Sounds/BGM_Select") };
+            sound.musicClips = new[] { "BGM_Title", "BGM_Select", "BGM_Top", "BGM_Ride", "BGM_Home" }.Select(n => Resources.Load<AudioClip>("Sounds/" + n)).ToArray();
             sound.effectClips = new[] { Resources.Load<AudioClip>("Sounds/SE_TapOk"), Resources.Load<AudioClip>("Sounds/SE_Quit") };
             sound.bicycleRunClips = new[] { Resources.Load<AudioClip>("Sounds/SE_BicycleRun") };
+            sound.voiceAudioMixerGroup = new UnityEngine.Audio.AudioMixerGroup { audioMixer = new UnityEngine.Audio.AudioMixer() };
+            sound.updateSound = B.Empty<UpdateSound>();
             B.Object<UIPopupManager>("PopupManager");
             B.Add(B.Object("RoomManager"), "jp.co.galvivio.Application.RoomManagement.RoomManager");
             B.Add(B.Object("DownloadImageManager"), "DownloadImageManager");
