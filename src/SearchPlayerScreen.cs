@@ -81,7 +81,7 @@ public class SearchPlayerScreen : MonoBehaviour
     
     private async UniTask GetPlayerRank(int userId, UIItemListPlayer userItem)
     {
-        PlayerRankLevel rankInfo = await RankLevel.GetPlayerRankLevel();
+        PlayerRankLevel rankInfo = await RankLevel.GetPlayerRankLevel(userId);
         // A null result or RankId 0 shows no badge.
         userItem.ShowPlayerRank(rankInfo == null || rankInfo.RankId == 0 ? null : userRankLevelResolver.GetRankSprite(rankInfo.RankId));
     }

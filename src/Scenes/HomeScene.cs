@@ -54,7 +54,8 @@ namespace Scenes
             Refs.Set(screenManager, "mailScreen", mail);
             Refs.Set(screenManager, "friendScreen", friend);
             Refs.Set(screenManager, "requestFriendScreen", requestFriend);
-            Refs.Set(screenManager, "searchPlayerScreen", Refs.Screen("SearchPlayerScreen", canvas));
+            var searchPlayer = Refs.Set(screenManager, "searchPlayerScreen", Refs.Screen("SearchPlayerScreen", canvas));
+            SocialScreens.Join(mail, friend, requestFriend, searchPlayer);
             Refs.Set(screenManager, "checkDataScreen", checkData);
             Refs.Set(screenManager, "optionScreen", option);
             Refs.Set(screenManager, "license", license);
@@ -267,7 +268,7 @@ namespace Scenes
         }
 
         /// <summary>A scroll list whose rows are copies of an inactive template row of type T.</summary>
-        static UIScrollBase List<T>(string name, Transform parent) where T : UIScrollItemBase
+        internal static UIScrollBase List<T>(string name, Transform parent) where T : UIScrollItemBase
         {
             var scroll = Scenes.Build.Object<UIScrollBase>(name, parent);
             var content = Scenes.Build.Object("content", scroll.transform);

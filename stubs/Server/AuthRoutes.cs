@@ -210,8 +210,9 @@ namespace StandIn.Server
                 {
                     ["senderName"] = c.User.Str("nickname"),
                     ["senderIconId"] = c.User.Int("iconId"),
-                    ["title"] = c.Body.Str("title") ?? "フレンド申請",
-                    ["content"] = c.Body.Str("content") ?? "",
+                    // The server words the notice itself: the client sends placeholders ("string") for both.
+                    ["title"] = "フレンド申請",
+                    ["content"] = c.User.Str("nickname") + "さんからフレンド申請が届きました。",
                 });
                 var links = c.State.List("friendLinks");
                 links.Add(new JsonObject

@@ -1,0 +1,108 @@
+using System.Linq;
+using Xunit;
+using static Program.Tests.TopSceneJobTests;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// J13 (mail) and J14 (friends) from the start, logged in through the title screen and on through the top scene
+    /// into the home scene, with two accounts on the server's fixture.
+    /// </summary>
+    public class SocialJobTests
+    {
+        internal const string Mail = "Canvas/MailScreen";
+        internal const string Friend = "Canvas/FriendScreen";
+        internal const string Requests = "Canvas/RequestFriendScreen";
+        internal const string Search = "Canvas/SearchPlayerScreen";
+
+        internal static string Row(string screen, int index) => $"{screen}/scroll/content/Item[{index}]";
+
+        /// <summary>A fresh start (no remembered account), logged in as the given user, on to the home scene.</summary>
+        internal static string Run(string email, string password, params string[] lines)
+        {
+            Player.FreshData();
+            return Player.Run(Steps(LogIn(email, password).Concat(new[] { "click TopScreen/btnHome", "wait 3" }).ToArray(), lines));
+        }
+
+        /// <summary>What the `show` commands printed, in order.</summary>
+        internal static string[] Shows(string output) =>
+            output.Split("\n> show ").Skip(1).Select(part => part.Split("\n> ")[0]).ToArray();
+
+        [Fact]
+        public void J13_TheMailBoxListsTheMailShowsTheUnreadCountOpensOneAndReceivesAllItsPoints()
+        {
+            using var server = new ServerFixture();
+            var output = Run("rider@example.com", "password1",
+                "show TemplateScreen", "click TemplateScreen/btnMail", "wait 1", "show " + Mail,
+                // The newest first: じろう's friend request (unread), the login bonus (unread, 100 points), the notice (read).
+                "click " + Row(Mail, 0), "wait 1", "show " + Mail + "/MailDetail", "click " + Mail + "/MailDetail/panel/btnClose",
+                "wait 1", "show TemplateScreen",
+                "click " + Mail + "/btnReceiveAll", "wait 1", "show " + Mail + "/NotiPanel", "wait 2", "show TemplateScreen", "show " + Mail);
+            var shows = Shows(output);
+
+            Assert.Contains("txtMailCount  \"2\"", shows[0]);
+            Assert.Contains("PageText  \"1-3/3行\"", shows[1]);
+            Assert.Matches("Item\\s+\\[image\\]\\s+mailName  \"フレンド申請\"[^\\n]*\\n\\s+mailTime  \"\\d\\d:\\d\\d\"", shows[1]);
+            Assert.Contains("mailName  \"ログインボーナス\"", shows[1]);
+            Assert.Contains("txtSender  \"送信者：じろう\"", shows[2]);
+            Assert.Contains("txtContent  \"一緒に走りましょう！\"", shows[2]);
+            Assert.Contains("txtMailCount  \"1\"", shows[3]);
+            Assert.Contains("NotiText  \"100Pointが受け取りました\"", shows[4]);
+            Assert.Contains("txtPoint  \"3,100\"", shows[5]);
+            Assert.DoesNotContain("mailBadge", shows[5]);
+            Assert.DoesNotContain("[Exception]", output);
+        }
+
+        [Fact]
+        public void J14_ARiderFindsAPlayerAndAsksAndTheOtherReadsTheMailAndAcceptsSoBothListTheOther()
+        {
+            using var server = new ServerFixture();
+            var rider = Run("rider@example.com", "password1",
+                "click TemplateScreen/btnFriend", "wait 1", "show " + Friend,
+                "click " + Friend + "/btnSearch", "wait 1",
+                "type " + Search + "/searchBox だれもいない", "click " + Search + "/btnSearch", "wait 1", "show " + Search,
+                "type " + Search + "/searchBox はな", "click " + Search + "/btnSearch", "wait 1", "show " + Search,
+                "click " + Row(Search, 0), "wait 2", "click Canvas/PlayerDetailScreen/btnSendFriendReq", "wait 1",
+                "show Canvas/PlayerDetailScreen/Noti", "wait 2");
+            var hanako = Run("hanako@example.com", "password2",
+                "show TemplateScreen", "click TemplateScreen/btnMail", "wait 1", "click " + Row(Mail, 0), "wait 1", "show " + Mail + "/MailDetail",
+                "click " + Mail + "/MailDetail/panel/btnClose", "click " + Mail + "/btnBack", "wait 1",
+                "click TemplateScreen/btnFriend", "wait 1", "show " + Friend, "click " + Friend + "/btnRequestReceived", "wait 1", "show " + Requests,
+                "click " + Row(Requests, 0), "wait 1", "show " + Requests + "/requestDetail",
+                "click " + Requests + "/requestDetail/btnYes", "wait 2", "show " + Friend);
+            var after = Run("rider@example.com", "password1",
+                "click TemplateScreen/btnFriend", "wait 1", "show " + Friend, "click " + Friend + "/btnRequestSent", "wait 1", "show " + Requests);
+            var r = Shows(rider);
+            var h = Shows(hanako);
+            var a = Shows(after);
+
+            // The rider has no friend yet, and じろう's request waits.
+            Assert.Contains("textHolder  \"フレンドがいません。\"", r[0]);
+            Assert.Contains("txtRequestCount  \"1\"", r[0]);
+            // Nobody by that name; はなこ is found with her own rank (ブロンズ), not the rider's (シルバー).
+            Assert.Contains("NoneText  \"該当するプレイヤーがいません。\"", r[1]);
+            Assert.DoesNotContain("NoneText", r[2]);
+            Assert.Contains("Nickname  \"はなこ\"", r[2]);
+            Assert.Contains("spriteRank  [image: ", r[2]);
+
+            Assert.Contains("txtMailCount  \"1\"", h[0]);
+            Assert.Contains("txtTitle  \"フレンド申請\"", h[1]);
+            Assert.Contains("txtSender  \"送信者：たろう\"", h[1]);
+            Assert.Contains("txtContent  \"たろうさんからフレンド申請が届きました。\"", h[1]);
+            Assert.Contains("txtRequestCount  \"1\"", h[2]);
+            Assert.Contains("titleScreen  \"", h[3]);
+            Assert.Contains("Nickname  \"たろう\"", h[3]);
+            Assert.Contains("Sender  \"送信者：たろう\"", h[4]);
+            Assert.Contains("btnYes  [button]", h[4]);
+            Assert.Contains("btnNo  [button]", h[4]);
+            Assert.Contains("nickname  \"たろう\"", h[5]);
+            Assert.Contains("nickname  \"じろう\"", h[5]);
+            Assert.DoesNotContain("requestBadge", h[5]);
+
+            Assert.Contains("nickname  \"はなこ\"", a[0]);
+            // The sent request is answered: its row is checked.
+            Assert.Matches("Nickname  \"はなこ\"[\\s\\S]*Checker", a[1]);
+            Assert.DoesNotContain("[Exception]", rider + hanako + after);
+        }
+    }
+}
