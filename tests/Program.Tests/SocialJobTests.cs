@@ -10,10 +10,10 @@ namespace Program.Tests
     /// </summary>
     public class SocialJobTests
     {
-        internal const string Mail = "Canvas/MailScreen";
-        internal const string Friend = "Canvas/FriendScreen";
-        internal const string Requests = "Canvas/RequestFriendScreen";
-        internal const string Search = "Canvas/SearchPlayerScreen";
+        internal const string MailBox = "Canvas/MailScreen";
+        internal const string FriendList = "Canvas/FriendScreen";
+        internal const string RequestList = "Canvas/RequestFriendScreen";
+        internal const string SearchBox = "Canvas/SearchPlayerScreen";
 
         internal static string Row(string screen, int index) => $"{screen}/scroll/content/Item[{index}]";
 
@@ -33,11 +33,11 @@ namespace Program.Tests
         {
             using var server = new ServerFixture();
             var output = Run("rider@example.com", "password1",
-                "show TemplateScreen", "click TemplateScreen/btnMail", "wait 1", "show " + Mail,
+                "show TemplateScreen", "click TemplateScreen/btnMail", "wait 1", "show " + MailBox,
                 // The newest first: じろう's friend request (unread), the login bonus (unread, 100 points), the notice (read).
-                "click " + Row(Mail, 0), "wait 1", "show " + Mail + "/MailDetail", "click " + Mail + "/MailDetail/panel/btnClose",
+                "click " + Row(MailBox, 0), "wait 1", "show " + MailBox + "/MailDetail", "click " + MailBox + "/MailDetail/panel/btnClose",
                 "wait 1", "show TemplateScreen",
-                "click " + Mail + "/btnReceiveAll", "wait 1", "show " + Mail + "/NotiPanel", "wait 2", "show TemplateScreen", "show " + Mail);
+                "click " + MailBox + "/btnReceiveAll", "wait 1", "show " + MailBox + "/NotiPanel", "wait 2", "show TemplateScreen", "show " + MailBox);
             var shows = Shows(output);
 
             Assert.Contains("txtMailCount  \"2\"", shows[0]);
@@ -58,20 +58,20 @@ namespace Program.Tests
         {
             using var server = new ServerFixture();
             var rider = Run("rider@example.com", "password1",
-                "click TemplateScreen/btnFriend", "wait 1", "show " + Friend,
-                "click " + Friend + "/btnSearch", "wait 1",
-                "type " + Search + "/searchBox だれもいない", "click " + Search + "/btnSearch", "wait 1", "show " + Search,
-                "type " + Search + "/searchBox はな", "click " + Search + "/btnSearch", "wait 1", "show " + Search,
-                "click " + Row(Search, 0), "wait 2", "click Canvas/PlayerDetailScreen/btnSendFriendReq", "wait 1",
+                "click TemplateScreen/btnFriend", "wait 1", "show " + FriendList,
+                "click " + FriendList + "/btnSearch", "wait 1",
+                "type " + SearchBox + "/searchBox だれもいない", "click " + SearchBox + "/btnSearch", "wait 1", "show " + SearchBox,
+                "type " + SearchBox + "/searchBox はな", "click " + SearchBox + "/btnSearch", "wait 1", "show " + SearchBox,
+                "click " + Row(SearchBox, 0), "wait 2", "click Canvas/PlayerDetailScreen/btnSendFriendReq", "wait 1",
                 "show Canvas/PlayerDetailScreen/Noti", "wait 2");
             var hanako = Run("hanako@example.com", "password2",
-                "show TemplateScreen", "click TemplateScreen/btnMail", "wait 1", "click " + Row(Mail, 0), "wait 1", "show " + Mail + "/MailDetail",
-                "click " + Mail + "/MailDetail/panel/btnClose", "click " + Mail + "/btnBack", "wait 1",
-                "click TemplateScreen/btnFriend", "wait 1", "show " + Friend, "click " + Friend + "/btnRequestReceived", "wait 1", "show " + Requests,
-                "click " + Row(Requests, 0), "wait 1", "show " + Requests + "/requestDetail",
-                "click " + Requests + "/requestDetail/btnYes", "wait 2", "show " + Friend);
+                "show TemplateScreen", "click TemplateScreen/btnMail", "wait 1", "click " + Row(MailBox, 0), "wait 1", "show " + MailBox + "/MailDetail",
+                "click " + MailBox + "/MailDetail/panel/btnClose", "click " + MailBox + "/btnBack", "wait 1",
+                "click TemplateScreen/btnFriend", "wait 1", "show " + FriendList, "click " + FriendList + "/btnRequestReceived", "wait 1", "show " + RequestList,
+                "click " + Row(RequestList, 0), "wait 1", "show " + RequestList + "/requestDetail",
+                "click " + RequestList + "/requestDetail/btnYes", "wait 2", "show " + FriendList);
             var after = Run("rider@example.com", "password1",
-                "click TemplateScreen/btnFriend", "wait 1", "show " + Friend, "click " + Friend + "/btnRequestSent", "wait 1", "show " + Requests);
+                "click TemplateScreen/btnFriend", "wait 1", "show " + FriendList, "click " + FriendList + "/btnRequestSent", "wait 1", "show " + RequestList);
             var r = Shows(rider);
             var h = Shows(hanako);
             var a = Shows(after);

@@ -33,11 +33,11 @@ namespace Program.Tests
                     });
             });
             var output = Run("rider@example.com", "password1",
-                "click TemplateScreen/btnMail", "wait 1", "show " + Mail,
-                "click " + Mail + "/Next", "wait 1", "show " + Mail,
-                "click " + Mail + "/Next", "wait 1", "show " + Mail,
-                "click " + Mail + "/Next", "wait 1", "show " + Mail,
-                "click " + Mail + "/Prev", "wait 1", "show " + Mail);
+                "click TemplateScreen/btnMail", "wait 1", "show " + MailBox,
+                "click " + MailBox + "/Next", "wait 1", "show " + MailBox,
+                "click " + MailBox + "/Next", "wait 1", "show " + MailBox,
+                "click " + MailBox + "/Next", "wait 1", "show " + MailBox,
+                "click " + MailBox + "/Prev", "wait 1", "show " + MailBox);
             var shows = Shows(output);
             int Rows(string show) => show.Split('\n').Count(line => line.Contains("mailName"));
 
@@ -67,17 +67,17 @@ namespace Program.Tests
         {
             using var server = new ServerFixture();
             var opened = Run("rider@example.com", "password1",
-                "click TemplateScreen/btnMail", "wait 1", "click " + Row(Mail, 1), "wait 1", "show " + Mail + "/MailDetail",
-                "click " + Mail + "/MailDetail/panel/btnClose", "wait 1", "show " + Row(Mail, 1), "show TemplateScreen");
+                "click TemplateScreen/btnMail", "wait 1", "click " + Row(MailBox, 1), "wait 1", "show " + MailBox + "/MailDetail",
+                "click " + MailBox + "/MailDetail/panel/btnClose", "wait 1", "show " + Row(MailBox, 1), "show TemplateScreen");
             await server.Login();
             var bonus = (await Api.User.GetMailInfo(30, 0)).Single(m => m.title == "ログインボーナス");
             var pointsAfterOpening = RuntimeData.user.info.point;
 
             var received = Run("rider@example.com", "password1",
-                "click TemplateScreen/btnMail", "wait 1", "click " + Row(Mail, 1), "wait 1",
-                "click " + Mail + "/MailDetail/panel/btnReceive", "wait 2", "show " + Mail + "/MailDetail", "show TemplateScreen",
-                "click " + Mail + "/MailDetail/panel/btnClose", "click " + Mail + "/btnReceiveAll", "wait 3",
-                "click " + Row(Mail, 1), "wait 1", "show " + Mail + "/MailDetail", "show TemplateScreen");
+                "click TemplateScreen/btnMail", "wait 1", "click " + Row(MailBox, 1), "wait 1",
+                "click " + MailBox + "/MailDetail/panel/btnReceive", "wait 2", "show " + MailBox + "/MailDetail", "show TemplateScreen",
+                "click " + MailBox + "/MailDetail/panel/btnClose", "click " + MailBox + "/btnReceiveAll", "wait 3",
+                "click " + Row(MailBox, 1), "wait 1", "show " + MailBox + "/MailDetail", "show TemplateScreen");
             await server.Login();
             var o = Shows(opened);
             var r = Shows(received);
@@ -111,13 +111,13 @@ namespace Program.Tests
 
             // はなこ accepts the rider's request; the rider denies じろう's, then opens it again.
             Run("hanako@example.com", "password2",
-                "click TemplateScreen/btnFriend", "wait 1", "click " + Friend + "/btnRequestReceived", "wait 1",
-                "click " + Row(Requests, 0), "wait 1", "click " + Requests + "/requestDetail/btnYes", "wait 2");
+                "click TemplateScreen/btnFriend", "wait 1", "click " + FriendList + "/btnRequestReceived", "wait 1",
+                "click " + Row(RequestList, 0), "wait 1", "click " + RequestList + "/requestDetail/btnYes", "wait 2");
             var rider = Run("rider@example.com", "password1",
-                "click TemplateScreen/btnFriend", "wait 1", "click " + Friend + "/btnRequestReceived", "wait 1",
-                "click " + Row(Requests, 0), "wait 1", "show " + Requests + "/requestDetail", "click " + Requests + "/requestDetail/btnNo", "wait 2",
-                "show " + Friend, "click " + Friend + "/btnRequestReceived", "wait 1", "show " + Requests,
-                "click " + Row(Requests, 0), "wait 1", "show " + Requests + "/requestDetail");
+                "click TemplateScreen/btnFriend", "wait 1", "click " + FriendList + "/btnRequestReceived", "wait 1",
+                "click " + Row(RequestList, 0), "wait 1", "show " + RequestList + "/requestDetail", "click " + RequestList + "/requestDetail/btnNo", "wait 2",
+                "show " + FriendList, "click " + FriendList + "/btnRequestReceived", "wait 1", "show " + RequestList,
+                "click " + Row(RequestList, 0), "wait 1", "show " + RequestList + "/requestDetail");
 
             await server.Login();
             var sent = (await Api.User.GetFriendRequest()).Single(request => request.receivedId == 2);
