@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using RBLib;
 using UnityEngine.Networking;
-using Util.GameJsonData;
 using Cysharp.Threading.Tasks;
 
 public class CalendarPanel : MonoBehaviour

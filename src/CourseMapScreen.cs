@@ -1,16 +1,12 @@
-using Core.Room.Data;
 using UniRx;
 using UniRx.Async;
 using DG.Tweening;
 using jp.co.galvivio.Application;
 using jp.co.galvivio.Application.RoomManagement;
-using jp.co.galvivio.Application.UserData;
 using Mapbox.Utils;
 using static Networking.Api;
 using Newtonsoft.Json;
-using OnlineMaps;
 using RBLib.ExtensionMethods;
-using Screen.Components;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using UniRx.Async;
 using DG.Tweening;
-using Networking.Common;
-using Networking.Response;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
-using jp.co.galvivio.Application.RM.Models;
 using static jp.co.galvivio.Application.RoomManagement.RoomManager;
 using UniRx.Async;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using SpreadSheet;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

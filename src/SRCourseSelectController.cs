@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Rendering;
-using DIMaster;
 using UniRx.Async;
 using UniRx;
 using System.Linq;

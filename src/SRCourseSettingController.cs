@@ -3,7 +3,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System;
 using DG.Tweening;
-using DIMaster;
 using Networking;
 using static Networking.Api;
 using RBLib;
