@@ -1,0 +1,56 @@
+using System.Collections;
+using jp.co.galvivio.Application.RoomManagement;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The event and race screens (ScreenManager's eventScreen and raceScreen). NotificationDetection
+/// shows one when the user joins an event or a race and connects to its game room; once the room is
+/// ready this screen goes on to the ride scene, as the training and share-ride screens do.
+/// </summary>
+public class MapEventScreen : MonoBehaviour
+{
+    private void OnEnable()
+    {
+        RoomManager.OnGameRoomReady += OnGameRoomReady;
+    }
+
+    private void OnDisable()
+    {
+        RoomManager.OnGameRoomReady -= OnGameRoomReady;
+    }
+
+    private void OnGameRoomReady()
+    {
+        // Event mode is 2 and race mode 3; the other screens join their own rides.
+        if (RoomManager.mode != 2 && RoomManager.mode != 3)
+        {
+            return;
+        }
+
+        Debug.Log("CONNECT EVENT ROOM SUCCESS!");
+        StartCoroutine(JoinGame());
+    }
+
+    private IEnumerator JoinGame()
+    {
+        yield return new WaitForSeconds(1f);
+        var playerManager = SingletonMonoBehaviour<PlayerManager>.Instance;
+        var garage = RuntimeData.user.info.garage;
+        playerManager.IsGhostRacingMode = false;
+        playerManager.IsRacingWithNPC = false;
+        playerManager.IndexAvatarLocal = garage.useAvatarId;
+        playerManager.IndexBicycleLocal = garage.useBicycleId;
+        playerManager.IndeHelmetLocal = garage.useHelmetId;
+        playerManager.BicycleColorLocal = garage.bicycleFrameColor;
+        playerManager.BikerGender = RuntimeData.user.info.gender;
+
+        PlayerPrefs.SetInt("SELECTED_AVATAR", garage.useAvatarId);
+        PlayerPrefs.SetInt("SELECTED_BICYCLE", garage.useBicycleId);
+        PlayerPrefs.SetString("BICYCLE_COLOR", garage.bicycleFrameColor);
+        PlayerPrefs.Save();
+
+        RoomManager.Instance.GameRoom.Send(RoomConfig.SyncMessage.READY.ToString());
+        SceneManager.LoadScene("GameScene");
+    }
+}
