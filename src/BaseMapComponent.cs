@@ -21,8 +21,17 @@ public class BaseMapComponent : MonoBehaviour
 
     public void SetMapListener()
     {
-        map = OnlineMaps.instance != null ? OnlineMaps.instance : FindObjectOfType<OnlineMaps>(true);
-        control = OnlineMapsTileSetControl.instance != null ? OnlineMapsTileSetControl.instance : FindObjectOfType<OnlineMapsTileSetControl>(true);
+        // The map this component sits on (a course screen has its own), else the scene's map.
+        map = GetComponentInParent<OnlineMaps>(true);
+        if (map == null)
+        {
+            map = OnlineMaps.instance != null ? OnlineMaps.instance : FindObjectOfType<OnlineMaps>(true);
+        }
+        control = map != null ? map.GetComponent<OnlineMapsTileSetControl>() : null;
+        if (control == null)
+        {
+            control = OnlineMapsTileSetControl.instance;
+        }
         if (map == null)
         {
             Debug.LogError("BaseMapComponent: no OnlineMaps in the scene");
