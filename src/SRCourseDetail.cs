@@ -35,12 +35,20 @@ public class SRCourseDetail : MonoBehaviour
     /// </summary>
     public event Action OnJoinLobbyClicked;
 
-    private MapFreeRideScreen shareRideScreen;
+    private MapFreeRideScreen shareRideScreenCache;
     private bool isBusy;
+
+    /// <summary>
+    /// The share-ride screen this panel belongs to.
+    /// </summary>
+    private MapFreeRideScreen shareRideScreen => shareRideScreenCache != null
+        ? shareRideScreenCache
+        : shareRideScreenCache = GetComponentInParent<MapFreeRideScreen>(true);
 
     private void Awake()
     {
-        shareRideScreen = GetComponentInParent<MapFreeRideScreen>(true);
+        // The player list is filled by the share-ride screen, maybe before this panel first shows.
+        scrollPlayer.OnCreateOneItem = CreatePlayerItem;
     }
 
     private void Start()
@@ -94,6 +102,26 @@ public class SRCourseDetail : MonoBehaviour
         btnCancelRegister.gameObject.SetActive(isRegistered);
         btnJoinLobby.gameObject.SetActive(isHost || isRegistered);
         btnRegister.interactable = RuntimeData.shareRideInfo.registedCount < MAX_REGISTERED_RIDES;
+    }
+
+    /// <summary>
+    /// A row of the registered players, in the order the share-ride screen loaded them; the host is
+    /// marked.
+    /// </summary>
+    private void CreatePlayerItem(UIScrollItemBase item)
+    {
+        var row = (UIItemListPlayer)item;
+        var players = shareRideScreen.m_sharePlayerList;
+        if (row.MyIndex >= players.Count)
+        {
+            return;
+        }
+
+        var player = players[row.MyIndex].playerInfo;
+        var shareRide = RuntimeData.currentFocusShareRide;
+        row.SetupPlayer(player.userId, player.nickname, player.iconId, player.iconUrl, player.introduction,
+            shareRide != null && player.userId == shareRide.hostId,
+            player.userId == RuntimeData.user.info.userId);
     }
 
     public void DisableDetailPanel()

@@ -27,19 +27,40 @@ public class TrainingCourseDetail : MonoBehaviour
     [SerializeField] private Button btnClose;
     [SerializeField] private DownloadScreen downloadScreen;
 
-    private MapTrainningScreen trainingScreen;
+    private MapTrainningScreen trainingScreenCache;
     private ItemDataBase selectedGhost;
+    private bool isSetUp;
+
+    /// <summary>
+    /// The training screen this panel belongs to.
+    /// </summary>
+    private MapTrainningScreen trainingScreen => trainingScreenCache != null
+        ? trainingScreenCache
+        : trainingScreenCache = GetComponentInParent<MapTrainningScreen>(true);
 
     private void Awake()
     {
-        trainingScreen = GetComponentInParent<MapTrainningScreen>(true);
+        SetUpLists();
+    }
+
+    /// <summary>
+    /// The lists may be filled before the panel is first shown, so they are set up on first use.
+    /// </summary>
+    private void SetUpLists()
+    {
+        if (isSetUp)
+        {
+            return;
+        }
+
+        isSetUp = true;
+        scrollPlayerGhost.OnCreateOneItem = CreateGhostItem;
+        scrollPlayerGhost.OnClickOneItem = OnClickGhost;
+        scrollRecord.OnCreateOneItem = CreateRecordItem;
     }
 
     private void Start()
     {
-        scrollPlayerGhost.OnCreateOneItem = CreateGhostItem;
-        scrollPlayerGhost.OnClickOneItem = OnClickGhost;
-        scrollRecord.OnCreateOneItem = CreateRecordItem;
         btnStartSolo.onClick.AddListener(() => StartTraining(false));
         btnStartGhost.onClick.AddListener(() => StartTraining(true));
         btnDownload.onClick.AddListener(ShowDownloadScreen);
@@ -80,11 +101,13 @@ public class TrainingCourseDetail : MonoBehaviour
         selectedGhost = null;
         ghostInfoSelected = false;
         btnStartGhost.interactable = false;
+        SetUpLists();
         scrollPlayerGhost.Initialize(trainingScreen.m_bestResultList);
     }
 
     public void InitRecord(List<ItemDataBase> records)
     {
+        SetUpLists();
         scrollRecord.Initialize(records);
     }
 
