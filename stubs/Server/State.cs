@@ -166,7 +166,8 @@ namespace StandIn.Server
                 ["plan"] = status == 0 || plan == null ? null : plan.Copy(),
             };
             p["isTest"] = 0;
-            p["isHost"] = false;
+            // Only a host may create share rides (seed: "isHost": true).
+            p["isHost"] = user.Bool("isHost");
             return p;
         }
 
