@@ -465,8 +465,8 @@ public class CreateShareRideController : MonoBehaviour
                 CreateNewSRCourse().Forget();
             });
         });
-        btnCreateCourse.GetComponentInChildren<Text>().text = "シェアライド作成";
         StartCoroutine(FadeController.Instance.ScreenFadeIn(mainPanel));
+        btnCreateCourse.GetComponentInChildren<Text>().text = "シェアライド作成";
     }
 
     /// <summary>

@@ -7,13 +7,27 @@ using UnityEngine;
 /// Loads the course data of the home scene: the number of courses (the page size of every course
 /// list), the events with the user's registered events and races, then fills the event slides
 /// (today's events still to start) and the calendar. It runs when the scene starts and again
-/// whenever the world room reports a course created, changed or deleted.
+/// whenever the world room reports a course created, changed or deleted. The slides are filled when
+/// their screen is first shown after a load.
 /// </summary>
 public class InitData : MonoBehaviour
 {
+    private EventSlideShow slideShow;
+    private bool slidesPending;
+
     private void Start()
     {
         GetCourseCount().Forget();
+    }
+
+    private void Update()
+    {
+        // The slides run coroutines, so they are filled once their screen is shown.
+        if (slidesPending && slideShow != null && slideShow.gameObject.activeInHierarchy)
+        {
+            slidesPending = false;
+            slideShow.Init(TodayEvents().Cast<object>().ToArray());
+        }
     }
 
     public async UniTask GetCourseCount()
@@ -42,11 +56,8 @@ public class InitData : MonoBehaviour
             return;
         }
 
-        var slideShow = FindObjectOfType<EventSlideShow>(true);
-        if (slideShow != null)
-        {
-            slideShow.Init(TodayEvents().Cast<object>().ToArray());
-        }
+        slideShow = FindObjectOfType<EventSlideShow>(true);
+        slidesPending = slideShow != null;
 
         var calendar = FindObjectOfType<CalendarPanel>(true);
         if (calendar != null)

@@ -83,7 +83,7 @@ public class SRCourseDetail : MonoBehaviour
 
     /// <summary>
     /// The host has the lobby only (a hosted ride is dissolved from its edit page). A registered user
-    /// has cancel and the lobby. Anyone else may register while under the registration limit.
+    /// has cancel and the lobby. Anyone else has register, which checks the limits when pressed.
     /// </summary>
     public void CheckButtonCondition()
     {
@@ -101,7 +101,6 @@ public class SRCourseDetail : MonoBehaviour
         btnRegister.gameObject.SetActive(!isHost && !isRegistered);
         btnCancelRegister.gameObject.SetActive(isRegistered);
         btnJoinLobby.gameObject.SetActive(isHost || isRegistered);
-        btnRegister.interactable = RuntimeData.shareRideInfo.registedCount < MAX_REGISTERED_RIDES;
     }
 
     /// <summary>

@@ -156,8 +156,9 @@ public class TrainingCourseDetail : MonoBehaviour
 
     private void ShowDownloadScreen()
     {
-        downloadScreen.SetupScreen(RuntimeData.courseInfo);
+        // Shown first: the screen sets up its list when it is enabled.
         downloadScreen.gameObject.SetActive(true);
+        downloadScreen.SetupScreen(RuntimeData.courseInfo);
         var notificationDetection = FindObjectOfType<NotificationDetection>();
         if (notificationDetection != null)
         {

@@ -30,6 +30,12 @@ namespace Scenes
             {
                 Build.Object<InitData>("InitData");
             }
+
+            // The screens hand the rider's garage and ride mode to PlayerManager, which lives on into the ride.
+            if (UnityEngine.Object.FindObjectOfType<PlayerManager>(true) == null)
+            {
+                Build.Object<PlayerManager>("PlayerManager");
+            }
         }
 
         // ---- training ----
@@ -139,7 +145,7 @@ namespace Scenes
 
             var select = Build.Object<SRCourseSelectController>("SRCourseSelect", main.transform);
             select.gameObject.AddComponent<CanvasGroup>();
-            var courses = List<UIItemListCourse>("scroll", select.transform, "CourseItem", null);
+            var courses = List<UIItemListCourse>("scroll", select.transform, "CourseItem", CourseRow);
             Set(select, "scroll", courses);
             Set(select, "currentCourse", courses.GetComponentInChildren<UIItemListCourse>(true));
             Sorting(select.transform);
@@ -187,7 +193,8 @@ namespace Scenes
             Set(setting, "txtDate", Txt("txtDate", t));
             Set(setting, "txtVoiceChat", Txt("txtVoiceChat", t, "なし"));
             Set(setting, "toggleVoiceChat", Build.Object<Toggle>("toggleVoiceChat", t));
-            Set(setting, "btnCreateCourse", Btn("btnCreateCourse", t, "シェアライド作成"));
+            // The create button is the panel's, below both pages; it is labelled when the panel opens.
+            Set(setting, "btnCreateCourse", Btn("btnCreateCourse", parent, "シェアライド作成"));
             Set(setting, "btnBackToSelectCourse", Btn("btnBackToSelectCourse", t, "戻る"));
             Set(setting, "btnChangeMap", Btn("btnChangeMap", t, "コース変更"));
             Set(setting, "btnUploadImg", Btn("btnUploadImg", t, "画像"));
@@ -282,6 +289,8 @@ namespace Scenes
             Set(lobby, "bottomBtnImg2", garage.image);
             Set(lobby, "bottomBtnImg3", devices.image);
             Set(lobby, "scroll", List<UIItemListPlayer>("scroll", m, "PlayerItem", PlayerRow));
+            Set(lobby, "btnsDisabled", new System.Collections.Generic.List<Button>());
+            Set(lobby, "listImages", new RectTransform[0]);
             var popup = Build.Object("objPopup", m, false);
             lobby.objPopup = popup;
             lobby.titlePopup = Txt("titlePopup", popup.transform);
@@ -356,10 +365,14 @@ namespace Scenes
 
         static void JoinMapScreen(CourseMapScreen screen, GameObject go, Transform canvas)
         {
+            // A scene keeps the serialized lists, empty.
+            screen.freeRideInfos = new System.Collections.Generic.List<Course>();
+            screen.shareRideInfos = new System.Collections.Generic.List<ShareRideCourse>();
+            screen.trainingsInfos = new System.Collections.Generic.List<Course>();
             go.AddComponent<MapControl>();
             var sorting = Sorting(canvas);
             Set(screen, "categorySortManager", sorting);
-            screen.scroll = List<UIItemListCourse>("scroll", canvas, "CourseItem", null);
+            screen.scroll = List<UIItemListCourse>("scroll", canvas, "CourseItem", CourseRow);
             Set(screen, "DownloadHelper", go.AddComponent<CourseLoaderHelper>());
 
             var online = Build.Object("OnlineMap", canvas);
@@ -439,6 +452,13 @@ namespace Scenes
 
         // ---- small parts ----
 
+        static void CourseRow(UIItemListCourse row)
+        {
+            // The course tag sits in its own box, which a row without tags hides.
+            var tag = Build.Object("Tag", row.transform);
+            Set(row, "tagTime", Txt("tagTime", tag.transform));
+        }
+
         static void GhostRow(UIItemListGhost row)
         {
             var click = Btn("btnClick", row.transform, "");
@@ -448,6 +468,7 @@ namespace Scenes
         static void PlayerRow(UIItemListPlayer row)
         {
             row.gameObject.AddComponent<Button>();
+            Set(row, "spriteRank", Build.Object<Image>("spriteRank", row.transform).gameObject);
         }
 
         static GameObject Marker(Transform parent)

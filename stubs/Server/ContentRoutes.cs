@@ -58,7 +58,7 @@ namespace StandIn.Server
 
             // The asset host: files of the assets folder, e.g. /assets/courses/3.json, /assets/music/1.mp3,
             // /assets/AssetBundle/MAC/<hash>/<version>.bundle, /assets/<hash>/catalog.json.
-            s.Get("assets/{**path}", c =>
+            Func<Call, object> asset = c =>
             {
                 var root = Path.GetFullPath(c.State.AssetRoot) + Path.DirectorySeparatorChar;
                 var file = Path.GetFullPath(Path.Combine(root, c.Http.Request.RouteValues["path"]?.ToString() ?? ""));
@@ -67,7 +67,10 @@ namespace StandIn.Server
                 if (file.EndsWith(".json", StringComparison.OrdinalIgnoreCase))
                     return StandInServer.Reply(c, JsonNode.Parse(File.ReadAllText(file)));
                 return Results.File(file, Types.TryGetContentType(file, out var type) ? type : "application/octet-stream");
-            }, auth: false);
+            };
+            s.Get("assets/{**path}", asset, auth: false);
+            // A download list asks each file's size first (Content-Length of a HEAD request).
+            s.Head("assets/{**path}", asset, auth: false);
         }
 
         /// <summary>The items whose time window holds the present.</summary>

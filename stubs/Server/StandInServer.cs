@@ -137,6 +137,7 @@ namespace StandIn.Server
         internal void Put(string pattern, Func<Call, object> handler, bool auth = true) => Map("PUT", pattern, handler, auth);
         internal void Patch(string pattern, Func<Call, object> handler, bool auth = true) => Map("PATCH", pattern, handler, auth);
         internal void Delete(string pattern, Func<Call, object> handler, bool auth = true) => Map("DELETE", pattern, handler, auth);
+        internal void Head(string pattern, Func<Call, object> handler, bool auth = true) => Map("HEAD", pattern, handler, auth);
 
         /// <summary>
         /// A route whose handler runs under the state's lock. It returns a JsonNode (sent as JSON, 200), an IResult, or
