@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+using System.Linq;
+using Colyseus.Server;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// J15, J16 and J17 from the program's start, as a user runs them: the rider logs in on the title screen,
+    /// goes on to the home scene and opens the course screens, against the stand-in server started in-process.
+    /// </summary>
+    public class CourseJobTests
+    {
+        [Fact]
+        public void J15EventSlidesRegisterCancelAndTheStartNotificationLeadToTheEventRide()
+        {
+            using var server = new ServerFixture();
+            // Today's event starts ten minutes after the server: its slide shows only if that is still today.
+            var today = DateTime.Now.AddMinutes(10).Date == DateTime.Now.Date;
+            var output = CourseRun.Run(server, home =>
+                {
+                    CourseRun.Notify(home, "TestRaceOpen", "RACE_OPEN", server, 8, "まもなく始まるレース");
+                    CourseRun.Notify(home, "TestEventOpen", "EVENT_OPEN", server, 7, "今日の夕方に開かれるイベント");
+                },
+                "click Canvas/HomeScreen/btnEvent", "wait 2", "show Canvas/MapEventScreen",
+                "click " + CourseRun.Slide + "/btnRegister", "wait 2", "show Canvas/MapEventScreen",
+                "click " + CourseRun.Slide + "/btnRegister", "wait 2", "show Canvas/MapEventScreen",
+                "click TestRaceOpen", "wait 2", "show NotificationDetection",
+                "click TestEventOpen", "wait 2", "show NotificationDetection",
+                "click NotificationDetection/btnDemo", "wait 3", "scene");
+
+            if (today)
+            {
+                Assert.Contains("EventName  \"夕方のサイクリングイベント\"", output);
+                // Seeded as registered: cancel, then register again; the reserved count follows.
+                Assert.Contains("Cancel Register Successfully", output);
+                Assert.Contains("PlayerCount  \" <size=27>0</size>/20人\"", output);
+                Assert.Contains("Register Successfully", output);
+                Assert.Contains("PlayerCount  \" <size=27>1</size>/20人\"", output);
+            }
+            // The rider is registered for the race and the event, so both notifications are answered.
+            Assert.Contains("headerText  \"レースが始まる通知\"", output);
+            Assert.Contains("headerText  \"イベントが始まる通知\"", output);
+            Assert.Contains("overviewText  \"今日の夕方に開かれるイベント\"", output);
+            Assert.Contains("LoadCourseData", output);
+            Assert.Contains("CONNECT EVENT ROOM SUCCESS!", output);
+            Assert.Contains("Scene 'GameScene' couldn't be loaded", output);
+            Assert.True(File.Exists(Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_DATA"), "Courses", "Datas", "7.json")));
+        }
+
+        [Fact]
+        public void J16TrainingListDetailDownloadAndARideAgainstAGhost()
+        {
+            using var server = new ServerFixture();
+            const string detail = "Canvas/MapTrainingScreen/Canvas/TrainingCourseDetail";
+            const string download = "Canvas/MapTrainingScreen/Canvas/DownloadScreen";
+            var output = CourseRun.Run(server, null,
+                "click Canvas/HomeScreen/btnTraining", "wait 3", "show Canvas/MapTrainingScreen/Canvas/scroll",
+                // Without a subscription only the free course opens.
+                "click Canvas/MapTrainingScreen/Canvas/scroll/content/CourseItem[1]/btnClick", "wait 1", "show PopupManager",
+                "click PopupManager/container/PopupYesNo(Clone)/buttonNo", "wait 1",
+                "click Canvas/MapTrainingScreen/Canvas/scroll/content/CourseItem[0]/btnClick", "wait 3", "show " + detail,
+                "click " + detail + "/btnDownload", "wait 1",
+                "click " + download + "/scroll/content/DownloadItem/btnClick", "wait 1",
+                "click " + download + "/LoadingDataView/PopupConfirmDownload/btnYes", "wait 3", "show " + download,
+                "click " + download + "/btnClose", "wait 1",
+                "click " + detail + "/ghostScroll/content/GhostItem/btnClick", "click " + detail + "/btnStartGhost", "wait 3", "scene");
+
+            Assert.Contains("text  \"お試しコース無料\"", output);
+            Assert.Contains("text  \"湖畔トレーニング\"", output);
+            Assert.Contains("サブスクリプション購入により、全てのコースのライドが可能となります。購入しますか？", output);
+            Assert.Contains("txtCourseName  \"お試しコース\"", output);
+            Assert.Contains("txtName  \"Pro A\"", output);
+            Assert.Contains("CheckingVideoUI: video OK", output);
+            Assert.Contains("toggle  [x]", output);
+            Assert.True(File.Exists(Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_DATA"), "Courses", "Videos", "81_通常_1080p.mp4")));
+            Assert.Contains("Join training room TRAINING_81_1", output);
+            Assert.Contains("Scene 'GameScene' couldn't be loaded", output);
+        }
+
+        [Fact]
+        public void J17ShareRidesEditRefusedThenSavedRegisterAndTheLobbyLeadToTheRide()
+        {
+            using var server = new ServerFixture();
+            var countdown = RoomServer.LobbyCountdownSeconds;
+            // Long enough to press ready (the lobby takes it while more than 60 s are left), short for a test.
+            RoomServer.LobbyCountdownSeconds = 64;
+            string output;
+            try
+            {
+                output = CourseRun.Run(server, null,
+                    "click Canvas/HomeScreen/btnShareRide", "wait 4", "show " + CourseRun.List,
+                    "click " + CourseRun.List + "/btnEditSR", "wait 2",
+                    "select " + CourseRun.Setting + "/min 8", "click " + CourseRun.Create, "wait 2", "show PopupManager",
+                    "show " + CourseRun.Setting + "/minOverMaxParticipantWarning",
+                    "click PopupManager/container/PopupOnlyOK(Clone)/buttonYes", "wait 1",
+                    "type " + CourseRun.Setting + "/description 海風を感じて走ります",
+                    "select " + CourseRun.Setting + "/min 1", "click " + CourseRun.Create, "wait 3", "show PopupManager",
+                    "click PopupManager/container/PopupOnlyOK(Clone)/buttonYes", "wait 1",
+                    "click " + CourseRun.Row(1), "wait 3", "click " + CourseRun.Detail + "/btnRegister", "wait 4",
+                    "show " + CourseRun.List + "/txtRegistedCount", "show " + CourseRun.Detail,
+                    "click " + CourseRun.Row(0), "wait 3", "click " + CourseRun.Detail + "/btnJoinLobby", "wait 3",
+                    "click " + CourseRun.Lobby + "/btnReady", "wait 2", "show " + CourseRun.Lobby, "wait 36", "scene");
+            }
+            finally
+            {
+                RoomServer.LobbyCountdownSeconds = countdown;
+            }
+
+            Assert.Contains("txtHostCount  \"ホスト数 1/1\"", output);
+            Assert.Contains("シェアライドを作成に失敗しました。", output);
+            Assert.Contains("シェアライドを編集に成功しました。", output);
+            Assert.Contains("txtRegistedCount  \"予約数 3/3\"", output);
+            Assert.Contains("btnCancelRegister  [button]", output);
+            Assert.Contains("LOBBY CONNECTED: SHARE_RIDE_LOBBY_2", output);
+            Assert.Contains("txtListPlayer  \"参加者 1/5\"", output);
+            Assert.Contains("Text  \"解除\"", output);
+            Assert.Contains("Scene 'GameScene' couldn't be loaded", output);
+        }
+    }
+
+    /// <summary>The rider's way from the title screen into the home scene, and the names of the course screens' parts.</summary>
+    static class CourseRun
+    {
+        public const string Slide = "Canvas/MapEventScreen/Canvas/EventSlideShow/container/EventSlide(Clone)";
+        public const string List = "Canvas/MapShareRideScreen/Canvas/ListCourseSR";
+        public const string Detail = "Canvas/MapShareRideScreen/Canvas/SRCourseDetail";
+        public const string Create = "Canvas/MapShareRideScreen/Canvas/CreateShareRide/mainPanel/btnCreateCourse";
+        public const string Setting = "Canvas/MapShareRideScreen/Canvas/CreateShareRide/mainPanel/SRCourseSetting";
+        public const string Lobby = "Canvas/MapShareRideScreen/Canvas/JoinShareRide/mainPanel";
+
+        public static string Row(int index) => $"{List}/scroll/content/CourseItem[{index}]/btnClick";
+
+        static readonly string[] Home =
+        {
+            "wait 3", "click Canvas/StartScreen/Group/NotRememberMe/btnLogin", "wait 0.5",
+            "type Canvas/StartScreen/Group/Login/inputUserID rider@example.com",
+            "type Canvas/StartScreen/Group/Login/inputPassword password1",
+            "click Canvas/StartScreen/Group/Login/btnLogin", "wait 5", "click Canvas/TopScreen/btnHome", "wait 4",
+        };
+
+        /// <summary>
+        /// Runs the program from the start with a fresh data folder, logs the rider in, goes home and runs the commands.
+        /// atHome runs when the home scene has loaded (a test's own buttons go there).
+        /// </summary>
+        public static string Run(ServerFixture server, Action<Transform> atHome, params string[] commands)
+        {
+            Player.FreshData();
+            UnityAction<Scene, LoadSceneMode> loaded = (scene, mode) =>
+            {
+                if (scene.name == "HomeScene") atHome?.Invoke(null);
+            };
+            SceneManager.sceneLoaded += loaded;
+            try
+            {
+                return Player.Run(Home.Concat(commands).Concat(new[] { "quit" }).ToArray());
+            }
+            finally
+            {
+                SceneManager.sceneLoaded -= loaded;
+            }
+        }
+
+        /// <summary>
+        /// A button of the test's own that has the world room announce a course: the room server stand-in sends a
+        /// notification only when told.
+        /// </summary>
+        public static void Notify(Transform parent, string button, string type, ServerFixture server, int courseId, string overview)
+        {
+            var body = $"{{\"id\":{courseId},\"overview\":\"{overview}\",\"mapUrl\":\"{server.Server.Url}assets/courses/{courseId}.json\"," +
+                       $"\"streamVideo\":\"{server.Server.Url}assets/video/course{courseId}_1080.mp4\"}}";
+            Scenes.Build.Object<Button>(button, parent).onClick.AddListener(() => RoomServer.Notify(type, body));
+        }
+    }
+}
