@@ -9,8 +9,8 @@ namespace Scenes
     /// (BottomHomeManager), and on the home screen the event banner, the event calendar and the daily
     /// mission progress. Each screen is a root under the canvas with a CanvasGroup for the fades.
     /// The screens of later jobs whose classes don't build yet are plain objects that still open:
-    /// profile, garage, player search, ranking, free ride, share ride, race, event and training. The
-    /// connect-device screen is joined by Scenes.DeviceScreen.
+    /// profile, garage, player search, ranking and free ride. The connect-device screen is joined by
+    /// Scenes.DeviceScreen; the training, share-ride, event and race screens by Scenes.CourseScreens.
     /// </summary>
     public static class HomeScene
     {
@@ -67,10 +67,10 @@ namespace Scenes
             var devicePopup = Refs.Set(screenManager, "connectDevicePopup", Refs.Screen("ConnectDevicePopup", canvas));
             DeviceScreen.Join(devicePopup);
             Refs.Set(screenManager, "freerideScreen", freeRide);
-            Refs.Set(screenManager, "sharerideScreen", Refs.Screen("MapShareRideScreen", canvas));
+            var shareRide = Refs.Set(screenManager, "sharerideScreen", Refs.Screen("MapShareRideScreen", canvas));
             Refs.Set(screenManager, "raceScreen", race);
             Refs.Set(screenManager, "eventScreen", eventMap);
-            Refs.Set(screenManager, "trainingScreen", Refs.Screen("MapTrainingScreen", canvas));
+            var training = Refs.Set(screenManager, "trainingScreen", Refs.Screen("MapTrainingScreen", canvas));
             Refs.Set(screenManager, "playerRender", playerRender);
             Refs.Set(screenManager, "image1", images[0]);
             Refs.Set(screenManager, "image2", images[1]);
@@ -78,6 +78,7 @@ namespace Scenes
 
             var bottom = Bottom(canvas, home, blur, playerRender, images);
             Refs.Set(home.GetComponentInChildren<EventPanel>(true), "bottomHomeManager", bottom);
+            CourseScreens.Join(training, shareRide, eventMap, race);
         }
 
         static GameObject HomeScreen(Transform canvas, ScreenManager screenManager, GameObject freeRide, GameObject race, GameObject eventMap)
