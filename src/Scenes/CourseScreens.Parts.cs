@@ -122,8 +122,10 @@ namespace Scenes
 
             Set(shareRide, "_screenManager", UnityEngine.Object.FindObjectOfType<ScreenManager>(true));
             Set(shareRide, "templateScreen", UnityEngine.Object.FindObjectOfType<TemplateScreen>(true));
-            Set(shareRide, "popUpCreateSucceed", Build.Object("popUpCreateSucceed", canvas, false));
-            Txt("Text", canvas.Find("popUpCreateSucceed"), "シェアライドを作成しました。");
+            var created = Build.Object("popUpCreateSucceed", canvas, false);
+            Txt("Text", created.transform, "シェアライドを作成しました。");
+            Btn("btnClose", created.transform, "OK").onClick.AddListener(() => created.SetActive(false));
+            Set(shareRide, "popUpCreateSucceed", created);
             shareRide.loading = Loading(canvas);
             return shareRide;
         }

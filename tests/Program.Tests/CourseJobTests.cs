@@ -124,6 +124,44 @@ namespace Program.Tests
         }
     }
 
+    public class CourseCreateJobTests
+    {
+        [Fact]
+        public void J17AHostDeletesTheirRideAndCreatesANewOneOnceItsStartIsValid()
+        {
+            using var server = new ServerFixture();
+            const string panel = "Canvas/MapShareRideScreen/Canvas/CreateShareRide/mainPanel";
+            var past = DateTime.Now.AddMinutes(-30);
+            var output = CourseRun.Run(server, null,
+                "click Canvas/HomeScreen/btnShareRide", "wait 4",
+                "click " + CourseRun.List + "/btnEditSR", "wait 2", $"click {panel}/btnDeleteSrRegister", "wait 1",
+                "click PopupManager/container/PopupDelete(Clone)/buttonYes", "wait 2", $"show {panel}/PopupNotify",
+                $"click {panel}/btnClosePopupNotify", "wait 2", "click " + CourseRun.List + "/btnBack", "wait 2",
+                "click Canvas/HomeScreen/btnShareRide", "wait 4", $"show {CourseRun.List}/txtHostCount",
+                "click " + CourseRun.List + "/btnCreateSR", "wait 2",
+                $"click {panel}/SRCourseSelect/scroll/content/CourseItem[0]/btnClick", "wait 2",
+                $"click {panel}/SRCourseSelect/InfoPanel/btnNext", "wait 2",
+                $"type {CourseRun.Setting}/title 街なかを走ろう", $"type {CourseRun.Setting}/description 初めての方も歓迎",
+                // Half an hour ago: refused.
+                $"type {CourseRun.Setting}/Date/Ref_InputField {past:yyyy/MM/dd}", $"type {CourseRun.Setting}/Time/inputValue {past:HH:mm}",
+                "click " + CourseRun.Create, "wait 2", "show PopupManager", $"show {CourseRun.Setting}/startTimeWarning",
+                "click PopupManager/container/PopupOnlyOK(Clone)/buttonYes", "wait 1",
+                $"type {CourseRun.Setting}/Date/Ref_InputField {DateTime.Now.AddHours(4):yyyy/MM/dd}",
+                $"type {CourseRun.Setting}/Time/inputValue {DateTime.Now.AddHours(4):HH:mm}",
+                "click " + CourseRun.Create, "wait 4", "show Canvas/MapShareRideScreen/Canvas/popUpCreateSucceed", "show " + CourseRun.List);
+
+            Assert.Contains("Text  \"シェアライドを削除しました。\"", output);
+            Assert.Contains("txtHostCount  \"ホスト数 0/1\"", output);
+            Assert.Contains("シェアライドを作成に失敗しました。", output);
+            Assert.Contains("startTimeWarning\n  warningBox  [button]", output);
+            Assert.Contains("Text  \"シェアライドを作成しました。\"", output);
+            Assert.Contains(server.Log, l => l.StartsWith("user 1 created share ride", StringComparison.Ordinal));
+            var list = output.Substring(output.LastIndexOf("> show " + CourseRun.List, StringComparison.Ordinal));
+            Assert.Contains("txtHostCount  \"ホスト数 1/1\"", list);
+            Assert.True(list.IndexOf("text  \"街なかを走ろう\"", StringComparison.Ordinal) < list.IndexOf("text  \"みんなで湖畔ライド\"", StringComparison.Ordinal));
+        }
+    }
+
     /// <summary>The rider's way from the title screen into the home scene, and the names of the course screens' parts.</summary>
     static class CourseRun
     {
