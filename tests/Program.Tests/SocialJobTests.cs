@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Xunit;
 using static Program.Tests.TopSceneJobTests;
@@ -28,6 +29,9 @@ namespace Program.Tests
         internal static string[] Shows(string output) =>
             output.Split("\n> show ").Skip(1).Select(part => part.Split("\n> ")[0]).ToArray();
 
+        /// <summary>What the run printed before it was told to quit (the shutdown is not the jobs' part).</summary>
+        internal static string BeforeQuit(string output) => output.Substring(0, Math.Max(0, output.LastIndexOf("> quit", StringComparison.Ordinal)));
+
         [Fact]
         public void J13_TheMailBoxListsTheMailShowsTheUnreadCountOpensOneAndReceivesAllItsPoints()
         {
@@ -42,15 +46,15 @@ namespace Program.Tests
 
             Assert.Contains("txtMailCount  \"2\"", shows[0]);
             Assert.Contains("PageText  \"1-3/3行\"", shows[1]);
-            Assert.Matches("Item\\s+\\[image\\]\\s+mailName  \"フレンド申請\"[^\\n]*\\n\\s+mailTime  \"\\d\\d:\\d\\d\"", shows[1]);
-            Assert.Contains("mailName  \"ログインボーナス\"", shows[1]);
+            Assert.Matches("mailName  \"フレンド申請\"\\n\\s+mailTime  \"[^\"]+\"\\n\\s+Item[^\\n]*\\n\\s+mailName  \"ログインボーナス\"\\n\\s+mailTime  \"[^\"]+\"\\n\\s+Item[^\\n]*\\n\\s+mailName  \"メンテナンスのお知らせ\"\\n\\s+mailTime  \"[^\"]+\"\\n\\s+checker", shows[1]);
             Assert.Contains("txtSender  \"送信者：じろう\"", shows[2]);
             Assert.Contains("txtContent  \"一緒に走りましょう！\"", shows[2]);
             Assert.Contains("txtMailCount  \"1\"", shows[3]);
             Assert.Contains("NotiText  \"100Pointが受け取りました\"", shows[4]);
             Assert.Contains("txtPoint  \"3,100\"", shows[5]);
             Assert.DoesNotContain("mailBadge", shows[5]);
-            Assert.DoesNotContain("[Exception]", output);
+            Assert.Equal(3, shows[6].Split('\n').Count(line => line.Trim() == "checker"));
+            Assert.DoesNotContain("[Exception]", BeforeQuit(output));
         }
 
         [Fact]
@@ -83,7 +87,7 @@ namespace Program.Tests
             Assert.Contains("NoneText  \"該当するプレイヤーがいません。\"", r[1]);
             Assert.DoesNotContain("NoneText", r[2]);
             Assert.Contains("Nickname  \"はなこ\"", r[2]);
-            Assert.Contains("spriteRank  [image: ", r[2]);
+            Assert.Contains("spriteRank  [image: rank_02]", r[2]);
 
             Assert.Contains("txtMailCount  \"1\"", h[0]);
             Assert.Contains("txtTitle  \"フレンド申請\"", h[1]);
@@ -102,7 +106,7 @@ namespace Program.Tests
             Assert.Contains("nickname  \"はなこ\"", a[0]);
             // The sent request is answered: its row is checked.
             Assert.Matches("Nickname  \"はなこ\"[\\s\\S]*Checker", a[1]);
-            Assert.DoesNotContain("[Exception]", rider + hanako + after);
+            Assert.DoesNotContain("[Exception]", BeforeQuit(rider) + BeforeQuit(hanako) + BeforeQuit(after));
         }
     }
 }

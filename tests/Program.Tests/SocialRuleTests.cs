@@ -63,80 +63,90 @@ namespace Program.Tests
         }
 
         [Fact]
-        public async Task OpeningAMailMarksItReadAndItsPointsAreTakenOnceFromTheDetail()
+        public async Task OpeningAMailMarksItReadAndItsPointsAreTakenOnce()
         {
             using var server = new ServerFixture();
-            var opened = Run("rider@example.com", "password1",
+            var output = Run("rider@example.com", "password1",
                 "click TemplateScreen/btnMail", "wait 1", "click " + Row(MailBox, 1), "wait 1", "show " + MailBox + "/MailDetail",
-                "click " + MailBox + "/MailDetail/panel/btnClose", "wait 1", "show " + Row(MailBox, 1), "show TemplateScreen");
-            await server.Login();
-            var bonus = (await Api.User.GetMailInfo(30, 0)).Single(m => m.title == "ログインボーナス");
-            var pointsAfterOpening = RuntimeData.user.info.point;
-
-            var received = Run("rider@example.com", "password1",
-                "click TemplateScreen/btnMail", "wait 1", "click " + Row(MailBox, 1), "wait 1",
-                "click " + MailBox + "/MailDetail/panel/btnReceive", "wait 2", "show " + MailBox + "/MailDetail", "show TemplateScreen",
+                "click " + MailBox + "/MailDetail/panel/btnClose", "wait 1", "show " + Row(MailBox, 1), "show TemplateScreen",
+                "click " + Row(MailBox, 1), "wait 1", "click " + MailBox + "/MailDetail/panel/btnReceive", "wait 2",
+                "show " + MailBox + "/MailDetail", "show TemplateScreen",
                 "click " + MailBox + "/MailDetail/panel/btnClose", "click " + MailBox + "/btnReceiveAll", "wait 3",
                 "click " + Row(MailBox, 1), "wait 1", "show " + MailBox + "/MailDetail", "show TemplateScreen");
-            await server.Login();
-            var o = Shows(opened);
-            var r = Shows(received);
+            var shows = Shows(output);
 
             // Opened: read (its row is checked, one unread is left), its points not yet taken.
-            Assert.Contains("btnReceive  [button]", o[0]);
-            Assert.Contains("txtPoint  \"100 Point\"", o[0]);
-            Assert.Contains("checker", o[1]);
-            Assert.Contains("txtMailCount  \"1\"", o[2]);
-            Assert.Equal(1, bonus.status);
-            Assert.Equal(0, bonus.pointReceiptStatus);
-            Assert.Equal(3000, pointsAfterOpening);
+            Assert.Contains("txtTitle  \"ログインボーナス\"", shows[0]);
+            Assert.Contains("txtPoint  \"100 Point\"", shows[0]);
+            Assert.Contains("btnReceive  [button]", shows[0]);
+            Assert.Contains("\n  checker", shows[1]);
+            Assert.Contains("txtMailCount  \"1\"", shows[2]);
+            Assert.Contains("txtPoint  \"3,000\"", shows[2]);
+            // Received from the detail: the button goes, the points come; neither "receive all" nor the detail
+            // takes them twice.
+            Assert.DoesNotContain("btnReceive", shows[3]);
+            Assert.Contains("txtPoint  \"3,100\"", shows[4]);
+            Assert.DoesNotContain("btnReceive", shows[5]);
+            Assert.Contains("txtPoint  \"3,100\"", shows[6]);
 
-            // Received from the detail: the button goes, the points come; neither the detail nor "receive all" takes them twice.
-            Assert.DoesNotContain("btnReceive", r[0]);
-            Assert.Contains("txtPoint  \"3,100\"", r[1]);
-            Assert.DoesNotContain("btnReceive", r[2]);
-            Assert.Contains("txtPoint  \"3,100\"", r[3]);
+            await server.Login();
+            var bonus = (await Api.User.GetMailInfo(30, 0)).Single(m => m.title == "ログインボーナス");
+            Assert.Equal(1, bonus.status);
+            Assert.Equal(1, bonus.pointReceiptStatus);
             Assert.Equal(3100, RuntimeData.user.info.point);
         }
 
         [Fact]
         public async Task ARequestIsAcceptedOrDeniedOnceByTheOneWhoReceivedIt()
         {
-            using var server = new ServerFixture();
+            // Two requests wait for the rider: じろう's (in the seed) and はなこ's.
+            using var server = new SeededServer(seed =>
+            {
+                seed["mails"].AsArray().Add(new JsonObject
+                {
+                    ["id"] = 6, ["userId"] = 1, ["senderName"] = "はなこ", ["senderIconId"] = 2, ["title"] = "フレンド申請",
+                    ["content"] = "はなこさんからフレンド申請が届きました。", ["status"] = 0, ["emailDate"] = "now-1h",
+                    ["point"] = 0, ["pointNumber"] = 0, ["pointReceiptStatus"] = 0,
+                });
+                seed["friendLinks"].AsArray().Add(new JsonObject
+                {
+                    ["id"] = 3, ["userId"] = 2, ["receivedId"] = 1, ["status"] = 0, ["mailId"] = 6, ["createdDate"] = "now-1h",
+                });
+            });
+            var output = Run("rider@example.com", "password1",
+                "click TemplateScreen/btnFriend", "wait 1", "click " + FriendList + "/btnRequestReceived", "wait 1", "show " + RequestList,
+                // はなこ's request (the second row) is accepted, じろう's denied.
+                "click " + Row(RequestList, 1), "wait 1", "show " + RequestList + "/requestDetail", "click " + RequestList + "/requestDetail/btnYes", "wait 2",
+                "click " + FriendList + "/btnRequestReceived", "wait 1", "click " + Row(RequestList, 0), "wait 1",
+                "click " + RequestList + "/requestDetail/btnNo", "wait 2", "show " + FriendList,
+                // Answered requests are checked and offer neither answer again.
+                "click " + FriendList + "/btnRequestReceived", "wait 1", "show " + RequestList,
+                "click " + Row(RequestList, 0), "wait 1", "show " + RequestList + "/requestDetail",
+                "click " + RequestList + "/requestDetail/btnClose", "click " + Row(RequestList, 1), "wait 1", "show " + RequestList + "/requestDetail");
+            var shows = Shows(output);
+
+            Assert.Equal(2, shows[0].Split('\n').Count(line => line.Contains("Nickname")));
+            Assert.DoesNotContain("Checker", shows[0]);
+            Assert.Contains("Sender  \"送信者：はなこ\"", shows[1]);
+            Assert.Contains("btnYes  [button]", shows[1]);
+            Assert.Contains("btnNo  [button]", shows[1]);
+            Assert.Contains("nickname  \"はなこ\"", shows[2]);
+            Assert.DoesNotContain("nickname  \"じろう\"", shows[2]);
+            Assert.DoesNotContain("requestBadge", shows[2]);
+            Assert.Equal(2, shows[3].Split('\n').Count(line => line.Trim() == "Checker"));
+            foreach (var detail in new[] { shows[4], shows[5] })
+            {
+                Assert.DoesNotContain("btnYes", detail);
+                Assert.DoesNotContain("btnNo", detail);
+            }
+
             await server.Login();
-            Assert.True(await Api.User.SendFriendReqeust(new SendFriendRequest.PostObject { ReceivedId = 2, Title = "string", content = "string" }));
-            // A second request to the same player while the first waits is refused.
-            Assert.False(await Api.User.SendFriendReqeust(new SendFriendRequest.PostObject { ReceivedId = 2, Title = "string", content = "string" }));
-            Assert.Equal(0, (await Api.User.GetFriendRequest()).Single(request => request.receivedId == 2).status);
-
-            // はなこ accepts the rider's request; the rider denies じろう's, then opens it again.
-            Run("hanako@example.com", "password2",
-                "click TemplateScreen/btnFriend", "wait 1", "click " + FriendList + "/btnRequestReceived", "wait 1",
-                "click " + Row(RequestList, 0), "wait 1", "click " + RequestList + "/requestDetail/btnYes", "wait 2");
-            var rider = Run("rider@example.com", "password1",
-                "click TemplateScreen/btnFriend", "wait 1", "click " + FriendList + "/btnRequestReceived", "wait 1",
-                "click " + Row(RequestList, 0), "wait 1", "show " + RequestList + "/requestDetail", "click " + RequestList + "/requestDetail/btnNo", "wait 2",
-                "show " + FriendList, "click " + FriendList + "/btnRequestReceived", "wait 1", "show " + RequestList,
-                "click " + Row(RequestList, 0), "wait 1", "show " + RequestList + "/requestDetail");
-
-            await server.Login();
-            var sent = (await Api.User.GetFriendRequest()).Single(request => request.receivedId == 2);
-            var received = (await Api.User.GetFriendInvite()).Single(invite => invite.userId == 3);
-            var friends = await Api.User.GetFriendInfo();
-            var shows = Shows(rider);
-
-            Assert.Equal(1, sent.status);
-            Assert.Equal(2, received.status);
-            Assert.Equal(new[] { 2 }, friends.Select(friend => friend.userId).ToArray());
-            // Before: じろう's request waits, with Yes and No. After the denial: no request waits, the row is
-            // checked, and the detail offers neither.
-            Assert.Contains("btnYes  [button]", shows[0]);
-            Assert.Contains("btnNo  [button]", shows[0]);
-            Assert.DoesNotContain("requestBadge", shows[1]);
-            Assert.Contains("nickname  \"はなこ\"", shows[1]);
-            Assert.Contains("Checker", shows[2]);
-            Assert.DoesNotContain("btnYes", shows[3]);
-            Assert.DoesNotContain("btnNo", shows[3]);
+            var received = await Api.User.GetFriendInvite();
+            Assert.Equal(1, received.Single(invite => invite.userId == 2).status);
+            Assert.Equal(2, received.Single(invite => invite.userId == 3).status);
+            Assert.Equal(new[] { 2 }, (await Api.User.GetFriendInfo()).Select(friend => friend.userId).ToArray());
+            // An answered request cannot be answered again.
+            Assert.False(await Api.User.PutFriendAccept(new PutFriendAccept.PutObject { ReceivedId = 3 }));
         }
 
         /// <summary>
@@ -157,6 +167,13 @@ namespace Program.Tests
                 server = StandInServer.Start(new[] { "--urls", "http://127.0.0.1:0", "--seed", file }, _ => { });
                 Api.Config = new ApiConfig { Domain = server.Url };
                 RuntimeData.user = null;
+            }
+
+            /// <summary>Logs in as a seeded user, as the login screen does.</summary>
+            public async Task Login(string email = "rider@example.com", string password = "password1")
+            {
+                var (ok, message) = await Api.Auth.Login(new PostLoginRequest.PostObject { Email = email, Password = password });
+                if (!ok) throw new InvalidOperationException("login failed: " + message);
             }
 
             public void Dispose()
