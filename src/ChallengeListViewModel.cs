@@ -1,6 +1,5 @@
 using jp.co.galvivio.Application.RoomManagement;
 using LucidSightTools;
-using Galvivio.Online.Models;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

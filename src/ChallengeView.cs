@@ -6,8 +6,6 @@ using UnityEngine.UI;
 using jp.co.galvivio.Application.RoomManagement;
 using System.Linq;
 using LucidSightTools;
-using UnityEngine.Playables;
-using Models;
 using System;
 using TMPro;
 

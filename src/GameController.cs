@@ -8,15 +8,12 @@ using UniRx.Async;
 using WELVOVEX;
 using Galvivio;
 using Networking;
-using Script.Common;
-using Script.Tools;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using jp.co.galvivio.Application.RoomManagement;
 using LucidSightTools;
-using Script.Common;
 using UnityEngine.EventSystems;
 using Zenject;
 

@@ -1,4 +1,3 @@
-using DIMASTER;
 using jp.co.galvivio.Application.RoomManagement;
 using UnityEngine;
 using UnityEngine.UI;

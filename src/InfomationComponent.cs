@@ -25,6 +25,10 @@ public class InfomationComponent : MonoBehaviour
     [SerializeField] private Image background;
     [SerializeField] private GameObject localPlayerHighlight;
     [SerializeField] private Vector3 offset = new Vector3(0f, 1.5f, 0f);
+    [SerializeField] private GameObject likeMark;
+    [SerializeField] private float likeSeconds = 2f;
+
+    private float likeTimeLeft;
 
     public Transform Target { get; set; }
 
@@ -65,8 +69,26 @@ public class InfomationComponent : MonoBehaviour
         gameObject.SetActive(isShow);
     }
 
+    /// <summary>Someone liked this rider: the like mark shows on the tag for likeSeconds.</summary>
+    public void PlayerLiked()
+    {
+        likeTimeLeft = likeSeconds;
+        if (likeMark)
+        {
+            likeMark.SetActive(true);
+        }
+    }
+
     private void LateUpdate()
     {
+        if (likeTimeLeft > 0)
+        {
+            likeTimeLeft -= Time.deltaTime;
+            if (likeTimeLeft <= 0 && likeMark)
+            {
+                likeMark.SetActive(false);
+            }
+        }
         if (Target == null)
         {
             return;

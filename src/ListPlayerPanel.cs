@@ -5,8 +5,6 @@ using System.Linq;
 using Cysharp.Threading.Tasks;
 using RBLib;
 using jp.co.galvivio.Application.RoomManagement;
-using ScriptableObjects;
-using SSM.Bicycle;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using CourseAreaCreation.Runtime.Instance;
 
 /// <summary>
 /// Keeps the minimap centred on the selected rider and turns the map canvas to their heading. The

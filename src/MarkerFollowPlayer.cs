@@ -1,5 +1,4 @@
 using System;
-using DatabaseControl;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,8 @@
 using jp.co.galvivio.Application.RoomManagement;
-using jp.co.galvivio.Biker.HandleMessage;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UniRx.Async;
 
 /// <summary>
 /// In-ride menu: opens account screens and ends or quits the ride.

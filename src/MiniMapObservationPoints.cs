@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
-using jp.co.galvivio.Application.RM.Models;
-using static jp.co.galvivio.Application.RoomManagement.RoomManager;
+using jp.co.galvivio.Application.RoomManagement;
 using UniRx.Async;
 
 /// <summary>

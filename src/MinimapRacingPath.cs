@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx.Async;
 using UnityEngine;
-using jp.co.galvivio.Application.RM.Models;
 
 /// <summary>
 /// Draws the route as two lines: LinesOnMap for the part already ridden and LinesOnMap2 for the

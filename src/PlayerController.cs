@@ -151,7 +151,7 @@ public class PlayerController : MonoBehaviour
         }
         // Pushes the server-side values of the selected rider to the stats display every frame;
         // calories are truncated to an int.
-        GameController.playerStats.OnSpeedChange?.Invoke((double)player.speed);
+        GameController.playerStats.OnSpeedChange?.Invoke(player.speed);
         GameController.playerStats.OnCadenceChange?.Invoke(player.cadence);
         GameController.playerStats.OnCaloChange?.Invoke((int)player.calories);
         GameController.playerStats.OnHeartRateChange?.Invoke(player.heartRate);

@@ -1,4 +1,3 @@
-using WELVOVEX.InGame;
 using UnityEngine;
 
 public class PlayerPlane : MonoBehaviour

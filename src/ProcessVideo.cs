@@ -1,5 +1,4 @@
 using System.Collections;
-using Mirabo.VoiceCall;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 using UnityEngine.UI;

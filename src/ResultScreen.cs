@@ -549,7 +549,7 @@ public class ResultScreen : SingletonMonoBehaviour<ResultScreen>
         SingletonMonoBehaviour<BLEManager>.Instance.StopInBikeDoor();
         Background.SetActive(true);
         SoundManager.Instance.PlayBackgroundMusic(3); // hien thi ket qua
-        var localPlayer = SingletonMonoBehaviour<PlayerManager>.Instance.LocalBiker;
+        var localPlayer = SingletonMonoBehaviour<PlayerManager>.Instance.LocalBiker.controller.Player;
 
         float distanceFloat = 0;
 

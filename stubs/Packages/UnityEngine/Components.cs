@@ -322,6 +322,7 @@ namespace UnityEngine
         public bool IsName(string name) => state == name;
         public float normalizedTime => 1f;
         public float length => 0f;
+        public float speed => 1f;
     }
 
     public class Avatar : Object { }
@@ -342,6 +343,7 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public bool isStopped => !isPlaying;
         public MainModule main => new MainModule();
+        public float startLifetime { get; set; } = 1f;
         public void Play() => isPlaying = true;
         public void Play(bool withChildren) => isPlaying = true;
         public void Stop() => isPlaying = false;
