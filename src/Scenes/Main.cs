@@ -17,10 +17,28 @@ namespace Scenes
             return Engine.Run(args);
         }
 
+        /// <summary>
+        /// The ride scene, under its name and its older name "Game", with its prefabs, once its builder builds (it
+        /// may still be on the README's not-built list).
+        /// </summary>
+        static void RegisterRide()
+        {
+            var ride = typeof(GameMain).Assembly.GetType("Scenes.GameScene");
+            if (ride == null)
+            {
+                return;
+            }
+            var build = (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), ride.GetMethod("Build"));
+            Engine.RegisterScene("GameScene", 4, build);
+            Engine.RegisterScene("Game", 4, build);
+            ride.GetMethod("Register").Invoke(null, null);
+        }
+
         public static void Register()
         {
             Engine.RegisterScene("TitleScene", 0, TitleScene.Build);
             Popups.Register();
+            RegisterRide();
             Engine.RegisterPrefab(ProjectContext.ResourcePath, () =>
             {
                 var go = new GameObject("ProjectContext");

@@ -1,12 +1,18 @@
-// Stand-in for the game's Colyseus room server: the game room (RACE_<course>, EVENT_<course>, SHARE_RIDE_<ride>,
-// VR_<course>, ...). Players and spectators are added to the state from the join options (clientType SPECTATOR
-// makes a spectator). The first READY starts the wait (waitingTime, in milliseconds) and then the race (isRacing);
-// START starts it at once. UPDATE_POSITION carries a rider's speed (km/h) and readings; while racing the room
-// moves each rider on by its speed, ranks the riders by distance (finished riders first, in finishing order) into
-// `ranking` ("1", "2", ... to a copy of the rider) and each rider's rank. CREATE_ENTITY and UPDATE_ENTITY keep the
-// riders' entities. FINISH ends a rider's race and answers with its result. item, LIKE_PLAYER, LIVECHAT, MESSAGE,
-// CUTIN and TOAST are relayed to everyone. In race and event rooms a speed challenge runs during the race
-// (CHALLENGE_START to all, CHALLENGE_COMPLETE to each rider).
+// Stand-in for the game's Colyseus room server: the game room (RACE_<course>, EVENT_<course>, TRAINING_<course>_<user>,
+// SHARE_RIDE_<ride>, VR_<course>, ...). The course is the one of the join option "courseId", else the one the room's
+// name begins with (a share ride's name holds the ride's id, so its course comes from the option); the room loads it
+// from the asset host (RideCourse) and sends its route as gameData. Players and spectators are added to the state
+// from the join options (clientType SPECTATOR makes a spectator); the option "ghosts" ([{name, time (ms to ride the
+// course), iconUrl}]) adds a ghost rider per entry, owned by the joining user, that rides the course in that time.
+// The first READY starts the wait (waitingTime, in milliseconds) and then the race (isRacing); START starts it at
+// once. UPDATE_POSITION carries a rider's speed (km/h) and readings; while racing the room moves each rider on by its
+// speed along the route (distance, indexRoad, videoTime, position), ranks the riders by distance (finished riders
+// first, in finishing order) into `ranking` ("1", "2", ... to a copy of the rider) and each rider's rank. A rider
+// that reaches the course's length has finished: its state is "finish", it gets its result (FINISH) and everyone
+// hears of it (MESSAGE PLAYER_FINISH); FINISH from a rider ends its race where it is, the same way. CREATE_ENTITY and
+// UPDATE_ENTITY keep the riders' entities. LIKE_PLAYER, LIVECHAT, MESSAGE, CUTIN and TOAST are relayed to everyone,
+// item to everyone else. In race and event rooms a speed challenge runs during the race (CHALLENGE_START to all,
+// CHALLENGE_COMPLETE to each rider).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,15 +32,19 @@ namespace Colyseus.Server
         readonly Dictionary<string, string> entityOwners = new Dictionary<string, string>();
         readonly List<string> finishOrder = new List<string>();
         readonly Dictionary<string, double> challengeSpeedTime = new Dictionary<string, double>();
-        bool waiting, racing, hasChallenge, challengeStarted, challengeEnded;
+        readonly Dictionary<string, double> ghostSpeeds = new Dictionary<string, double>();
+        readonly HashSet<double> ghostOwners = new HashSet<double>();
+        bool waiting, racing, hasChallenge, challengeStarted, challengeEnded, loading;
         float waitLeft, raceTime, challengeTime;
         int courseId;
+        RideCourse course;
 
         public override void OnCreate(JObject options)
         {
-            var match = Regex.Match(RoomName, @"^(.*?)_?(\d+)$");
-            courseId = match.Success ? int.Parse(match.Groups[2].Value) : 0;
+            var match = Regex.Match(RoomName, @"^([A-Z_]*?)_?(\d+)(?:_\d+)*$");
             var mode = match.Success ? match.Groups[1].Value : RoomName;
+            courseId = options["courseId"] != null && int.TryParse(options["courseId"].ToString(), out var id) ? id
+                : match.Success && mode != "SHARE_RIDE" ? int.Parse(match.Groups[2].Value) : 0;
             hasChallenge = mode == "RACE" || mode == "EVENT";
             CreateState()
                 .Set("id", courseId)
@@ -50,6 +60,22 @@ namespace Colyseus.Server
                 .Set("serverTime", 0.0)
                 .Set("waitingTime", 0.0)
                 .Set("spectators", spectators = StateNode.Map());
+            LoadCourse();
+        }
+
+        /// <summary>Loads the room's course once its id is known; its route becomes the gameData.</summary>
+        void LoadCourse()
+        {
+            if (courseId == 0 || course != null || loading) return;
+            loading = true;
+            var id = courseId;
+            State.Set("id", id);
+            RideCourse.Load(id).ContinueWith(t => RoomServer.Post(() =>
+            {
+                loading = false;
+                course = t.Result;
+                if (course != null) State.Set("gameData", course.GameData());
+            }));
         }
 
         static StateNode Vector() => StateNode.Object().Set("x", 0.0).Set("y", 0.0).Set("z", 0.0);
@@ -74,12 +100,44 @@ namespace Colyseus.Server
                 .Set("iconId", client.Number("iconId")).Set("iconUrl", client.Option("iconUrl") ?? "");
             players.Set(client.SessionId, player);
             if (State.Number("hostId") == 0) State.Set("hostId", (int)userId);
+            if (courseId == 0 && int.TryParse(client.Option("courseId"), out var id))
+            {
+                courseId = id;
+                LoadCourse();
+            }
+            if (options["ghosts"] is JArray ghosts && ghostOwners.Add(userId))
+                foreach (var ghost in ghosts.OfType<JObject>()) AddGhost(ghost, userId);
             Rank();
+        }
+
+        /// <summary>A ghost rider: it rides the course at the pace of its time (ms), from the start of the race.</summary>
+        void AddGhost(JObject ghost, double owner)
+        {
+            var sessionId = "ghost_" + RoomServer.NewId();
+            var time = ghost.Value<double?>("time") ?? 0;
+            ghostSpeeds[sessionId] = time;
+            var player = StateNode.Object()
+                .Set("userId", ghost.Value<double?>("userId") ?? 0).Set("state", racing ? "playing" : "ready")
+                .Set("name", ghost.Value<string>("name") ?? "ghost").Set("sessionId", sessionId).Set("speed", 0.0)
+                .Set("indexRoad", 0).Set("videoTime", 0.0).Set("distance", 0.0).Set("offset", 0.0).Set("power", 0.0)
+                .Set("rank", players.Count + 1).Set("calories", 0.0).Set("time", 0.0).Set("cadence", 0.0)
+                .Set("heartRate", 0.0).Set("lacticAcid", 0.0).Set("powerMax", 0.0).Set("speedMax", 0.0).Set("pwr", 0.0)
+                .Set("type", "ghost").Set("owner", owner)
+                .Set("position", Vector()).Set("rotation", Vector())
+                .Set("iconId", ghost.Value<double?>("iconId") ?? 0).Set("iconUrl", ghost.Value<string>("iconUrl") ?? "");
+            players.Set(sessionId, player);
         }
 
         public override void OnLeave(ServerClient client, bool consented)
         {
             spectators.Remove(client.SessionId);
+            var leaver = players.Node(client.SessionId);
+            if (leaver != null)
+                foreach (var ghost in players.Items.Where(p => p.Text("type") == "ghost" && p.Number("owner") == leaver.Number("userId")).ToList())
+                {
+                    ghostSpeeds.Remove(ghost.Text("sessionId"));
+                    players.Remove(ghost.Text("sessionId"));
+                }
             players.Remove(client.SessionId);
             foreach (var entity in entityOwners.Where(e => e.Value == client.SessionId).Select(e => e.Key).ToList())
             {
@@ -115,7 +173,7 @@ namespace Colyseus.Server
                     if (message is JObject entity) SetEntity(client, entity);
                     break;
                 case "FINISH":
-                    if (player != null) Finish(client, player);
+                    if (player != null) Finish(player);
                     break;
                 case "LIKE_PLAYER":
                     Broadcast(type, new JObject
@@ -126,6 +184,8 @@ namespace Colyseus.Server
                     });
                     break;
                 case "item":
+                    Broadcast(type, message, client);
+                    break;
                 case "LIVECHAT":
                 case "MESSAGE":
                 case "CUTIN":
@@ -180,13 +240,16 @@ namespace Colyseus.Server
             }
         }
 
-        void Finish(ServerClient client, StateNode player)
+        /// <summary>Ends a rider's race where it is: its result goes to its client, the news of it to everyone.</summary>
+        void Finish(StateNode player)
         {
+            var sessionId = player.Text("sessionId");
             if (player.Text("state") != "finish")
             {
-                player.Set("state", "finish");
-                finishOrder.Add(client.SessionId);
+                player.Set("state", "finish").Set("speed", 0.0);
+                finishOrder.Add(sessionId);
                 Rank();
+                Broadcast("MESSAGE", new JObject { ["type"] = "PLAYER_FINISH", ["data"] = player.ToJson() });
             }
             var result = new JObject
             {
@@ -197,7 +260,7 @@ namespace Colyseus.Server
                 ["calories"] = player.Number("calories"),
                 ["mileages"] = player.Number("distance"),
             };
-            client.Send("FINISH", result.ToString(Formatting.None));
+            Client(sessionId)?.Send("FINISH", result.ToString(Formatting.None));
         }
 
         /// <summary>Ranks the riders: finished ones in finishing order, then the others by distance.</summary>
@@ -228,14 +291,31 @@ namespace Colyseus.Server
             if (!racing) return;
             raceTime += deltaTime;
             State.Set("serverTime", Math.Round(raceTime * 1000.0));
-            foreach (var p in players.Items.Where(p => p.Text("state") == "playing"))
+            foreach (var p in players.Items.Where(p => p.Text("state") == "playing").ToList())
             {
+                if (ghostSpeeds.TryGetValue(p.Text("sessionId"), out var ghostTime))
+                    p.Set("speed", course != null && ghostTime > 0 ? Math.Round(course.Length / (ghostTime / 1000.0) * 3.6, 2) : 0.0);
                 var distance = p.Number("distance") + p.Number("speed") / 3.6 * deltaTime;
+                if (course != null && course.Length > 0) distance = Math.Min(distance, course.Length);
                 p.Set("distance", distance).Set("time", Math.Round(raceTime * 1000.0));
-                p.Node("position").Set("z", distance);
+                Place(p, distance);
+                if (course != null && course.Length > 0 && distance >= course.Length) Finish(p);
             }
             Rank();
             if (hasChallenge) Challenge(deltaTime);
+        }
+
+        /// <summary>Puts a rider on the route at its distance: the point passed last, the video time and the place.</summary>
+        void Place(StateNode player, double distance)
+        {
+            if (course == null)
+            {
+                player.Node("position").Set("z", distance);
+                return;
+            }
+            var (index, videoTime, x, y, z) = course.At(distance);
+            player.Set("indexRoad", index).Set("videoTime", Math.Round(videoTime, 3));
+            player.Node("position").Set("x", Math.Round(x, 3)).Set("y", Math.Round(y, 3)).Set("z", Math.Round(z, 3));
         }
 
         /// <summary>One average-speed challenge: it starts a while into the race and is judged per rider at its end.</summary>

@@ -34,6 +34,18 @@ namespace Colyseus.Server
         /// <summary>Seconds from the first READY in a game room to the start of the race.</summary>
         public static float GameStartDelaySeconds { get; set; } = 10f;
 
+        static string assetHost;
+
+        /// <summary>
+        /// The asset host the game rooms load their courses from ({host}/courses/<id>.json); by default the game's
+        /// setting (assetDomain in StreamingAssets/ApiConfig.json).
+        /// </summary>
+        public static string AssetHost
+        {
+            get => assetHost ?? (assetHost = RideCourse.AssetHostSetting());
+            set => assetHost = value;
+        }
+
         const int TickMilliseconds = 100;
         static readonly object gate = new object();
         static readonly List<ServerRoom> rooms = new List<ServerRoom>();
