@@ -1,13 +1,8 @@
-using System;
-
 /// <summary>
-/// A famous place along the course, as a game-room message names it (MessageData.place).
+/// The famous place a game-room message names: the course data's famous place under the name the
+/// message payload uses.
 /// </summary>
-[Serializable]
-public class FamousPlace
+[System.Serializable]
+public class FamousPlace : FamousPlaceInfo
 {
-    public string name;
-    public string description;
-    public string imageUrl;
-    public float distance;
 }
