@@ -4,8 +4,8 @@
 // from the asset host (RideCourse) and sends its route as gameData. Players and spectators are added to the state
 // from the join options (clientType SPECTATOR makes a spectator); the option "ghosts" ([{name, time (ms to ride the
 // course), iconUrl}]) adds a ghost rider per entry, owned by the joining user, that rides the course in that time.
-// The first READY starts the wait (waitingTime, in milliseconds) and then the race (isRacing); START starts it at
-// once. UPDATE_POSITION carries a rider's speed (km/h) and readings; while racing the room moves each rider on by its
+// The first READY starts the wait (waitingTime, in milliseconds: the whole wait until then) and then the race
+// (isRacing); START starts it at once. UPDATE_POSITION carries a rider's speed (km/h) and readings; while racing the room moves each rider on by its
 // speed along the route (distance, indexRoad, videoTime, position), ranks the riders by distance (finished riders
 // first, in finishing order) into `ranking` ("1", "2", ... to a copy of the rider) and each rider's rank. A rider
 // that reaches the course's length has finished: its state is "finish", it gets its result (FINISH) and everyone
@@ -58,7 +58,7 @@ namespace Colyseus.Server
                 .Set("ranking", ranking = StateNode.Map())
                 .Set("gameData", "{\"geometryList\":[]}")
                 .Set("serverTime", 0.0)
-                .Set("waitingTime", 0.0)
+                .Set("waitingTime", Math.Round(RoomServer.GameStartDelaySeconds * 1000.0))
                 .Set("spectators", spectators = StateNode.Map());
             LoadCourse();
         }
