@@ -18,27 +18,37 @@ namespace Scenes
         }
 
         /// <summary>
-        /// The ride scene, under its name and its older name "Game", with its prefabs, once its builder builds (it
-        /// may still be on the README's not-built list).
+        /// Registers a scene whose builder file may still be on the README's not-built list: the scene is there
+        /// once its builder builds.
+        /// </summary>
+        static void RegisterBuilt(string scene, int buildIndex, string name = null)
+        {
+            var builder = typeof(GameMain).Assembly.GetType("Scenes." + scene);
+            if (builder != null)
+            {
+                Engine.RegisterScene(name ?? scene, buildIndex, (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), builder.GetMethod("Build")));
+            }
+        }
+
+        /// <summary>
+        /// The ride scene, under its name and its older name "Game", with its prefabs, once its builder builds.
         /// </summary>
         static void RegisterRide()
         {
-            var ride = typeof(GameMain).Assembly.GetType("Scenes.GameScene");
-            if (ride == null)
-            {
-                return;
-            }
-            var build = (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), ride.GetMethod("Build"));
-            Engine.RegisterScene("GameScene", 4, build);
-            Engine.RegisterScene("Game", 4, build);
-            ride.GetMethod("Register").Invoke(null, null);
+            RegisterBuilt("GameScene", 4);
+            RegisterBuilt("GameScene", 4, "Game");
+            typeof(GameMain).Assembly.GetType("Scenes.GameScene")?.GetMethod("Register").Invoke(null, null);
         }
 
         public static void Register()
         {
             Engine.RegisterScene("TitleScene", 0, TitleScene.Build);
+            Engine.RegisterScene("Register", 1, Scenes.Register.Build);
+            Engine.RegisterScene("TopScene", 2, TopScene.Build);
             Popups.Register();
+            RegisterBuilt("HomeScene", 3);
             RegisterRide();
+            CharacterAssets.Register();
             Engine.RegisterPrefab(ProjectContext.ResourcePath, () =>
             {
                 var go = new GameObject("ProjectContext");
