@@ -55,14 +55,33 @@ namespace UnityEngine.UI
         public bool alignByGeometry { get; set; }
         public float preferredWidth => value.Length * fontSize * 0.6f;
         public float preferredHeight => (value.Count(c => c == '\n') + 1) * fontSize * 1.2f;
-        public TextGenerator cachedTextGenerator { get; } = new TextGenerator();
+        TextGenerator generator;
+        public TextGenerator cachedTextGenerator => generator ?? (generator = new TextGenerator(this));
         string IHostDescribe.Describe() => "\"" + value.Replace("\n", "\\n") + "\"";
     }
 
     public class TextGenerator
     {
+        readonly Text text;
+        public TextGenerator() { }
+        internal TextGenerator(Text text) { this.text = text; }
         public int lineCount => 1;
         public int characterCount => 0;
+
+        /// <summary>The size best fit gives its text: the largest from the text's maximum down to its minimum at which
+        /// the text fits its rectangle's width; without best fit, the text's own size.</summary>
+        public int fontSizeUsedForBestFit
+        {
+            get
+            {
+                if (text == null) return 14;
+                if (!text.resizeTextForBestFit) return text.fontSize;
+                var width = ((RectTransform)text.transform).rect.width;
+                for (var size = text.resizeTextMaxSize; size > text.resizeTextMinSize; size--)
+                    if (text.text.Length * size * 0.6f <= width) return size;
+                return text.resizeTextMinSize;
+            }
+        }
     }
 
     public class Image : MaskableGraphic, IHostDescribe
