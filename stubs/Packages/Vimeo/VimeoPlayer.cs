@@ -1,5 +1,6 @@
-// Stand-in for the Vimeo SDK's player (Vimeo.Player.VimeoPlayer): a plain video player that keeps the playing time
-// and speed. Loading (a stream link, or a local file that must exist) gets the video ready on the next frame
+// Stand-in for the Vimeo SDK's player (Vimeo.Player.VimeoPlayer, the account settings with a player): a plain video
+// player that keeps the playing time and speed. Loading (a stream link or a video of the account by its id in
+// vimeoVideoId, or a local file that must exist) gets the video ready on the next frame
 // (OnVideoMetadataLoad, OnFrameReady, then OnVideoStart and OnPlay if autoPlay); while playing, the time runs at the
 // playback speed. It decodes and shows no picture; a video of unknown length (duration 0) never reaches its end.
 using System;
@@ -8,9 +9,11 @@ using UnityEngine;
 
 namespace Vimeo.Player
 {
-    public class VimeoPlayer : MonoBehaviour
+    public class VimeoPlayer : VimeoSettings
     {
         public bool autoPlay;
+        /// <summary>The video LoadVideo() plays: an id of the account's videos or a link.</summary>
+        public string vimeoVideoId;
         public bool muteAudio;
         /// <summary>Seconds the video starts at when it first plays.</summary>
         public int startTime;
@@ -33,6 +36,11 @@ namespace Vimeo.Player
         private bool playing;
         private bool started;
         private bool seeked;
+
+        public void LoadVideo()
+        {
+            Load(vimeoVideoId, false);
+        }
 
         public void LoadVideo(string url)
         {
