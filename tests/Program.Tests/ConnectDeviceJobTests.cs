@@ -36,6 +36,8 @@ namespace Program.Tests
                 Home();
                 IEnumerator Ride()
                 {
+                    // The readings of the ride with the trainer; the scene made again after the demo ride is not it.
+                    if (watt != null) yield break;
                     // As a ride started with a connected trainer does, then PlayerStats reads the trainer.
                     yield return new WaitUntil(() => BLEManager.Instance.GetWatt() != null);
                     BLEManager.Instance.IsDemo = false;
@@ -57,7 +59,8 @@ namespace Program.Tests
             Assert.Contains(Math.Round(cadence, 2), new[] { 85.0, 90, 80 });
             Assert.True(watt > 0);
             Assert.Contains("[BLE] AFB6119 disconnected", output);
-            Assert.Contains("Scene 'Game' couldn't be loaded", output);
+            // The demo button opens the ride scene (its older name).
+            Assert.DoesNotContain("Scene 'Game' couldn't be loaded", output);
 
             Player.FreshData();
             Environment.SetEnvironmentVariable("TRAINER_SETTINGS", "NoTrainer.json");

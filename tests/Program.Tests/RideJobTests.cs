@@ -90,7 +90,6 @@ namespace Program.Tests
             _ = DownloadImageManager.Instance;
             if (Object.FindObjectOfType<BLEManager>() == null) Scenes.Build.Object<BLEManager>("BLEManager");
             Scenes.GameScene.Keepers();
-            ProjectContext.Instance.Container.Inject(PlayerManager.Instance);
             var config = ProjectContext.Instance.Container.Resolve<ConfigDataManager>();
             if (!config.isLoaded) await config.Load();
             AssetModels.Instance.LoadAsset(config.masterCharacterContainer.DataList, config.masterUserIconContainer.DataList);

@@ -1,18 +1,18 @@
 // Stand-in for the game's Colyseus room server: the game room (RACE_<course>, EVENT_<course>, TRAINING_<course>_<user>,
 // SHARE_RIDE_<ride>, VR_<course>, ...). The course is the one of the join option "courseId", else the one the room's
 // name begins with (a share ride's name holds the ride's id, so its course comes from the option); the room loads it
-// from the asset host (RideCourse) and sends its route as gameData. Players and spectators are added to the state
-// from the join options (clientType SPECTATOR makes a spectator); the option "ghosts" ([{name, time (ms to ride the
-// course), iconUrl}]) adds a ghost rider per entry, owned by the joining user, that rides the course in that time.
-// The first READY starts the wait (waitingTime, in milliseconds: the whole wait until then) and then the race
-// (isRacing); START starts it at once. UPDATE_POSITION carries a rider's speed (km/h) and readings; while racing the room moves each rider on by its
-// speed along the route (distance, indexRoad, videoTime, position), ranks the riders by distance (finished riders
-// first, in finishing order) into `ranking` ("1", "2", ... to a copy of the rider) and each rider's rank. A rider
-// that reaches the course's length has finished: its state is "finish", it gets its result (FINISH) and everyone
-// hears of it (MESSAGE PLAYER_FINISH); FINISH from a rider ends its race where it is, the same way. CREATE_ENTITY and
-// UPDATE_ENTITY keep the riders' entities. LIKE_PLAYER, LIVECHAT, MESSAGE, CUTIN and TOAST are relayed to everyone,
-// item to everyone else. In race and event rooms a speed challenge runs during the race (CHALLENGE_START to all,
-// CHALLENGE_COMPLETE to each rider).
+// from the asset host (RideCourse) and sends its route as gameData (empty until then). Players and spectators are
+// added to the state from the join options (clientType SPECTATOR makes a spectator); the option "ghosts" ([{name,
+// time (ms to ride the course), iconUrl}]) adds a ghost rider per entry, owned by the joining user, that rides the
+// course in that time. The first READY starts the wait (waitingTime, in milliseconds: the whole wait until then) and
+// then the race (isRacing); START starts it at once. UPDATE_POSITION carries a rider's speed (km/h) and readings;
+// while racing the room moves each rider on by its speed along the route (distance, indexRoad, videoTime, position),
+// ranks the riders by distance (finished riders first, in finishing order) into `ranking` ("1", "2", ... to a copy of
+// the rider) and each rider's rank. A rider that reaches the course's length has finished: its state is "finish", it
+// gets its result (FINISH) and everyone hears of it (MESSAGE PLAYER_FINISH); FINISH from a rider ends its race where
+// it is, the same way. CREATE_ENTITY and UPDATE_ENTITY keep the riders' entities. LIKE_PLAYER, LIVECHAT, MESSAGE,
+// CUTIN and TOAST are relayed to everyone, item to everyone else. In race and event rooms a speed challenge runs
+// during the race (CHALLENGE_START to all, CHALLENGE_COMPLETE to each rider).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +56,7 @@ namespace Colyseus.Server
                 .Set("players", players = StateNode.Map())
                 .Set("entities", entities = StateNode.Map())
                 .Set("ranking", ranking = StateNode.Map())
-                .Set("gameData", "{\"geometryList\":[]}")
+                .Set("gameData", "")
                 .Set("serverTime", 0.0)
                 .Set("waitingTime", Math.Round(RoomServer.GameStartDelaySeconds * 1000.0))
                 .Set("spectators", spectators = StateNode.Map());
