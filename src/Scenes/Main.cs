@@ -21,13 +21,23 @@ namespace Scenes
         /// Registers a scene whose builder file may still be on the README's not-built list: the scene is there
         /// once its builder builds.
         /// </summary>
-        static void RegisterBuilt(string scene, int buildIndex)
+        static void RegisterBuilt(string scene, int buildIndex, string name = null)
         {
             var builder = typeof(GameMain).Assembly.GetType("Scenes." + scene);
             if (builder != null)
             {
-                Engine.RegisterScene(scene, buildIndex, (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), builder.GetMethod("Build")));
+                Engine.RegisterScene(name ?? scene, buildIndex, (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), builder.GetMethod("Build")));
             }
+        }
+
+        /// <summary>
+        /// The ride scene, under its name and its older name "Game", with its prefabs, once its builder builds.
+        /// </summary>
+        static void RegisterRide()
+        {
+            RegisterBuilt("GameScene", 4);
+            RegisterBuilt("GameScene", 4, "Game");
+            typeof(GameMain).Assembly.GetType("Scenes.GameScene")?.GetMethod("Register").Invoke(null, null);
         }
 
         public static void Register()
@@ -37,6 +47,7 @@ namespace Scenes
             Engine.RegisterScene("TopScene", 2, TopScene.Build);
             Popups.Register();
             RegisterBuilt("HomeScene", 3);
+            RegisterRide();
             CharacterAssets.Register();
             Engine.RegisterPrefab(ProjectContext.ResourcePath, () =>
             {
