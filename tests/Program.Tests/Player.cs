@@ -28,9 +28,11 @@ namespace Program.Tests
             return output.ToString();
         }
 
-        /// <summary>A fresh persistentDataPath, as on a first launch.</summary>
+        /// <summary>A fresh persistentDataPath, as on a first launch, and the loaded character assets forgotten: a
+        /// new process would load them again, while runs in one test process share them.</summary>
         public static string FreshData()
         {
+            typeof(AssetModels).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             var dir = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("PROGRAM_DATA", dir);

@@ -669,6 +669,23 @@ namespace UnityEngine.Host
 
         public static int Run(TextReader commands)
         {
+            // The player has a thread of its own, as Unity's main thread is: the caller's thread (a pool thread,
+            // or a test runner's) only waits, so nothing queued on it can hold the player up.
+            var result = 0;
+            Exception failure = null;
+            var player = new Thread(() =>
+            {
+                try { result = RunLoop(commands); }
+                catch (Exception e) { failure = e; }
+            }) { Name = "player" };
+            player.Start();
+            player.Join();
+            if (failure != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+            return result;
+        }
+
+        static int RunLoop(TextReader commands)
+        {
             Reset();
             mainThread = Thread.CurrentThread;
             var previousContext = SynchronizationContext.Current;
