@@ -2,15 +2,12 @@ using System.Collections.Generic;
 using Vimeo;
 using UnityEngine;
 using UnityEngine.UI;
-using Models;
-using Extensions;
 using Newtonsoft.Json;
 using System.Linq;
 using UnityEngine.Networking;
 using UnityEngine.Events;
 using System;
 using Cysharp.Threading.Tasks;
-using Galvivio.Online.Models;
 using System.Threading;
 using System.Threading.Tasks;
 

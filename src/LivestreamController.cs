@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Collections.Concurrent;
 using System.Linq;
-using DIMaster;
 using Newtonsoft.Json;
 using static Networking.Api;
 using UniRx;
@@ -22,11 +21,8 @@ using Application = UnityEngine.Application;
 using DateTime = System.DateTime;
 using EventArgs = System.EventArgs;
 using Random = UnityEngine.Random;
-using static jp.co.galvivio.Networking.ApiRoutes;
 using jp.co.galvivio.Application.RoomManagement;
-using jp.co.galvivio.Networking;
 using static jp.co.galvivio.Application.RoomManagement.RoomConfig;
-using jp.co.galvivio.Networking.Serializables;
 #pragma warning disable CS4014
 /// <summary>
 /// 1. Join Live Room for Menu display

@@ -38,6 +38,10 @@ namespace Scenes
             Popups.Register();
             RegisterBuilt("HomeScene", 3);
             CharacterAssets.Register();
+
+            // The livestream scene, once its builder builds.
+            RegisterBuilt("LiveStreamScene", 5);
+
             Engine.RegisterPrefab(ProjectContext.ResourcePath, () =>
             {
                 var go = new GameObject("ProjectContext");

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -49,8 +50,8 @@ namespace Vimeo
 
         /// <summary>
         /// Reads a list as the Vimeo API gives it ({"data": [video, ...]}) or a bare array. A video has "uri"
-        /// ("/videos/ID"), "name", "description" and a picture in "pictures" ("base_link", or the last of "sizes");
-        /// a picture link without a host is taken from where the list came from.
+        /// ("/videos/ID"), "name", "description", a picture in "pictures" ("base_link", or the last of "sizes") and
+        /// "tags" ([{"name"}]); a picture link without a host is taken from where the list came from.
         /// </summary>
         public static List<VimeoVideo> Parse(string json, string listUrl = null)
         {
@@ -65,10 +66,11 @@ namespace Vimeo
                 videos.Add(new VimeoVideo
                 {
                     uri = uri,
-                    id = (string)item["id"] ?? uri.Substring(uri.LastIndexOf('/') + 1),
+                    id = int.TryParse((string)item["id"] ?? uri.Substring(uri.LastIndexOf('/') + 1), out var id) ? id : 0,
                     name = (string)item["name"],
                     description = (string)item["description"],
                     thumbnail = Absolute((string)pictures?["base_link"] ?? (string)sizes?.Last?["link"] ?? (string)item["thumbnail"] ?? "", listUrl),
+                    tags = (item["tags"] as JArray ?? new JArray()).Select(tag => tag is JObject t ? (string)t["name"] : (string)tag).Where(tag => !string.IsNullOrEmpty(tag)).ToList(),
                 });
             }
             return videos;
