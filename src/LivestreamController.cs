@@ -22,7 +22,6 @@ using DateTime = System.DateTime;
 using EventArgs = System.EventArgs;
 using Random = UnityEngine.Random;
 using jp.co.galvivio.Application.RoomManagement;
-using static jp.co.galvivio.Application.RoomManagement.RoomConfig;
 #pragma warning disable CS4014
 /// <summary>
 /// 1. Join Live Room for Menu display
