@@ -43,7 +43,15 @@ namespace Scenes
             var archive = ArchiveSection(canvas, controller);
             var vr = VRSection(canvas, controller, templates);
             var detail = Detail(canvas, controller);
-            var watch = WatchScreen(canvas, controller, templates);
+            var watch = WatchScreen(canvas, controller, templates, out var videoTitle, out var videoDes);
+            // A played archive video shows its title and description on the watch screen.
+            foreach (var row in archive.GetComponentsInChildren<CateVimeo>(true))
+            {
+                row.VideoTitle = videoTitle;
+                row.VideoDes = videoDes;
+            }
+            detail.VideoTitle = videoTitle;
+            detail.VideoDes = videoDes;
             var loading = B.Panel("Loading", canvas, false);
             B.Text("Text", loading.transform, "読み込み中…");
 
@@ -172,7 +180,7 @@ namespace Scenes
         /// The watch screen: the video box with the web view, which UIZoomScreen moves to the full-screen holder and
         /// back; the title and the description; the chat box (closed for an archive video).
         /// </summary>
-        static GameObject WatchScreen(Transform canvas, LivestreamController controller, Transform templates)
+        static GameObject WatchScreen(Transform canvas, LivestreamController controller, Transform templates, out Text videoTitle, out Text videoDes)
         {
             var watch = B.Object("WatchVideoScreen", canvas, false);
             var t = watch.transform;
@@ -191,7 +199,7 @@ namespace Scenes
             var description = B.Object("Description", info, false);
             var expand = B.Button("btnExpand", info, "もっと見る");
             B.Set(expand.gameObject.AddComponent<ExpandButton>(), "button", expand, "expandContent", description,
-                "label", expand.GetComponentInChildren<Text>());
+                "label", expand.GetComponentInChildren<Text>(true));
             var btnBack = B.Button("btnBackToTop", t, "戻る");
 
             var chatBox = B.Object("ChatBox", t, false).transform;
@@ -203,7 +211,7 @@ namespace Scenes
             B.Set(controller,
                 "canvasWebViewPrefab", webView, "VimeoScreen", vimeoScreen.gameObject, "VideoBox", (RectTransform)videoBox,
                 "VideoRenderer", B.Object("VideoRenderer", vimeoScreen, false), "ChatBox", (RectTransform)chatBox,
-                "VideoTitle", B.Text("VideoTitle", info), "VideoDes", B.Text("VideoDes", description.transform),
+                "VideoTitle", videoTitle = B.Text("VideoTitle", info), "VideoDes", videoDes = B.Text("VideoDes", description.transform),
                 "btnBackToTop", btnBack, "RightPanelBtn", B.Object("RightPanelBtn", t),
                 "BtnSendChat", B.Button("BtnSendChat", chatBox, "送信"), "ChatContents", B.Input("inputChat", chatBox),
                 "btnHideChat", B.Button("btnHideChat", chatBox, "チャットを隠す"), "btnCloseChat", B.Button("btnCloseChat", chatBox, "×"),

@@ -165,7 +165,8 @@ namespace StandIn.Server
                 ["type"] = 0,
                 ["plan"] = status == 0 || plan == null ? null : plan.Copy(),
             };
-            p["isTest"] = 0;
+            // A tester (seed: "isTest": 1) sees the test-only parts, such as VR spectating.
+            p["isTest"] = user.Int("isTest");
             p["isHost"] = false;
             return p;
         }
