@@ -167,7 +167,8 @@ namespace StandIn.Server
             };
             // A tester (seed: "isTest": 1) sees the test-only parts, such as VR spectating.
             p["isTest"] = user.Int("isTest");
-            p["isHost"] = false;
+            // Only a host may create share rides (seed: "isHost": true).
+            p["isHost"] = user.Bool("isHost");
             return p;
         }
 
