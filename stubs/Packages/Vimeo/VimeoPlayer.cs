@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace Vimeo.Player
 {
-    public class VimeoPlayer : VimeoSettings
+    public partial class VimeoPlayer : VimeoSettings
     {
         public bool autoPlay;
         /// <summary>The video LoadVideo() plays: an id of the account's videos or a link.</summary>
