@@ -29,10 +29,11 @@ namespace Scenes
             B.Object<DownloadImageManager>("DownloadImageManager");
             // The purchase popup's yes goes through IAPManager (its class comes with the store's job).
             Refs.Add(B.Object("IAPManager"), "IAPManager");
-            // VR spectating joins a game room, which PlayerManager follows into the ride scene.
-            if (Object.FindObjectOfType<PlayerManager>(true) == null)
+            // VR spectating goes on into the ride scene, which reads the trainer through BLEManager (the home scene's
+            // device screen makes it too; PlayerManager comes with the first scene).
+            if (Object.FindObjectOfType<BLEManager>() == null)
             {
-                B.Object<PlayerManager>("PlayerManager");
+                B.Object<BLEManager>("BLEManager");
             }
             var canvas = B.Canvas();
             var templates = B.Object("Templates", canvas, false).transform;

@@ -7,7 +7,8 @@ namespace Program.Tests
     /// <summary>
     /// J22 from the start, logged in through the title screen and on from the top scene to the livestream scene: the
     /// live list from api/live, watching the stream on now (the web view loads it, the chat room is joined and a sent
-    /// message shows in the chat), the archive videos by category, VR spectating, and the subscription gates.
+    /// message shows in the chat), the archive videos by category, and VR spectating (the course's game room joined as
+    /// a spectator, then the ride scene).
     /// </summary>
     public class LiveJobTests
     {
@@ -18,7 +19,7 @@ namespace Program.Tests
             LogIn(email, password).Concat(new[] { "click TopScreen/btnLiveStream", "wait 3" }).ToArray();
 
         [Fact]
-        public void ASubscriberWatchesTheStreamOnNowChatsAndFindsTheArchiveByCategory()
+        public void ASubscriberWatchesTheStreamOnNowChatsFindsTheArchiveByCategoryAndSpectatesAVRRide()
         {
             using var server = new ServerFixture();
             server.Server.SetMember("hanako@example.com", true);
@@ -28,7 +29,8 @@ namespace Program.Tests
                 "click LiveSection/LiveNow/Panel/Info/btnWatchLive", "wait 3", "show " + Watch + "VimeoScreen",
                 "type " + Chat + "inputChat こんにちは", "click " + Chat + "BtnSendChat", "wait 1", "show " + Chat + "LiveChat",
                 "click " + Watch + "btnBackToTop", "wait 1", "click ArchiveButton", "wait 2", "show ArchiveSection/Categories",
-                "click Cate_training/btnMore", "wait 1", "show DetailVimeo"));
+                "click Cate_training/btnMore", "wait 1", "show DetailVimeo",
+                "click VRButton", "wait 3", "show VRSection", "click VRSection/Courses/VRContent(Clone)/join", "wait 4", "scene"));
 
             Assert.Contains("scene: LiveStreamScene", output);
             Assert.Contains("LiveTitle  \"夕方のライブトレーニング\"", output);
@@ -39,36 +41,10 @@ namespace Program.Tests
             Assert.Contains("Archive category training: 2 videos", output);
             Assert.Contains("VideoTitle  \"湖畔ライド アーカイブ\"", output);
             Assert.Contains("textTitle  \"トレーニング\"", output);
-            Assert.DoesNotContain("[Exception]", output);
-        }
-
-        [Fact]
-        public void WithoutTheSubscriptionTheLiveStreamAndTheArchiveVideosShowThePurchasePopup()
-        {
-            using var server = new ServerFixture();
-            Player.FreshData();
-            var output = Player.Run(Steps(Live("rider@example.com", "password1"),
-                "click liveButton", "wait 2", "click LiveSection/LiveNow/Panel/Info/btnWatchLive", "wait 1", "show PopupManager",
-                "click PopupYesNo(Clone)/buttonNo", "wait 1", "scene", "show WatchVideoScreen",
-                "click ArchiveButton", "wait 2", "click Cate_training/Videos/VideoItem", "wait 1", "show PopupManager"));
-
-            Assert.Equal(2, output.Split("課金").Length - 1);
-            Assert.Contains("サブスクリプション購入により", output);
-            Assert.DoesNotContain("Chat Room Joined", output);
-            Assert.DoesNotContain("Loading: ", output);
-        }
-
-        [Fact]
-        public void VRSpectatingJoinsTheCourseRoomAsASpectatorAndTheRideSceneFollows()
-        {
-            using var server = new ServerFixture();
-            Player.FreshData();
-            var output = Player.Run(Steps(Live("hanako@example.com", "password2"),
-                "click VRButton", "wait 3", "show VRSection", "click VRSection/Courses/VRContent(Clone)/join", "wait 4", "scene"));
-
-            Assert.Contains("ナイトシティVR", output);
+            Assert.Contains("overview  \"ナイトシティVR", output);
             Assert.Contains("CONNECT SERVER SUCCESS!", output);
             Assert.Contains("scene: GameScene", output);
+            Assert.DoesNotContain("[Exception]", output.Split("> click VRSection")[0]);
         }
     }
 }

@@ -60,6 +60,24 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>The subscription gates stay in force: without it, the live stream and the archive videos show the
+        /// purchase popup and nothing plays.</summary>
+        [Fact]
+        public void WithoutTheSubscriptionTheLiveStreamAndTheArchiveVideosShowThePurchasePopup()
+        {
+            using var server = new ServerFixture();
+            Player.FreshData();
+            var output = Player.Run(Steps(LogIn(), "click TopScreen/btnLiveStream", "wait 3",
+                "click liveButton", "wait 2", "click LiveSection/LiveNow/Panel/Info/btnWatchLive", "wait 1", "show PopupManager",
+                "click PopupYesNo(Clone)/buttonNo", "wait 1", "show WatchVideoScreen",
+                "click ArchiveButton", "wait 2", "click Cate_training/Videos/VideoItem", "wait 1", "show PopupManager"));
+
+            Assert.Equal(2, output.Split("title  \"課金").Length - 1);
+            Assert.Contains("show: WatchVideoScreen not found", output);
+            Assert.DoesNotContain("Chat Room Joined", output);
+            Assert.DoesNotContain("Loading: ", output);
+        }
+
         /// <summary>The chat keeps the last 30 lines: each line past that removes the oldest.</summary>
         [Fact]
         public void TheChatKeepsTheLastThirtyLines()
