@@ -49,6 +49,10 @@ namespace Scenes
             RegisterBuilt("HomeScene", 3);
             RegisterRide();
             CharacterAssets.Register();
+
+            // The livestream scene, once its builder builds.
+            RegisterBuilt("LiveStreamScene", 5);
+
             Engine.RegisterPrefab(ProjectContext.ResourcePath, () =>
             {
                 var go = new GameObject("ProjectContext");
