@@ -1,6 +1,5 @@
 using DG.Tweening;
 using jp.co.galvivio.Application.RoomManagement;
-using Message;
 using Newtonsoft.Json;
 using System.Collections;
 using UnityEngine;

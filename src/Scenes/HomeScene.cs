@@ -19,8 +19,8 @@ namespace Scenes
             Scenes.Build.Object<Zenject.SceneContext>("SceneContext");
             Scenes.Build.CameraAndEvents();
             Scenes.Build.Object<DownloadImageManager>("DownloadImageManager");
-            // The options' gift code and subscription go through IAPManager (its class comes with the store's job).
-            Refs.Add(Scenes.Build.Object("IAPManager"), "IAPManager");
+            // The options' gift code and subscription go through IAPManager.
+            Screens.Subscription();
             var canvas = Scenes.Build.Canvas();
 
             // The rider model's render and the garage's backdrop, shown behind some screens.
@@ -43,14 +43,14 @@ namespace Scenes
             // The password change is the title part's (TitleScene.ChangePassword); a plain screen until that is there.
             var changePassword = typeof(TitleScene).GetMethod("ChangePassword")?.Invoke(null, new object[] { canvas }) is Component password
                 ? password.gameObject : Refs.Screen("ChangePasswordScreen", canvas);
-            var mission = Refs.Screen<MissionScreen>("MissionScreen", canvas).gameObject;
-            var store = Store(canvas);
+            var mission = Screens.Mission(canvas);
+            var store = Screens.Store(canvas);
             var template = Template(canvas, screenManager);
 
             Refs.Set(screenManager, "templateScreen", template);
             Refs.Set(screenManager, "homeScreen", home);
             Refs.Set(screenManager, "playerDetailScreen", playerDetail);
-            Refs.Set(screenManager, "profileScreen", Refs.Screen("ProfileScreen", canvas));
+            Refs.Set(screenManager, "profileScreen", Screens.Profile(canvas, playerDetail.GetComponent<PlayerInformationController>()));
             Refs.Set(screenManager, "mailScreen", mail);
             Refs.Set(screenManager, "friendScreen", friend);
             Refs.Set(screenManager, "requestFriendScreen", requestFriend);
@@ -59,10 +59,10 @@ namespace Scenes
             Refs.Set(screenManager, "optionScreen", option);
             Refs.Set(screenManager, "license", license);
             Refs.Set(screenManager, "changePasswordScreen", changePassword);
-            Refs.Set(screenManager, "garageScreen", Refs.Screen("GarageScreen", canvas));
+            Refs.Set(screenManager, "garageScreen", Screens.Garage(canvas, screenManager));
             Refs.Set(screenManager, "missionScreen", mission);
             Refs.Set(screenManager, "storeScreen", store);
-            Refs.Set(screenManager, "rankingScreen", Refs.Screen("RankingScreen", canvas));
+            Refs.Set(screenManager, "rankingScreen", Screens.Ranking(canvas, screenManager));
             Refs.Set(screenManager, "connectDeviceScreen", Refs.Screen("ConnectDeviceScreen", canvas));
             var devicePopup = Refs.Set(screenManager, "connectDevicePopup", Refs.Screen("ConnectDevicePopup", canvas));
             DeviceScreen.Join(devicePopup);
@@ -170,26 +170,13 @@ namespace Scenes
             return bottom;
         }
 
-        static GameObject Store(Transform canvas)
-        {
-            var store = Refs.Screen<StoreScreen>("StoreScreen", canvas);
-            // The tabs with a "new" badge.
-            foreach (var name in new[] { "m_framButton", "m_shirtButton", "m_helmetButton" })
-            {
-                var tab = Refs.Set(store, name, Refs.Button(name, store.transform, name.Substring(2, name.Length - 8)));
-                Scenes.Build.Object("NewBadge", tab.transform, false);
-            }
-            return store.gameObject;
-        }
-
         static GameObject PlayerDetail(Transform canvas)
         {
             var detail = Refs.Screen<PlayerDetailScreen>("PlayerDetailScreen", canvas);
             var info = detail.gameObject.AddComponent<PlayerInformationController>();
             var t = detail.transform;
             Refs.Set(info, "playerInfo", Scenes.Build.Object<Canvas>("PlayerInfo", t));
-            var slot = Scenes.Build.Object<HistorySlot>("HistorySlot", t, false);
-            Refs.Set(info, "historySlot", slot.gameObject);
+            Refs.Set(info, "historySlot", Screens.HistorySlot(t));
             Refs.Set(info, "historyContentTransform", Scenes.Build.Object("History", t).transform);
             Refs.Button("btnProfile", t, "プロフィール").onClick.AddListener(detail.OpenProfile);
             Refs.Button("btnGarage", t, "ガレージ").onClick.AddListener(detail.OpenGarage);

@@ -1,4 +1,5 @@
 // Stand-in for the game's REST server: store lists and counts, buying with points, customizing, point packs, plans and subscriptions.
+using System.Globalization;
 using System.Text.Json.Nodes;
 
 namespace StandIn.Server
@@ -42,7 +43,8 @@ namespace StandIn.Server
                     if (!garage.Arr(key).Ints().Contains(id)) throw new ApiError(403, "所持していないアイテムです");
                     garage["use" + char.ToUpperInvariant(key[0]) + key.Substring(1)] = id;
                     var color = c.Body.Str("frameColor");
-                    if (route == "bicycle" && c.Body.Int("frameChangeState") != 0 && int.TryParse(color, out _))
+                    // The colour is a hue as text ("0.35"); the client sends "string" when none was chosen.
+                    if (route == "bicycle" && double.TryParse(color, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
                         garage["bicycleFrameColor"] = color;
                     return null;
                 });
