@@ -245,7 +245,7 @@ public class StoreScreen : MonoBehaviour, IDisposable
 
                 m_priceTextBuyBicycle.text = bicycleData.price.ToString("N0");
                 m_buyBicycleButton.interactable = bicycleData.price < RuntimeData.user.info.point;
-                m_buyBicycleButton.GetComponentInChildren<Text>().color = bicycleData.price < RuntimeData.user.info.point ? Color.white : Color.gray;
+                m_buyBicycleButton.GetComponentInChildren<Text>(true).color = bicycleData.price < RuntimeData.user.info.point ? Color.white : Color.gray;
                 // The equipped item is already owned, so its shared buy button stays hidden.
                 m_buyBicycleButton.gameObject.SetActive(false);
               
@@ -294,7 +294,7 @@ public class StoreScreen : MonoBehaviour, IDisposable
 
                 m_priceTextBuyAvatar.text = avatarData.price.ToString("N0");
                 m_buyAvatarButton.interactable = avatarData.price < RuntimeData.user.info.point;
-                m_buyAvatarButton.GetComponentInChildren<Text>().color = avatarData.price < RuntimeData.user.info.point ? Color.white : Color.gray;
+                m_buyAvatarButton.GetComponentInChildren<Text>(true).color = avatarData.price < RuntimeData.user.info.point ? Color.white : Color.gray;
                 m_buyAvatarButton.gameObject.SetActive(false);
 
             }
@@ -333,7 +333,7 @@ public class StoreScreen : MonoBehaviour, IDisposable
 
                 m_priceTextBuyHelmet.text = helmetData.price.ToString("N0");
                 m_buyHelmetButton.interactable = helmetData.price < RuntimeData.user.info.point;
-                m_buyHelmetButton.GetComponentInChildren<Text>().color = helmetData.price < RuntimeData.user.info.point ? Color.white : Color.gray;
+                m_buyHelmetButton.GetComponentInChildren<Text>(true).color = helmetData.price < RuntimeData.user.info.point ? Color.white : Color.gray;
                 m_buyHelmetButton.gameObject.SetActive(false);
                 
             }

@@ -62,7 +62,7 @@ namespace Scenes
             Refs.Set(screenManager, "garageScreen", Screens.Garage(canvas, screenManager));
             Refs.Set(screenManager, "missionScreen", mission);
             Refs.Set(screenManager, "storeScreen", store);
-            Refs.Set(screenManager, "rankingScreen", Screens.Ranking(canvas, screenManager));
+            Refs.Set(screenManager, "rankingScreen", Screens.Ranking(canvas, () => screenManager.OpenRankingScreen(false)));
             Refs.Set(screenManager, "connectDeviceScreen", Refs.Screen("ConnectDeviceScreen", canvas));
             var devicePopup = Refs.Set(screenManager, "connectDevicePopup", Refs.Screen("ConnectDevicePopup", canvas));
             DeviceScreen.Join(devicePopup);
