@@ -2,9 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The garage's frame colour slider. Its value is the hue of the frame at full saturation and
-/// brightness (0 red, 0.33 green, 0.67 blue); moving it tints the previewed bicycle and leaves the
-/// value in the garage, which sends it with the bicycle when the changes are saved.
+/// The garage's frame colour slider, in degrees of hue (0 red, 120 green, 240 blue). The frame's
+/// colour is that hue at full saturation and brightness, kept as a fraction (120 is 0.33); moving
+/// the slider tints the previewed bicycle and leaves the hue in the garage, which sends it with the
+/// bicycle when the changes are saved.
 /// </summary>
 public class ColorFade : MonoBehaviour
 {
@@ -15,7 +16,8 @@ public class ColorFade : MonoBehaviour
     private void Awake()
     {
         slider.minValue = 0f;
-        slider.maxValue = 1f;
+        slider.maxValue = 360f;
+        slider.wholeNumbers = true;
         slider.onValueChanged.AddListener(OnColorChanged);
     }
 
@@ -30,15 +32,17 @@ public class ColorFade : MonoBehaviour
         {
             hue = 0f;
         }
-        slider.SetValueWithoutNotify(Mathf.Repeat(hue, 1f));
+        hue = Mathf.Repeat(hue, 1f);
+        slider.SetValueWithoutNotify(Mathf.Round(hue * 360f));
         if (handle)
         {
-            handle.color = Color.HSVToRGB(slider.value, 1f, 1f);
+            handle.color = Color.HSVToRGB(hue, 1f, 1f);
         }
     }
 
-    private void OnColorChanged(float hue)
+    private void OnColorChanged(float degrees)
     {
+        var hue = degrees / 360f;
         var color = Color.HSVToRGB(hue, 1f, 1f);
         if (handle)
         {

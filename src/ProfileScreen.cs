@@ -257,7 +257,8 @@ public class ProfileScreen : MonoBehaviour
             isAvatarDefault = true;
         }
 
-        items.AddRange(userIconList.Select(x => new ItemDataIcon(x)).ToList());
+        // One built-in icon, as OnClickItem's indexes and GetIcon (always 0) take it.
+        items.AddRange(userIconList.Take(1).Select(x => new ItemDataIcon(x)).ToList());
         if (pickupSprite)
         {
             items.Add(new ItemDataIcon(pickupSprite));
