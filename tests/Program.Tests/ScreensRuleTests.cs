@@ -119,5 +119,47 @@ namespace Program.Tests
             Assert.Contains("txtPosition  \"2\"", mine);
             Assert.Contains("txtNickname  \"はなこ\"", mine);
         }
+
+        [Fact]
+        public void ASubscriptionIsPremiumOnlyOnceTheServersCheckSaysTheUserIsAMember()
+        {
+            using var server = new ServerFixture();
+            Player.FreshData();
+            server.Login().GetAwaiter().GetResult();
+            Api.Store.GetSubscriptionPlanList().GetAwaiter().GetResult();
+            var subscribed = 0;
+            Func<bool> premium = () => RuntimeData.isPremium;
+            var seen = new System.Collections.Generic.List<bool>();
+            var output = UiScene.Run(() =>
+            {
+                UIPopupManager._isShowPopup = false;
+                Scenes.Build.Object<UIPopupManager>("PopupManager");
+                Scenes.Screens.Subscription();
+                Scenes.Build.Object<Probe>("Probe").Begin = _ =>
+                    IAPManager.Instance.BuySubscription(RuntimeData.subscriptionPlans[0], id => subscribed++);
+            }, "wait 2", "show IAPManager", "click IAPManager/Payment/btnClose", "wait 2", "show PopupManager",
+                "click PopupManager/container/PopupOnlyOK(Clone)/buttonYes", "wait 0.5");
+            seen.Add(premium());
+
+            // The billing side takes the payment only on the test's own call; the page then closes on a paid member.
+            server.Server.SetMember("rider@example.com", true);
+            var paid = UiScene.Run(() =>
+            {
+                UIPopupManager._isShowPopup = false;
+                Scenes.Build.Object<UIPopupManager>("PopupManager");
+                Scenes.Screens.Subscription();
+                Scenes.Build.Object<Probe>("Probe").Begin = _ =>
+                    IAPManager.Instance.BuySubscription(RuntimeData.subscriptionPlans[0], id => subscribed++);
+            }, "wait 2", "click IAPManager/Payment/btnClose", "wait 2", "show PopupManager");
+            seen.Add(premium());
+
+            Assert.Contains("Title  \"お支払い\"", output);
+            Assert.Contains("お支払いを確認できませんでした。", output);
+            Assert.Contains("Subscription check: member False, premium False", output);
+            Assert.Contains("サブスクリプションの購入が完了しました。", paid);
+            Assert.Contains("Subscription check: member True, premium True", paid);
+            Assert.Equal(new[] { false, true }, seen);
+            Assert.Equal(1, subscribed);
+        }
     }
 }
