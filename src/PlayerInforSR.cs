@@ -2,38 +2,42 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Another rider's card, opened from the leaderboard and from a share ride's player list: nickname,
-/// title, introduction, totals and avatar. The opener sets what btnBack does.
+/// A player's profile card, opened from the share-ride lobby's player list and from the ranking:
+/// nickname, title, introduction, the ride totals and the avatar already shown in the row.
 /// </summary>
 public class PlayerInforSR : MonoBehaviour
 {
-    [SerializeField] public Button btnBack;
+    public Button btnBack;
+
     [SerializeField] private Image imgAvatar;
     [SerializeField] private Text txtNickname;
     [SerializeField] private Text txtTitle;
     [SerializeField] private Text txtIntroduction;
-    [SerializeField] private Text txtDistance;
-    [SerializeField] private Text txtCalories;
+    [SerializeField] private Text txtTotalDistance;
+    [SerializeField] private Text txtTotalTime;
+    [SerializeField] private Text txtTotalCalories;
 
-    /// <summary>The avatar comes from the row that was clicked, so it is not fetched again.</summary>
     public void SetImageAvatar(Sprite avatar)
     {
         imgAvatar.sprite = avatar;
     }
 
     /// <summary>
-    /// Totals come in metres and calories as the server keeps them: 12345 m shows as "12.35 km".
+    /// A null player leaves the card as it was.
     /// </summary>
-    public void SetInforPlayer(UserInfo info)
+    public void SetInforPlayer(UserInfo player)
     {
-        if (info == null)
+        if (player == null)
         {
             return;
         }
-        txtNickname.text = info.nickname;
-        txtTitle.text = info.title;
-        txtIntroduction.text = info.introduction;
-        txtDistance.text = (info.totalDistance / 1000f).ToString("N2") + " km";
-        txtCalories.text = info.totalCalories.ToString("N1") + " kcal";
+
+        txtNickname.text = player.nickname ?? "";
+        txtTitle.text = player.title ?? "";
+        txtIntroduction.text = player.introduction ?? "";
+        // totalDistance is in metres and totalTime in seconds.
+        txtTotalDistance.text = $"{player.totalDistance / 1000f:0.0}km";
+        txtTotalTime.text = MyUtils.ConvertSecoundToTime((int)player.totalTime, true);
+        txtTotalCalories.text = $"{player.totalCalories:0}kcal";
     }
 }

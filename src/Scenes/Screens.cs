@@ -141,8 +141,8 @@ namespace Scenes
             var card = B.Object<PlayerInforSR>("PlayerInfo", t, false);
             var c = card.transform;
             B.Set(card, "btnBack", B.Button("btnBack", c, "戻る"), "imgAvatar", B.Object<Image>("imgAvatar", c), "txtNickname", B.Text("txtNickname", c),
-                "txtTitle", B.Text("txtTitle", c), "txtIntroduction", B.Text("txtIntroduction", c), "txtDistance", B.Text("txtDistance", c),
-                "txtCalories", B.Text("txtCalories", c));
+                "txtTitle", B.Text("txtTitle", c), "txtIntroduction", B.Text("txtIntroduction", c), "txtTotalDistance", B.Text("txtTotalDistance", c),
+                "txtTotalTime", B.Text("txtTotalTime", c), "txtTotalCalories", B.Text("txtTotalCalories", c));
             B.Button("btnBack", m, "戻る").onClick.AddListener(close);
             B.Set(screen, "_scroll", scroll, "_myRankInfo", Rank(B.Object<RankingItem>("MyRank", m)), "mainPanel", main, "_playerInfo", card,
                 "loading", B.Object("loading", t, false));
