@@ -167,7 +167,7 @@ public class GarageScreen : MonoBehaviour
                                                         where m_configDataManager.GetMasterBicycleStore(x).IsValid && GetBicycleStore(x) != null
                                                         select new StoreData<MasterStoreBicycle>(GetBicycleStore(x), m_configDataManager.GetMasterBicycleStore(x)))
                                             orderby x.config.Id
-                                            select x).ToList());
+                                            select x).ToList<ItemDataBase>());
         });
         m_shirtButton.onClick.AddListener(delegate
         {
@@ -177,7 +177,7 @@ public class GarageScreen : MonoBehaviour
                                                        where m_configDataManager.GetMasterStoreShirt(x).IsValid && GetAvatarStore(x) != null
                                                        select new StoreData<MasterStoreShirt>(GetAvatarStore(x), m_configDataManager.GetMasterStoreShirt(x)))
                                             orderby x.config.Id
-                                            select x).ToList());
+                                            select x).ToList<ItemDataBase>());
         });
         m_helmetStoreScroll.OnClickOneScrollItem = OnClickHelmetItem;
         m_helmetStoreScroll.OnCreateOneItem = OnCreatItem;
@@ -189,7 +189,7 @@ public class GarageScreen : MonoBehaviour
                                                        where m_configDataManager.GetMasterStoreHelmet(x).IsValid && GetHelmetStore(x) != null
                                                        select new StoreData<MasterStoreHelmet>(GetHelmetStore(x), m_configDataManager.GetMasterStoreHelmet(x)))
                                             orderby x.config.Id
-                                            select x).ToList());
+                                            select x).ToList<ItemDataBase>());
         });
         m_itemButton.onClick.AddListener(delegate
         {
@@ -210,7 +210,7 @@ public class GarageScreen : MonoBehaviour
                                                                 where x.quantity > 0
                                                                 select new StoreData<MasterItem>(RuntimeData.specialItems.FirstOrDefault((SpecialItem t) => t.id == x.id), m_configDataManager.GetMasterItem(x.id)))
                                                     orderby x.id
-                                                    select x).ToList());
+                                                    select x).ToList<ItemDataBase>());
             }
         });
         // Closing saves any pending selections.
