@@ -127,6 +127,7 @@ public class MissionScreen : MonoBehaviour
             emptyMission.gameObject.SetActive(true);
             limitTime.enabled = false;
             txtMissionNumber.text = "ミッション数 0/0";
+            LoadMission().Forget();
             return;
         }
 
@@ -149,9 +150,13 @@ public class MissionScreen : MonoBehaviour
         m_missionNewStatusRepository.Set(RuntimeData.dailyPlayerMissions?.Select(x => x.missionId).ToArray(), false);
     }
 
+    /// <summary>
+    /// Loads the missions the first time the screen opens without them, then shows them.
+    /// </summary>
     async UniTask LoadMission()
     {
-        await Networking.Api.Mission.GetPlayerMission();
+        await UpdateMission();
+        if (RuntimeData.dailyPlayerMissions != null && isActiveAndEnabled) OnEnable();
     }
 
     /// <summary>

@@ -73,7 +73,7 @@ public class UIScrollItemMission : UIScrollItemBase
         {
             btnClaimPrize.gameObject.SetActive(true);
             btnInProgress.gameObject.SetActive(false);
-            btnClaimPrize.GetComponentInChildren<Text>().text = "済み";
+            btnClaimPrize.GetComponentInChildren<Text>(true).text = "済み";
             btnClaimPrize.interactable = false;
 
             gameObject.SetActive(false);
@@ -130,7 +130,7 @@ public class UIScrollItemMission : UIScrollItemBase
         _missionInfo.status = MissionStatus.FINISHED;
         gameObject.SetActive(false);
         btnClaimPrize.gameObject.SetActive(true);
-        btnClaimPrize.GetComponentInChildren<Text>().text = "済み";
+        btnClaimPrize.GetComponentInChildren<Text>(true).text = "済み";
         btnClaimPrize.interactable = false;
     }
 }
