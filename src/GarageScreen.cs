@@ -581,14 +581,14 @@ public class GarageScreen : MonoBehaviour
 
     private void ChangeBicycleVisual(int index)
     {
-        Material bikeMaterial = AssetModels.Instance.GetCharacterAvatarAsset(index).BikeMaterial;
+        Material bikeMaterial = AssetModels.Instance.GetCharacterAvatarAsset(index)?.BikeMaterial;
         customPlayer?.SetupPlayer(null, bikeMaterial, false, false, true);
         showRoomCustomPlayer?.SetupPlayer(null, bikeMaterial, false, false, false);
     }
 
     private void ChangeAvatarVisual(int index)
     {
-        Material bodyMaterial = AssetModels.Instance.GetCharacterAvatarAsset(index).BodyMaterial;
+        Material bodyMaterial = AssetModels.Instance.GetCharacterAvatarAsset(index)?.BodyMaterial;
         customPlayer?.SetupPlayer(bodyMaterial, null, false, false, true);
         showRoomCustomPlayer?.SetupPlayer(bodyMaterial, null, false, false, false);
     }
@@ -597,12 +597,12 @@ public class GarageScreen : MonoBehaviour
     {
         if (customPlayer != null)
         {
-            Material helmetMaterial = (customPlayer.isModelMale() ? AssetModels.Instance.GetCharacterAvatarAsset(index).HelmetMaterial : AssetModels.Instance.GetCharacterAvatarAsset(index).HelmetMaterial);
+            Material helmetMaterial = (customPlayer.isModelMale() ? AssetModels.Instance.GetCharacterAvatarAsset(index)?.HelmetMaterial : AssetModels.Instance.GetCharacterAvatarAsset(index)?.HelmetMaterial);
             customPlayer.SetupPlayerWithHelmet(helmetMaterial);
         }
         if (showRoomCustomPlayer != null)
         {
-            Material helmetMaterial2 = (showRoomCustomPlayer.isModelMale() ? AssetModels.Instance.GetCharacterAvatarAsset(index).HelmetMaterial : AssetModels.Instance.GetCharacterAvatarAsset(index).HelmetMaterial);
+            Material helmetMaterial2 = (showRoomCustomPlayer.isModelMale() ? AssetModels.Instance.GetCharacterAvatarAsset(index)?.HelmetMaterial : AssetModels.Instance.GetCharacterAvatarAsset(index)?.HelmetMaterial);
             showRoomCustomPlayer.SetupPlayerWithHelmet(helmetMaterial2);
         }
     }

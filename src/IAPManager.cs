@@ -124,6 +124,7 @@ public class IAPManager : SingletonMonoBehaviour<IAPManager>
 
     private static void ShowPopup(string message)
     {
-        UIPopupManager.CreatePopup<UIPopupBase>(message).SetTitle("サブスクリプション");
+        // By name, so the answer shows even while the confirmation popup is still flagged as shown.
+        UIPopupManager.CreatePopupByName<UIPopupBase>("PopupOnlyOK", message).SetTitle("サブスクリプション");
     }
 }

@@ -532,20 +532,20 @@ public class StoreScreen : MonoBehaviour, IDisposable
 
     private void ChangeBicycleVisual(int index)
     {
-        var bicycleMaterial = AssetModels.Instance.GetCharacterAvatarAsset(index).BikeMaterial;
+        var bicycleMaterial = AssetModels.Instance.GetCharacterAvatarAsset(index)?.BikeMaterial;
         m_customPlayer?.SetupPlayer(null, bicycleMaterial);
     }
 
     private void ChangeAvatarVisual(int index)
     {
-        var avatarMaterial = AssetModels.Instance.GetCharacterAvatarAsset(index).BodyMaterial;
+        var avatarMaterial = AssetModels.Instance.GetCharacterAvatarAsset(index)?.BodyMaterial;
         m_customPlayer?.SetupPlayer(avatarMaterial);
     }
 
     private void ChangHelmetVisual(int index)
     {
         if (m_customPlayer == null) return;
-        Material helmetMaterial = m_customPlayer.isModelMale() ? AssetModels.Instance.GetCharacterAvatarAsset(index).HelmetMaterial : AssetModels.Instance.GetCharacterAvatarAsset(index).HelmetMaterial;
+        Material helmetMaterial = m_customPlayer.isModelMale() ? AssetModels.Instance.GetCharacterAvatarAsset(index)?.HelmetMaterial : AssetModels.Instance.GetCharacterAvatarAsset(index)?.HelmetMaterial;
         m_customPlayer.SetupPlayerWithHelmet(helmetMaterial);
     }
 

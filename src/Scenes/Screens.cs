@@ -108,7 +108,8 @@ namespace Scenes
                 "btnClick", click, "m_thumb", B.Object<Image>("m_thumb", c), "m_select", B.Object<Image>("m_select", c),
                 "m_newBadge", B.Object("m_newBadge", c, false), "isStore", store, "price", B.Text("price", c),
                 "used", B.Object("used", c, false), "bought", B.Object("bought", c, false),
-                "btnBuy", store ? B.Button("btnBuy", c, "購入") : B.Empty<Button>(),
+                // Frames, shirts and helmets have their own buy button in the store.
+                "btnBuy", store && typeof(T) != typeof(SpecialItemStore) && typeof(T) != typeof(PointStoreItem) ? B.Button("btnBuy", c, "購入") : B.Empty<Button>(),
             };
             if (typeof(T) != typeof(PointStoreItem)) fields.AddRange(new object[] { "m_txtName", B.Text("m_txtName", c) });
             if (typeof(T) == typeof(SpecialItemStore) || typeof(T) == typeof(PointStoreItem))
