@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Networking;
 using UnityEngine;
-using UnityEngine.Host;
 using Xunit;
 using static Program.Tests.TopSceneJobTests;
 
@@ -177,32 +176,32 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void J10_ASubscriptionCountsOnlyOnceTheServerHasTheMember()
+        public void J10_ThePremiumGateAsksForASubscriptionThatCountsOnlyOnceTheServerHasTheMember()
         {
             using var server = new ServerFixture();
             Player.FreshData();
-            Func<string> buy = () =>
-            {
-                Engine.Post(() => IAPManager.Instance.BuySubscription(RuntimeData.subscriptionPlans[0], id => Debug.Log("Subscribed: " + id)));
-                return "wait 2";
-            };
-            Func<string> paid = () =>
-            {
-                // The test's own call: the billing side records the payment.
-                server.Server.SetMember("rider@example.com", true);
-                return "wait 0.1";
-            };
-            var output = Script.Run(Home().Concat(new object[] { buy, "show IAPManager", "click IAPManager/Payment/btnClose", "wait 2", Popup, Ok,
-                "wait 0.5", buy, paid, "click IAPManager/Payment/btnClose", "wait 2", Popup, Ok, "wait 0.5",
-                "click TemplateScreen/btnOption", "wait 1", "show Canvas/OptionScreen/btnGiftCode" }).ToArray());
+            const string Locked = "click Canvas/MapTrainingScreen/Canvas/scroll/content/CourseItem[1]/btnClick";
+            // A course of the subscription: the gate offers it, the payment page takes no payment.
+            var unpaid = Player.Run(Steps(Home(), "click Canvas/HomeScreen/btnTraining", "wait 3", Locked, "wait 1", Popup,
+                "click PopupManager/container/PopupYesNo(Clone)/buttonYes", "wait 2", "show IAPManager", "click IAPManager/Payment/btnClose",
+                "wait 2", Popup));
 
-            Assert.Contains("Title  \"お支払い\"", Shown(output, "IAPManager"));
-            Assert.Contains("お支払いを確認できませんでした。", output);
-            Assert.Contains("Subscription check: member False, premium False", output);
-            Assert.Contains("サブスクリプションの購入が完了しました。", output);
-            Assert.Contains("Subscription check: member True, premium True", output);
-            Assert.Contains("Subscribed: ", output);
-            Assert.Contains("btnGiftCode  [button, off]", output);
+            // The test's own call: the billing side records the payment. The gate then lets the course open, and
+            // the subscription can be cancelled in the options.
+            server.Server.SetMember("rider@example.com", true);
+            Player.FreshData();
+            var member = Player.Run(Steps(Home(), "click Canvas/HomeScreen/btnTraining", "wait 3", Locked, "wait 1", Popup,
+                "click TemplateScreen/btnOption", "wait 1", "show Canvas/OptionScreen/btnGiftCode", "click Canvas/OptionScreen/btnCancelSubsciption",
+                "wait 0.5", Yes, "wait 2", Popup));
+
+            Assert.Contains("サブスクリプション購入により、全てのコースのライドが可能となります。購入しますか？", Shown(unpaid, "PopupManager/container"));
+            Assert.Contains("Title  \"お支払い\"", Shown(unpaid, "IAPManager"));
+            Assert.Contains("Subscription check: member False, premium False", unpaid);
+            Assert.Contains("message  \"お支払いを確認できませんでした。\"", Shown(unpaid, "PopupManager/container", 1));
+            Assert.DoesNotContain("サブスクリプション購入により", Shown(member, "PopupManager/container"));
+            Assert.Contains("btnGiftCode  [button, off]", member);
+            Assert.Contains("サブスクリプションを解約しました。", Shown(member, "PopupManager/container", 1));
+            Assert.Contains("Subscription check: member False, premium False", member);
         }
 
         [Fact]
@@ -242,8 +241,10 @@ namespace Program.Tests
                 "show " + R + "mainPanel/_scroll/content/Item", "click " + R + "mainPanel/_scroll/content/Item[0]", "wait 2", "show " + R + "PlayerInfo",
                 "click " + R + "PlayerInfo/btnBack", "wait 0.5", "click " + R + "mainPanel/btnBack", "wait 0.5", "show Canvas"));
 
+            // Places 1 to 3 show their medal instead of the number.
             var mine = Shown(output, R + "mainPanel/MyRank");
-            Assert.Contains("txtPosition  \"2\"", mine);
+            Assert.Contains("imgRankIndex  [image: rank_index", mine);
+            Assert.Contains("txtNickname  \"はなこ\"", mine);
             Assert.Contains("txtScore  \"800\"", mine);
             Assert.Contains("txtNickname  \"たろう\"", Shown(output, R + "mainPanel/_scroll/content/Item"));
             Assert.Contains("txtIntroduction  \"よろしくお願いします\"", Shown(output, R + "PlayerInfo"));
