@@ -9,8 +9,9 @@ namespace Scenes
     /// (BottomHomeManager), and on the home screen the event banner, the event calendar and the daily
     /// mission progress. Each screen is a root under the canvas with a CanvasGroup for the fades.
     /// The screens of later jobs whose classes don't build yet are plain objects that still open:
-    /// profile, garage, player search, ranking and free ride. The connect-device screen is joined by
-    /// Scenes.DeviceScreen; the training, share-ride, event and race screens by Scenes.CourseScreens.
+    /// profile, garage, ranking and free ride. The connect-device screen is joined by Scenes.DeviceScreen;
+    /// the training, share-ride, event and race screens by Scenes.CourseScreens; the mail, friend, request
+    /// and player-search screens by Scenes.SocialScreens.
     /// </summary>
     public static class HomeScene
     {
@@ -54,7 +55,8 @@ namespace Scenes
             Refs.Set(screenManager, "mailScreen", mail);
             Refs.Set(screenManager, "friendScreen", friend);
             Refs.Set(screenManager, "requestFriendScreen", requestFriend);
-            Refs.Set(screenManager, "searchPlayerScreen", Refs.Screen("SearchPlayerScreen", canvas));
+            var searchPlayer = Refs.Set(screenManager, "searchPlayerScreen", Refs.Screen("SearchPlayerScreen", canvas));
+            SocialScreens.Join(mail, friend, requestFriend, searchPlayer);
             Refs.Set(screenManager, "checkDataScreen", checkData);
             Refs.Set(screenManager, "optionScreen", option);
             Refs.Set(screenManager, "license", license);
@@ -255,7 +257,7 @@ namespace Scenes
         }
 
         /// <summary>A scroll list whose rows are copies of an inactive template row of type T.</summary>
-        static UIScrollBase List<T>(string name, Transform parent) where T : UIScrollItemBase
+        internal static UIScrollBase List<T>(string name, Transform parent) where T : UIScrollItemBase
         {
             var scroll = Scenes.Build.Object<UIScrollBase>(name, parent);
             var content = Scenes.Build.Object("content", scroll.transform);
