@@ -106,17 +106,17 @@ namespace Program.Tests
                 Scenes.Build.Object<Zenject.SceneContext>("SceneContext");
                 Scenes.Build.CameraAndEvents();
                 Scenes.Build.Object<DownloadImageManager>("DownloadImageManager");
-                Scenes.Screens.Ranking(Scenes.Build.Canvas(), () => { }).SetActive(true);
+                Scenes.Build.Object<MasterLoaded>("Loader").Screen = Scenes.Screens.Ranking(Scenes.Build.Canvas(), () => { });
             }, "wait 2", "show Canvas/RankingScreen/mainPanel");
 
-            // Scores 1200, 800 and 300: たろう, はなこ, じろう, then blank places up to 50.
+            // Scores 1200, 800 and 300: たろう, はなこ, じろう with the medals of places 1 to 3, then blank places up to 50.
             var names = Regex.Matches(output, "txtNickname  \"(.*?)\"").Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(new[] { "たろう", "はなこ", "じろう", "-" }, names.Take(4));
-            Assert.Equal(new[] { "1", "2", "3", "-" }, Regex.Matches(output, "txtPosition  \"(.*?)\"").Select(m => m.Groups[1].Value).Take(4));
+            Assert.Equal(new[] { "rank_index_1", "rank_index_2", "rank_index_3" }, Regex.Matches(output, @"imgRankIndex  \[image: (\w+)\]").Select(m => m.Groups[1].Value).Take(3));
+            Assert.Equal(new[] { "1,200", "800", "300", "-" }, Regex.Matches(output, "txtScore  \"(.*?)\"").Select(m => m.Groups[1].Value).Take(4));
             Assert.Equal(50, Regex.Matches(output, @"\n      Item").Count);
-            Assert.Contains("txtScore  \"1,200\"", output);
             var mine = output.Substring(output.IndexOf("\n  MyRank"));
-            Assert.Contains("txtPosition  \"2\"", mine);
+            Assert.Contains("imgRankIndex  [image: rank_index_2]", mine);
             Assert.Contains("txtNickname  \"はなこ\"", mine);
         }
 
