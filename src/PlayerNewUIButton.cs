@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Util.GameJsonData;
 
 public class PlayerNewUIButton : MonoBehaviour, ISelectHandler, IDeselectHandler
 {

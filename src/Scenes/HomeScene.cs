@@ -41,9 +41,8 @@ namespace Scenes
             var checkData = Refs.Screen<DetailDataController>("CheckDataScreen", canvas).gameObject;
             var option = Option(canvas, screenManager);
             var license = Refs.Screen<LicenseControl>("LicenseScreen", canvas).gameObject;
-            // The password change is the title part's (TitleScene.ChangePassword); a plain screen until that is there.
-            var changePassword = typeof(TitleScene).GetMethod("ChangePassword")?.Invoke(null, new object[] { canvas }) is Component password
-                ? password.gameObject : Refs.Screen("ChangePasswordScreen", canvas);
+            // The password change is the title part's.
+            var changePassword = TitleScene.ChangePassword(canvas).gameObject;
             var mission = Screens.Mission(canvas);
             var store = Screens.Store(canvas);
             var template = Template(canvas, screenManager);

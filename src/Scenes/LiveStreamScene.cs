@@ -28,7 +28,7 @@ namespace Scenes
             B.CameraAndEvents();
             B.Object<DownloadImageManager>("DownloadImageManager");
             // The purchase popup's yes goes through IAPManager (its class comes with the store's job).
-            Refs.Add(B.Object("IAPManager"), "IAPManager");
+            B.Object<IAPManager>("IAPManager");
             // VR spectating goes on into the ride scene, which reads the trainer through BLEManager (the home scene's
             // device screen makes it too; PlayerManager comes with the first scene).
             if (Object.FindObjectOfType<BLEManager>() == null)
@@ -228,7 +228,7 @@ namespace Scenes
         {
             var chat = B.Object<LivechatManager>("LiveChat", parent);
             var line = B.Object("ChatMessage", templates);
-            var item = Refs.Add(line, "UIItemLiveChat");
+            var item = line.AddComponent<UIItemLiveChat>();
             B.Set(item, "txtMessage", B.Text("txtMessage", line.transform), "Avatar", B.Object<Image>("Avatar", line.transform));
             B.Set(chat, "TextsBox", B.Object("Messages", chat.transform), "MessagePrefab", line, "MaxMessage", 30f);
             return chat;

@@ -13,31 +13,13 @@ namespace Scenes
     {
         public static int Main(string[] args)
         {
+            if (args.Length > 1 && args[0] == "example")
+            {
+                return Examples.Run(args[1], args[2..]);
+            }
+
             Register();
             return Engine.Run(args);
-        }
-
-        /// <summary>
-        /// Registers a scene whose builder file may still be on the README's not-built list: the scene is there
-        /// once its builder builds.
-        /// </summary>
-        static void RegisterBuilt(string scene, int buildIndex, string name = null)
-        {
-            var builder = typeof(GameMain).Assembly.GetType("Scenes." + scene);
-            if (builder != null)
-            {
-                Engine.RegisterScene(name ?? scene, buildIndex, (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), builder.GetMethod("Build")));
-            }
-        }
-
-        /// <summary>
-        /// The ride scene, under its name and its older name "Game", with its prefabs, once its builder builds.
-        /// </summary>
-        static void RegisterRide()
-        {
-            RegisterBuilt("GameScene", 4);
-            RegisterBuilt("GameScene", 4, "Game");
-            typeof(GameMain).Assembly.GetType("Scenes.GameScene")?.GetMethod("Register").Invoke(null, null);
         }
 
         public static void Register()
@@ -46,12 +28,14 @@ namespace Scenes
             Engine.RegisterScene("Register", 1, Scenes.Register.Build);
             Engine.RegisterScene("TopScene", 2, TopScene.Build);
             Popups.Register();
-            RegisterBuilt("HomeScene", 3);
-            RegisterRide();
-            CharacterAssets.Register();
+            Engine.RegisterScene("HomeScene", 3, HomeScene.Build);
 
-            // The livestream scene, once its builder builds.
-            RegisterBuilt("LiveStreamScene", 5);
+            // The ride scene, under its name and its older name "Game", with its prefabs.
+            Engine.RegisterScene("Game", 4, GameScene.Build);
+            Engine.RegisterScene("GameScene", 4, GameScene.Build);
+            GameScene.Register();
+            CharacterAssets.Register();
+            Engine.RegisterScene("LiveStreamScene", 5, LiveStreamScene.Build);
 
             Engine.RegisterPrefab(ProjectContext.ResourcePath, () =>
             {

@@ -1,5 +1,5 @@
-using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine;
 
 namespace Scenes
 {
@@ -9,10 +9,9 @@ namespace Scenes
     /// and received requests, back), its request badge and rows with their icons; the request list's rows and
     /// the request detail, whose Yes and No buttons are the request screen's own (accept and deny) and whose OK
     /// and × close it; and the player search (SearchPlayerScreen: keyword field, search button, "nobody found"
-    /// text and rows of players with their rank), whose parts are in SocialScreens.Parts.cs, which builds once
-    /// the search screen's classes build; until then the search screen stays as the home scene made it.
+    /// text and rows of players with their rank).
     /// </summary>
-    public static partial class SocialScreens
+    public static class SocialScreens
     {
         public static void Join(GameObject mail, GameObject friend, GameObject requestFriend, GameObject searchPlayer)
         {
@@ -21,8 +20,6 @@ namespace Scenes
             RequestFriend(requestFriend);
             JoinSearch(searchPlayer);
         }
-
-        static partial void JoinSearch(GameObject screen);
 
         static void Mail(GameObject screen)
         {
@@ -72,6 +69,33 @@ namespace Scenes
             var no = Refs.Set(request, "btnNo", Refs.Set(detail, "btnNo", Refs.Button("btnNo", d, "拒否", false)));
             ok.onClick.AddListener(() => detail.gameObject.SetActive(false));
             Refs.Button("btnClose", d, "×").onClick.AddListener(() => detail.gameObject.SetActive(false));
+        }
+
+        /// <summary>
+        /// The player search: the keyword field and its button, the "nobody found" text, and the list of players
+        /// (rows from the inactive template "Item": number, icon, nickname and rank icon). The rows are the plain
+        /// kind: none of the share-ride lobby's marks, so their highlight masks are left empty.
+        /// </summary>
+        static void JoinSearch(GameObject screen)
+        {
+            var search = screen.AddComponent<SearchPlayerScreen>();
+            var t = screen.transform;
+            Refs.Set(search, "searchBox", Build.Input("searchBox", t));
+            Refs.Set(search, "btnSearch", Refs.Button("btnSearch", t, "検索"));
+            Refs.Set(search, "NoneText", Refs.Text("NoneText", t, "該当するプレイヤーがいません。", false).gameObject);
+            Refs.Set(search, "scroll", HomeScene.List<UIItemListPlayer>("scroll", t));
+            Refs.Button("btnBack", t, "戻る").onClick.AddListener(search.Close);
+
+            var row = t.Find("scroll/Item").GetComponent<UIItemListPlayer>();
+            var r = row.transform;
+            Refs.Set(row, "Index", Refs.Text("Index", r));
+            Refs.Set(row, "Avatar", Build.Object<Image>("Avatar", r));
+            Refs.Set(row, "Nickname", Refs.Text("Nickname", r));
+            Refs.Set(row, "BG", row.GetComponent<Image>());
+            Refs.Set(row, "spriteRank", Build.Object<Image>("spriteRank", r, false).gameObject);
+            var none = Build.Object("None");
+            Object.DestroyImmediate(none);
+            Refs.Set(row, "highlightHostMask", none);
         }
     }
 }

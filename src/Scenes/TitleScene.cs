@@ -62,12 +62,12 @@ namespace Scenes
             var version = B.Object<Text>("ShowVersionText", canvas);
             version.gameObject.AddComponent<ShowVersionText>();
 
-            B.Set(B.Add(screen, "StartScreen"),
+            B.Set(screen.AddComponent<StartScreen>(),
                 "rememberMePanel", remember.gameObject, "notRememberMePanel", notRemember.gameObject, "loginPanel", login,
                 "loading", loading, "updatePanel", update, "btnLogin", btnToLogin, "btnStart", btnStart,
                 "btnChangeAccount", btnChangeAccount, "txtNickName", txtNickName, "txtapplicationVersion", version,
                 "imgIcon", imgIcon, "titleBG", titleBG);
-            var loginScreen = B.Set(B.Add(screen, "LoginScreen"),
+            var loginScreen = B.Set(screen.AddComponent<LoginScreen>(),
                 "btnLogin", btnLogin, "btnResetPassword", btnResetPassword, "btnRegister", btnRegister,
                 "Twitter", twitter, "Facebook", facebook, "Google", google, "WebviewObj", webview,
                 "inputUserID", inputUserID, "inputPassword", inputPassword, "loading", loading,
@@ -88,8 +88,8 @@ namespace Scenes
             sound.voiceAudioMixerGroup = new UnityEngine.Audio.AudioMixerGroup { audioMixer = new UnityEngine.Audio.AudioMixer() };
             sound.updateSound = B.Empty<UpdateSound>();
             B.Object<UIPopupManager>("PopupManager");
-            B.Add(B.Object("RoomManager"), "jp.co.galvivio.Application.RoomManagement.RoomManager");
-            B.Add(B.Object("DownloadImageManager"), "DownloadImageManager");
+            B.Object<jp.co.galvivio.Application.RoomManagement.RoomManager>("RoomManager");
+            B.Object<DownloadImageManager>("DownloadImageManager");
         }
 
         /// <summary>The password reset: e-mail, then the mail's token, then the new password twice.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the game's REST server and its asset host: top images and ads, image upload, live, Vimeo list, sound list,
-// app version, server time, and the files under /assets (course data, asset bundles, music, images).
+// app version, server time, the API example's to-dos, and the files under /assets (course data, asset bundles, music, images).
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.StaticFiles;
 
@@ -55,6 +55,10 @@ namespace StandIn.Server
 
             s.Get("api/server-time", c => Results.Text(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString()), auth: false);
             s.Get("api/health", c => new JsonObject { ["status"] = "ok" }, auth: false);
+
+            // The to-do list that the API example (src/Api/Examples) reads: one to-do by id, or all of them.
+            s.Get("todos/{id:int}", c => c.State.List("todos").Objects().FirstOrDefault(t => t.Int("id") == c.Route("id"))?.Copy()
+                ?? throw new ApiError(404, "Not Found: todo " + c.Route("id")), auth: false);
 
             // The asset host: files of the assets folder, e.g. /assets/courses/3.json, /assets/music/1.mp3,
             // /assets/AssetBundle/MAC/<hash>/<version>.bundle, /assets/<hash>/catalog.json.

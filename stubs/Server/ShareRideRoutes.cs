@@ -84,6 +84,10 @@ namespace StandIn.Server
                 return new JsonObject { ["id"] = ride.Int("id"), ["type"] = c.Body.Str("type") ?? "voice" };
             });
 
+            // The voice room that was made for a share ride, as the room server asks for it before it opens "Room-<id>".
+            s.Get("voice/rooms/{id:int}", c => State.Find(c.State.ShareRides, c.Route("id")) is JsonObject ride && ride["voiceRoom"] is JsonObject room
+                ? new JsonObject { ["id"] = ride.Int("id"), ["type"] = room.Str("type") } : throw new ApiError(404, "ボイスルームがありません"), auth: false);
+
             // The voice demo signs in at the voice host: the same accounts, its token pair in snake case.
             s.Post("voice/api/login", c =>
             {

@@ -49,7 +49,7 @@ namespace Program.Tests
             Assert.Contains("overviewText  \"今日の夕方に開かれるイベント\"", output);
             Assert.Contains("LoadCourseData", output);
             Assert.Contains("CONNECT EVENT ROOM SUCCESS!", output);
-            Assert.Contains("Scene 'GameScene' couldn't be loaded", output);
+            Assert.Contains("scene: GameScene", output);
             Assert.True(File.Exists(Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_DATA"), "Courses", "Datas", "7.json")));
         }
 
@@ -80,7 +80,7 @@ namespace Program.Tests
             Assert.Contains("toggle  [x]", output);
             Assert.True(File.Exists(Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_DATA"), "Courses", "Videos", "81_通常_1080p.mp4")));
             Assert.Contains("Join training room TRAINING_81_1", output);
-            Assert.Contains("Scene 'GameScene' couldn't be loaded", output);
+            Assert.Contains("scene: GameScene", output);
         }
 
         [Fact]
@@ -120,7 +120,7 @@ namespace Program.Tests
             Assert.Contains("LOBBY CONNECTED: SHARE_RIDE_LOBBY_2", output);
             Assert.Contains("txtListPlayer  \"参加者 1/5\"", output);
             Assert.Contains("Text  \"解除\"", output);
-            Assert.Contains("Scene 'GameScene' couldn't be loaded", output);
+            Assert.Contains("scene: GameScene", output);
         }
     }
 

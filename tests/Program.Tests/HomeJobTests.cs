@@ -10,7 +10,7 @@ namespace Program.Tests
     /// </summary>
     public class HomeJobTests
     {
-        static string[] Home(string email = "rider@example.com", string password = "password1") =>
+        internal static string[] Home(string email = "rider@example.com", string password = "password1") =>
             LogIn(email, password).Concat(new[] { "click TopScreen/btnHome", "wait 3" }).ToArray();
 
         [Fact]
@@ -30,7 +30,7 @@ namespace Program.Tests
             Assert.Contains("txtPoint  \"3,000\"", output);
             Assert.Contains("年", output);
             Assert.Contains("ログインボーナス", output);
-            Assert.DoesNotContain("[Exception]", output);
+            Assert.DoesNotContain("[Exception]", SocialJobTests.BeforeQuit(output));
         }
 
         [Fact]

@@ -9,7 +9,10 @@ namespace Program.Tests
     /// <summary>Runs the program's own start with a command script, as a user would, and returns what it printed.</summary>
     public static class Player
     {
-        public static string Run(params string[] commands)
+        public static string Run(params string[] commands) => RunWith(new string[0], commands);
+
+        /// <summary>The same, with the start's arguments before the script (<c>example ApiExample</c>).</summary>
+        public static string RunWith(string[] args, params string[] commands)
         {
             var script = Path.GetTempFileName();
             File.WriteAllLines(script, commands);
@@ -18,7 +21,7 @@ namespace Program.Tests
             Console.SetOut(output);
             try
             {
-                Scenes.GameMain.Main(new[] { script });
+                Scenes.GameMain.Main([.. args, script]);
             }
             finally
             {

@@ -6,6 +6,7 @@ using Networking;
 using UnityEngine;
 using Xunit;
 using static Program.Tests.TopSceneJobTests;
+using static Program.Tests.HomeJobTests;
 
 namespace Program.Tests
 {
@@ -19,12 +20,6 @@ namespace Program.Tests
         const string Ok = "click PopupManager/container/PopupOnlyOK(Clone)/buttonYes";
         const string Yes = "click PopupYesNo(Clone)/buttonYes";
         const string Popup = "show PopupManager/container";
-
-        static string[] Home(string email = "rider@example.com", string password = "password1") =>
-            LogIn(email, password).Concat(new[] { "click TopScreen/btnHome", "wait 3" }).ToArray();
-
-        /// <summary>What the run printed before it quit (the Bluetooth layer's close at the end is not the screens').</summary>
-        static string BeforeQuit(string output) => output.Split("\n> quit")[0];
 
         /// <summary>The text a show command printed, up to the next command.</summary>
         static string Shown(string output, string path, int nth = 0) =>
@@ -55,7 +50,7 @@ namespace Program.Tests
             Assert.Contains("txtQrCodePanel  \"ID : 1\"", output);
             Assert.Contains(server.Log, line => line.Contains("user 1 uploaded") && line.Contains("Test1.jpg"));
             Assert.Contains("txtNickname  \"タロウ\"", Shown(output, "Canvas/PlayerDetailScreen", 1));
-            Assert.DoesNotContain("[Exception]", BeforeQuit(output));
+            Assert.DoesNotContain("[Exception]", SocialJobTests.BeforeQuit(output));
 
             server.Login().GetAwaiter().GetResult();
             var info = RuntimeData.user.info;
@@ -111,7 +106,7 @@ namespace Program.Tests
             Assert.Contains("Change Bicycle Successfully", output);
             Assert.DoesNotContain("NewBadge", Shown(output, G + "m_main", 1));
             Assert.Contains("m_txtAmount  \"x2\"", Shown(output, G + "m_item"));
-            Assert.DoesNotContain("[Exception]", BeforeQuit(output));
+            Assert.DoesNotContain("[Exception]", SocialJobTests.BeforeQuit(output));
 
             server.Login().GetAwaiter().GetResult();
             Assert.Equal(2, RuntimeData.user.info.garage.useBicycleId);
@@ -151,7 +146,7 @@ namespace Program.Tests
             Assert.Contains("入力されたコードが正しくありません。", output);
             Assert.Contains("有効なサブスクリプションがありません。", output);
             Assert.Contains("Subscription check: member False, premium False", output);
-            Assert.DoesNotContain("[Exception]", BeforeQuit(output));
+            Assert.DoesNotContain("[Exception]", SocialJobTests.BeforeQuit(output));
 
             server.Login().GetAwaiter().GetResult();
             Assert.Equal(3000 - 400 - 100, RuntimeData.user.info.point);
@@ -224,7 +219,7 @@ namespace Program.Tests
             Assert.Contains("\"3,050\"", Shown(output, "TemplateScreen"));
             Assert.Contains("\"3,150\"", Shown(output, "TemplateScreen", 1));
             Assert.Contains("btnClaimAllReward  [button, off]", Shown(output, M, 1));
-            Assert.DoesNotContain("[Exception]", BeforeQuit(output));
+            Assert.DoesNotContain("[Exception]", SocialJobTests.BeforeQuit(output));
 
             server.Login().GetAwaiter().GetResult();
             Assert.Equal(3150, RuntimeData.user.info.point);
@@ -249,7 +244,7 @@ namespace Program.Tests
             Assert.Contains("txtNickname  \"たろう\"", Shown(output, R + "mainPanel/_scroll/content/Item"));
             Assert.Contains("txtIntroduction  \"よろしくお願いします\"", Shown(output, R + "PlayerInfo"));
             Assert.DoesNotContain("\n  RankingScreen", Shown(output, "Canvas"));
-            Assert.DoesNotContain("[Exception]", BeforeQuit(output));
+            Assert.DoesNotContain("[Exception]", SocialJobTests.BeforeQuit(output));
 
             // The ranking points the rank icons stand for.
             server.Login().GetAwaiter().GetResult();

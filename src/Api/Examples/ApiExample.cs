@@ -7,7 +7,7 @@ namespace Networking.Examples
 {
     // https://docs.unity3d.com/2017.3/Documentation/Manual/JSONSerialization.html
     [System.Serializable]
-    [Url("https://jsonplaceholder.typicode.com/todos/22")] // URL TEST FOR GET
+    [Path("todos/22")] // PATH ON THE CONFIG'S DOMAIN, TEST FOR GET
     public class GetTodoRequest : RequestBase<GetTodoRequest.PostObject, GetTodoRequest.ResponseObject>, IRequest
     {
         /// <summary>
@@ -51,10 +51,10 @@ namespace Networking.Examples
             // URLS TESTS //
 
             // STRING URL TEST FOR GET
-            var urlGet = "https://jsonplaceholder.typicode.com/todos/100";
+            var urlGet = Api.Config.Domain + "todos/100";
 
             // STRING FORMAT URL TEST FOR GET
-            var urlFormatParams = "https://jsonplaceholder.typicode.com/{0}/{1}";
+            var urlFormatParams = Api.Config.Domain + "{0}/{1}";
 
             //REQUESTS TESTS //
 

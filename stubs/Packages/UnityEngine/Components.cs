@@ -219,6 +219,7 @@ namespace UnityEngine
         public float range { get; set; } = 10f;
         public LightShadows shadows { get; set; }
         public float shadowStrength { get; set; } = 1f;
+        public int shadowCustomResolution { get; set; } = -1;
     }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }

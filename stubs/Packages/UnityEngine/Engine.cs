@@ -37,6 +37,7 @@ namespace UnityEngine.Host
         const int FillDepth = 3;
 
         static readonly Dictionary<string, (int index, Action build)> sceneBuilders = new Dictionary<string, (int, Action)>();
+        static readonly Dictionary<int, string> sceneAtIndex = new Dictionary<int, string>();
         static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>();
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
@@ -71,7 +72,12 @@ namespace UnityEngine.Host
 
         // ---- registries ----
 
-        public static void RegisterScene(string name, int buildIndex, Action build) => sceneBuilders[name] = (buildIndex, build);
+        /// <summary>A scene by name and build index; a build index holds the scene registered last at it.</summary>
+        public static void RegisterScene(string name, int buildIndex, Action build)
+        {
+            sceneBuilders[name] = (buildIndex, build);
+            sceneAtIndex[buildIndex] = name;
+        }
         public static void RegisterPrefab(string path, Func<GameObject> build)
         {
             prefabBuilders[path] = build;
@@ -96,7 +102,7 @@ namespace UnityEngine.Host
         static readonly Dictionary<string, Func<string, Object>> assetBuilders = new Dictionary<string, Func<string, Object>>();
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         internal static bool HasScene(string name) => sceneBuilders.ContainsKey(name);
-        internal static string SceneName(int index) => sceneBuilders.FirstOrDefault(kv => kv.Value.index == index).Key;
+        internal static string SceneName(int index) => sceneAtIndex.TryGetValue(index, out var name) ? name : null;
         internal static int SceneIndex(string name) => sceneBuilders.TryGetValue(name, out var e) ? e.index : -1;
         internal static int SceneCountInBuild => sceneBuilders.Count;
 

@@ -100,12 +100,15 @@ namespace Colyseus.Server
         }
 
         /// <summary>The game's setting of the asset host (assetDomain of StreamingAssets/ApiConfig.json).</summary>
-        internal static string AssetHostSetting()
+        internal static string AssetHostSetting() => Setting("ApiConfig.json", "assetDomain");
+
+        /// <summary>A value of one of the game's settings files in StreamingAssets; "" when there is none.</summary>
+        internal static string Setting(string file, string key)
         {
             try
             {
-                var path = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "ApiConfig.json");
-                return File.Exists(path) ? (string)JObject.Parse(File.ReadAllText(path))["assetDomain"] ?? "" : "";
+                var path = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", file);
+                return File.Exists(path) ? (string)JObject.Parse(File.ReadAllText(path))[key] ?? "" : "";
             }
             catch (Exception)
             {

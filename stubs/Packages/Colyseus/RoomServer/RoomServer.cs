@@ -1,7 +1,7 @@
 // Stand-in for the game's Colyseus room server, in process: matchmaking (join, create, join-or-create, join by
 // id), one thread that runs every room's handlers and a 10 Hz tick, and the sending of each room's state changes
 // after every step. The room a name opens: WORLDROOM, LIVE_CHAT_ROOM (one per liveId), SHARE_RIDE_LOBBY_<id>,
-// VOICE_<name>; any other name is a game room.
+// VOICE_<name> and Room-<id> (a voice room that the voice host made); any other name is a game room.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -44,6 +44,34 @@ namespace Colyseus.Server
         {
             get => assetHost ?? (assetHost = RideCourse.AssetHostSetting());
             set => assetHost = value;
+        }
+
+        static string voiceRoomsHost;
+
+        /// <summary>
+        /// The voice host's rooms ({host}/<id>): a voice room made there is "Room-<id>" here. By default the game's
+        /// setting (roomsUrl in StreamingAssets/VoiceChatConfig.json).
+        /// </summary>
+        public static string VoiceRoomsHost
+        {
+            get => voiceRoomsHost ?? (voiceRoomsHost = RideCourse.Setting("VoiceChatConfig.json", "roomsUrl"));
+            set => voiceRoomsHost = value;
+        }
+
+        static readonly System.Net.Http.HttpClient voiceHost = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+
+        /// <summary>Whether the voice host has made the voice room of that name ("Room-<id>").</summary>
+        static bool MadeByVoiceHost(string name)
+        {
+            if (!name.StartsWith("Room-")) return false;
+            try
+            {
+                return voiceHost.GetAsync(VoiceRoomsHost.TrimEnd('/') + "/" + name.Substring(5)).Result.IsSuccessStatusCode;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         const int TickMilliseconds = 100;
@@ -129,7 +157,7 @@ namespace Colyseus.Server
             name == "WORLDROOM" ? new WorldRoomHandler()
             : name == "LIVE_CHAT_ROOM" ? new ChatRoomHandler()
             : name.StartsWith("SHARE_RIDE_LOBBY_") ? new LobbyRoomHandler()
-            : name.StartsWith("VOICE_") ? new VoiceRoomHandler()
+            : name.StartsWith("VOICE_") || name.StartsWith("Room-") ? new VoiceRoomHandler()
             : (ServerRoom)new GameRoomHandler();
 
         static ServerRoom Find(string name, JObject options) =>
@@ -158,6 +186,9 @@ namespace Colyseus.Server
                 try
                 {
                     ServerRoom room;
+                    // A room is defined by its name: without one there is no room to make.
+                    if (method != JoinMethod.JoinById && string.IsNullOrEmpty(target))
+                        throw new MatchMakeException(4210, "provided room name \"\" not defined");
                     switch (method)
                     {
                         case JoinMethod.JoinById:
@@ -165,7 +196,8 @@ namespace Colyseus.Server
                                 ?? throw new MatchMakeException(4212, $"room \"{target}\" not found");
                             break;
                         case JoinMethod.Join:
-                            room = Find(target, options) ?? throw new MatchMakeException(4212, "no rooms found with provided criteria");
+                            room = Find(target, options) ?? (MadeByVoiceHost(target) ? Create(target, options) : null)
+                                ?? throw new MatchMakeException(4212, "no rooms found with provided criteria");
                             break;
                         case JoinMethod.Create:
                             room = Create(target, options);
