@@ -1,4 +1,5 @@
 using System;
+using jp.co.galvivio.Application.RoomManagement;
 
 /// <summary>
 /// One finished ride as the server keeps it: the player, the course, the totals (time in
@@ -6,7 +7,7 @@ using System;
 /// outfit a ghost of the ride wears. The icon id comes from BaseData.
 /// </summary>
 [Serializable]
-public partial class ResultGame : BaseData
+public class ResultGame : BaseData
 {
     public int id;
     public int userId;
@@ -30,4 +31,22 @@ public partial class ResultGame : BaseData
     public float? bestTime;
     public float? lastBestTime;
     public string createdAt;
+
+    /// <summary>
+    /// Fills the result from a player of the room (who has not finished through the server), with
+    /// the given best time and course.
+    /// </summary>
+    public void SetDataFromPlayer(Player player, int bestTime, int courseId)
+    {
+        userId = (int)player.userId;
+        playerName = player.name;
+        iconId = (int)player.iconId;
+        iconUrl = player.iconUrl;
+        time = player.time;
+        mileages = player.distance;
+        calories = player.calories;
+        ranking = player.rank;
+        this.bestTime = bestTime;
+        this.courseId = courseId;
+    }
 }

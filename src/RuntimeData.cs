@@ -5,9 +5,8 @@ using UnityEngine;
 /// <summary>
 /// State shared by the scenes for the whole run: the logged-in user, the lists the server sent
 /// (cached by the Api calls on success) and the player's choices between scenes.
-/// The part that stands on the screens' and other features' types is in RuntimeData.2.cs.
 /// </summary>
-public static partial class RuntimeData
+public static class RuntimeData
 {
     /// <summary>
     /// The logged-in user with the token pair and profile; null before login and after logout.
@@ -99,4 +98,9 @@ public static partial class RuntimeData
     /// </summary>
     public static List<VimeoVideo> ArchiveVideos = new List<VimeoVideo>();
     public static List<string> ArchiveThumbnail = new List<string>();
+
+    /// <summary>
+    /// The ghosts of the ride, ranked on the result screen.
+    /// </summary>
+    public static List<GhostInfo> ghostRankingList = new List<GhostInfo>();
 }

@@ -29,6 +29,7 @@ public class TrainingCourseDetail : MonoBehaviour
 
     private MapTrainningScreen trainingScreenCache;
     private ItemDataBase selectedGhost;
+    private Course course;
     private bool isSetUp;
 
     /// <summary>
@@ -69,6 +70,7 @@ public class TrainingCourseDetail : MonoBehaviour
 
     public void InitCourseDetail(Course course)
     {
+        this.course = course;
         txtCourseName.text = course.name ?? "";
         txtOverview.text = course.overview ?? "";
         txtDistance.text = MyUtils.FormatCourseLength(course.totalDistance);
@@ -198,6 +200,8 @@ public class TrainingCourseDetail : MonoBehaviour
             RuntimeData.GhostInfo = GhostResult(selectedGhost);
         }
 
+        // The ride scene shows the focused course's name and overview.
+        RuntimeData.curentFocusCourse = course;
         FileUtils.WriteFileByPath(string.Format(StringManager.VIDEO_DATA_PATH, Application.persistentDataPath, courseInfo.ID), JsonUtility.ToJson(courseInfo));
 
         RuntimeData.user.type = ClientType.PLAYER;
@@ -207,6 +211,11 @@ public class TrainingCourseDetail : MonoBehaviour
             { "userId", RuntimeData.user.info.userId },
             { "clientType", "PLAYER" }
         };
+        if (withGhost)
+        {
+            // The room rides the ghost at the pace of its time; the result screen drops the suffix again.
+            options["ghosts"] = new[] { new Dictionary<string, object> { { "name", RuntimeData.GhostInfo.playerName + "のゴースト" }, { "time", RuntimeData.GhostInfo.time } } };
+        }
         // One training room per rider and course.
         var roomName = $"TRAINING_{courseInfo.ID}_{RuntimeData.user.info.userId}";
         Debug.Log("Join training room " + roomName);

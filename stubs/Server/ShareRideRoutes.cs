@@ -84,6 +84,10 @@ namespace StandIn.Server
                 return new JsonObject { ["id"] = ride.Int("id"), ["type"] = c.Body.Str("type") ?? "voice" };
             });
 
+            // The room server's look-up of a share ride's course (its game room SHARE_RIDE_<id> is named after the ride).
+            s.Get("assets/share-rides/{id:int}.json", c => State.Find(c.State.ShareRides, c.Route("id")) is JsonObject ride
+                ? new JsonObject { ["id"] = ride.Int("id"), ["courseId"] = ride.Int("courseId") } : throw new ApiError(404, "シェアライドが見つかりません"), auth: false);
+
             // The voice room that was made for a share ride, as the room server asks for it before it opens "Room-<id>".
             s.Get("voice/rooms/{id:int}", c => State.Find(c.State.ShareRides, c.Route("id")) is JsonObject ride && ride["voiceRoom"] is JsonObject room
                 ? new JsonObject { ["id"] = ride.Int("id"), ["type"] = room.Str("type") } : throw new ApiError(404, "ボイスルームがありません"), auth: false);

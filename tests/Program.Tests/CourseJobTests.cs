@@ -80,6 +80,9 @@ namespace Program.Tests
             Assert.Contains("toggle  [x]", output);
             Assert.True(File.Exists(Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_DATA"), "Courses", "Videos", "81_通常_1080p.mp4")));
             Assert.Contains("Join training room TRAINING_81_1", output);
+            // The chosen ghost rides in the room beside the rider.
+            Assert.Contains("GameRoom OnAddPlayer: Pro Aのゴースト", output);
+            Assert.Contains("CreateAllPlayer: 2", output);
             Assert.Contains("scene: GameScene", output);
         }
 
@@ -120,6 +123,8 @@ namespace Program.Tests
             Assert.Contains("LOBBY CONNECTED: SHARE_RIDE_LOBBY_2", output);
             Assert.Contains("txtListPlayer  \"参加者 1/5\"", output);
             Assert.Contains("Text  \"解除\"", output);
+            // The ride's room knows the course of the share ride, so the ride begins.
+            Assert.Contains("CreateAllPlayer: 1", output);
             Assert.Contains("scene: GameScene", output);
         }
     }

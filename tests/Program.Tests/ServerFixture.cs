@@ -9,7 +9,7 @@ using UnityEngine.Host;
 namespace Program.Tests
 {
     /// <summary>
-    /// The stand-in server started in-process on a free loopback port, with the game's Api config pointed at it and
+    /// The stand-in server started in-process on a free loopback port, with the game's Api config and the room server pointed at it and
     /// nobody logged in. Dispose stops it and puts the config back. Use: <c>using var server = new ServerFixture();</c>
     /// The Api calls are awaited off the player loop (the UniTask stand-in's timer runs their waits), so a player that
     /// an earlier test left running must have stopped first: its loop would take the waits and drop them on quitting.
@@ -29,6 +29,9 @@ namespace Program.Tests
             if (!SpinWait.SpinUntil(() => !Engine.IsRunning, 10000)) throw new InvalidOperationException("a player is still running");
             Server = StandInServer.Start(0, line => { lock (log) log.Add(line); });
             Api.Config = new ApiConfig { Domain = Server.Url };
+            // The room server's hosts too: the courses (and share rides' courses) and the voice rooms.
+            Colyseus.Server.RoomServer.AssetHost = Server.Url + "assets";
+            Colyseus.Server.RoomServer.VoiceRoomsHost = Server.Url + "voice/rooms";
             RuntimeData.user = null;
         }
 
@@ -42,6 +45,8 @@ namespace Program.Tests
         public void Dispose()
         {
             Api.Config = previous;
+            Colyseus.Server.RoomServer.AssetHost = null;
+            Colyseus.Server.RoomServer.VoiceRoomsHost = null;
             RuntimeData.user = null;
             Server.Dispose();
         }

@@ -1,6 +1,7 @@
 // Stand-in for the game's Colyseus room server: the game room (RACE_<course>, EVENT_<course>, TRAINING_<course>_<user>,
 // SHARE_RIDE_<ride>, VR_<course>, ...). The course is the one of the join option "courseId", else the one the room's
-// name begins with (a share ride's name holds the ride's id, so its course comes from the option); the room loads it
+// name begins with (a share ride's name holds the ride's id: its course comes from the option or from the ride that
+// the host keeps, {asset host}/share-rides/<id>.json); the room loads it
 // from the asset host (RideCourse) and sends its route as gameData (empty until then). Players and spectators are
 // added to the state from the join options (clientType SPECTATOR makes a spectator); the option "ghosts" ([{name,
 // time (ms to ride the course), iconUrl}]) adds a ghost rider per entry, owned by the joining user, that rides the
@@ -61,6 +62,13 @@ namespace Colyseus.Server
                 .Set("waitingTime", Math.Round(RoomServer.GameStartDelaySeconds * 1000.0))
                 .Set("spectators", spectators = StateNode.Map());
             LoadCourse();
+            if (courseId == 0 && mode == "SHARE_RIDE")
+                RideCourse.ShareRideCourse(int.Parse(match.Groups[2].Value)).ContinueWith(t => RoomServer.Post(() =>
+                {
+                    if (courseId != 0 || t.Result == 0) return;
+                    courseId = t.Result;
+                    LoadCourse();
+                }));
         }
 
         /// <summary>Loads the room's course once its id is known; its route becomes the gameData.</summary>

@@ -99,6 +99,21 @@ namespace Colyseus.Server
             }
         }
 
+        /// <summary>The course of a share ride, as the host keeps it ({host}/share-rides/<id>.json); 0 when it can't be had.</summary>
+        public static async Task<int> ShareRideCourse(int rideId)
+        {
+            var url = RoomServer.AssetHost.TrimEnd('/') + "/share-rides/" + rideId + ".json";
+            try
+            {
+                return (int?)JObject.Parse(await http.GetStringAsync(url))["courseId"] ?? 0;
+            }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogWarning($"room server: no share ride {rideId} at {url}: {e.Message}");
+                return 0;
+            }
+        }
+
         /// <summary>The game's setting of the asset host (assetDomain of StreamingAssets/ApiConfig.json).</summary>
         internal static string AssetHostSetting() => Setting("ApiConfig.json", "assetDomain");
 

@@ -12,7 +12,7 @@ namespace jp.co.galvivio.Application.RoomManagement
     /// Base of the room wrappers: joins a room of the server at EndPoint, lets the subclass register its
     /// handlers on _room right after each join, and sends, leaves and reconnects.
     /// </summary>
-    public abstract partial class RoomBase<TState> where TState : new()
+    public abstract class RoomBase<TState> where TState : new()
     {
         public int defaultTimeoutInSec = 10;
         public int reconnectAttempts = 5;
@@ -161,6 +161,14 @@ namespace jp.co.galvivio.Application.RoomManagement
                     Debug.LogWarning(GetType().Name + " reconnect " + attempt + " failed: " + e.Message);
                 }
             }
+        }
+
+        /// <summary>
+        /// Joins the room a RoomData names, by its id.
+        /// </summary>
+        public async UniTask JoinRoomAsync(RoomData room, Action onSuccess = null, Action<string> onError = null, Dictionary<string, object> options = null)
+        {
+            await JoinRoomByIdAsync(room.roomId, onSuccess, onError, options);
         }
     }
 }
