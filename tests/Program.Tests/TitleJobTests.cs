@@ -133,6 +133,8 @@ namespace Program.Tests
             Assert.Contains("message  \"登録に成功しました！\"", output);
             Assert.Contains("<b>さくら</b>", output);
             Assert.Contains("scene: TopScene", output);
+            // The register scene shows its rider model (the shipped characters hold its avatar).
+            Assert.DoesNotContain("[Exception]", SocialJobTests.BeforeQuit(output));
         }
 
         [Fact]
