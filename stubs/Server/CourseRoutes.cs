@@ -1,5 +1,5 @@
 // Stand-in for the game's REST server: courses, event and race registration, favourites, results, history, ghosts,
-// places, challenges, missions and ranking.
+// places, challenges, missions and ranking; the schedule of events and races that the room server announces.
 using System.Text.Json.Nodes;
 
 namespace StandIn.Server
@@ -11,6 +11,17 @@ namespace StandIn.Server
 
         public static void Map(StandInServer s)
         {
+            // The room server's schedule for the world room: each event and race still to start, with
+            // the notification that announces it (EVENT_OPEN, RACE_OPEN) and the course it names.
+            s.Get("assets/world/schedule.json", c => c.State.Courses.Objects()
+                .Where(x => (x.Int("type") == Event || x.Int("type") == Race) && (J.ParseDate(x.Str("startDate")) ?? DateTime.MinValue) > DateTime.UtcNow)
+                .Select(x => new JsonObject
+                {
+                    ["type"] = x.Int("type") == Event ? "EVENT_OPEN" : "RACE_OPEN",
+                    ["startDate"] = x.Str("startDate"),
+                    ["body"] = new JsonObject { ["id"] = x.Int("id"), ["overview"] = x.Str("overview"), ["mapUrl"] = x.Str("mapUrl"), ["streamVideo"] = x.Str("streamVideo") },
+                }).ToJsonArray(), auth: false);
+
             // ---- courses
 
             s.Get("api/course/count", c => (JsonNode)c.State.Courses.Count);

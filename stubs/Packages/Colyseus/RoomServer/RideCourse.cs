@@ -99,6 +99,22 @@ namespace Colyseus.Server
             }
         }
 
+        /// <summary>The events and races still to start, as the host keeps them ({host}/world/schedule.json: [{type, startDate,
+        /// body}]); none when it can't be had.</summary>
+        public static async Task<JArray> Schedule()
+        {
+            var url = RoomServer.AssetHost.TrimEnd('/') + "/world/schedule.json";
+            try
+            {
+                return JArray.Parse(await http.GetStringAsync(url));
+            }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogWarning($"room server: no schedule at {url}: {e.Message}");
+                return new JArray();
+            }
+        }
+
         /// <summary>The course of a share ride, as the host keeps it ({host}/share-rides/<id>.json); 0 when it can't be had.</summary>
         public static async Task<int> ShareRideCourse(int rideId)
         {

@@ -100,6 +100,12 @@ namespace Colyseus.Server
 
         internal static List<JObject> HeldNotifications => heldNotifications;
 
+        /// <summary>Seconds before an event or race starts that the world room announces it (EVENT_OPEN, RACE_OPEN).</summary>
+        public static double AnnounceSecondsBefore { get; set; } = 300;
+
+        /// <summary>Whether the room is still open (a new run of the player closes every room).</summary>
+        internal static bool IsOpen(ServerRoom room) => rooms.Contains(room);
+
         internal static void Post(Action action)
         {
             lock (gate)

@@ -1,6 +1,11 @@
 // Stand-in for the game's Colyseus room server: the world room (WORLDROOM). It lists the connected players and
 // sends out notifications ("NOTIFICATION", {type, body}); one that arrives while nobody is here is held for the
-// next client that joins.
+// next client that joins. It announces each event and race of the host's schedule ({asset host}/world/schedule.json)
+// RoomServer.AnnounceSecondsBefore its start.
+using System;
+using System.Globalization;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Colyseus.Server
@@ -15,6 +20,19 @@ namespace Colyseus.Server
                 .Set("id", RoomId)
                 .Set("name", RoomName)
                 .Set("players", players = StateNode.Map());
+            RideCourse.Schedule().ContinueWith(t =>
+            {
+                foreach (var entry in t.Result)
+                {
+                    var start = DateTime.Parse((string)entry["startDate"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
+                    var wait = start.AddSeconds(-RoomServer.AnnounceSecondsBefore) - DateTime.UtcNow;
+                    Task.Delay(wait > TimeSpan.Zero ? wait : TimeSpan.Zero).ContinueWith(_ => RoomServer.Post(() =>
+                    {
+                        if (RoomServer.IsOpen(this))
+                            Broadcast("NOTIFICATION", new JObject { ["type"] = entry["type"], ["body"] = entry["body"].ToString(Formatting.None) });
+                    }));
+                }
+            });
         }
 
         public override void OnJoin(ServerClient client, JObject options)
