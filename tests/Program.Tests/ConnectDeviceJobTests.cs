@@ -1,19 +1,15 @@
 using System;
-using System.Collections;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Program.Tests
 {
     /// <summary>
-    /// J20: the connect-device screen as the home scene joins it (Scenes.DeviceScreen), opened from a bottom-bar
-    /// button, against the trainer of StreamingAssets/Trainer.json; then a scan with no trainer in range.
+    /// J20 from the start: the home scene's connect-device screen against the trainer of StreamingAssets/Trainer.json;
+    /// then, on the screen as Scenes.DeviceScreen joins it, a scan with no trainer in range.
     /// </summary>
     public class ConnectDeviceJobTests
     {
-        const string Row = "Canvas/connectDevicePopup/deviceScroll/content/DeviceItem/btnClick";
-
         static void Home()
         {
             UIPopupManager._isShowPopup = false;
@@ -25,45 +21,34 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ScanConnectReadDisconnectAndDemoRide()
+        public void J20_ScanConnectReadDisconnectAndDemoRideFromTheHome()
         {
+            using var server = new ServerFixture();
             Player.FreshData();
             Environment.SetEnvironmentVariable("TRAINER_SETTINGS", null);
-            float speed = 0, cadence = 0;
-            float? watt = null;
-            var output = UiScene.Run(() =>
-            {
-                Home();
-                IEnumerator Ride()
-                {
-                    // The readings of the ride with the trainer; the scene made again after the demo ride is not it.
-                    if (watt != null) yield break;
-                    // As a ride started with a connected trainer does, then PlayerStats reads the trainer.
-                    yield return new WaitUntil(() => BLEManager.Instance.GetWatt() != null);
-                    BLEManager.Instance.IsDemo = false;
-                    var stats = new PlayerStats();
-                    speed = stats.Speed;
-                    cadence = stats.Cadence;
-                    watt = BLEManager.Instance.GetWatt();
-                }
-                Scenes.Build.Object<Probe>("Probe").Begin = probe => probe.StartCoroutine(Ride());
-            },
-                "click Canvas/btnDeviceSetting", "wait 1.5", "show Canvas/connectDevicePopup/deviceScroll",
-                "click " + Row, "wait 2", "show Canvas/connectDevicePopup/deviceScroll", "wait 11",
-                "click " + Row, "wait 2", "click Canvas/connectDevicePopup/btnDemo", "wait 0.2");
+            const string screen = "Canvas/ConnectDevicePopup";
+            const string row = screen + "/deviceScroll/content/DeviceItem/btnClick";
+            var output = Player.Run(TopSceneJobTests.Steps(HomeJobTests.Home(), "click BottomHomeManager/btnDeviceSetting", "wait 1.5",
+                "show " + screen + "/deviceScroll", "click " + row, "wait 2", "show " + screen + "/deviceScroll", "wait 11",
+                "click " + row, "wait 2", "click " + screen + "/btnDemo", "wait 1", "scene"));
 
             Assert.Contains("text  \"AFB6119\"", output);
             Assert.Contains("textAddress  \"D4:36:39:6A:1B:2C\"", output);
             Assert.Contains("txtConnectionStatus  \"接続済\"", output);
-            Assert.Contains(Math.Round(speed, 2), new[] { 28.5, 30, 26.4 });
-            Assert.Contains(Math.Round(cadence, 2), new[] { 85.0, 90, 80 });
-            Assert.True(watt > 0);
+            // The trainer's readings, as Trainer.json gives them.
+            Assert.Contains("InstantaneousSpeed: 26.4", output);
+            Assert.Contains("InstantaneousCadence: 80", output);
             Assert.Contains("[BLE] AFB6119 disconnected", output);
             // The demo button opens the ride scene (its older name).
-            Assert.DoesNotContain("Scene 'Game' couldn't be loaded", output);
+            Assert.Contains("scene: Game", output);
+        }
 
+        [Fact]
+        public void AScanWithNoTrainerInRangeSaysNoneWasFound()
+        {
             Player.FreshData();
             Environment.SetEnvironmentVariable("TRAINER_SETTINGS", "NoTrainer.json");
+            string output;
             try
             {
                 output = UiScene.Run(Home, "click Canvas/btnDeviceSetting", "wait 31", "show PopupManager");
