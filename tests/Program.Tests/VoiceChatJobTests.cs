@@ -5,12 +5,38 @@ using Object = UnityEngine.Object;
 
 namespace Program.Tests
 {
-    /// <summary>J21: a share ride with voice chat. The ride's two steps, as GameController takes them: join the ride's
+    /// <summary>J21: a share ride with voice chat, from the start; then the ride's two steps, as GameController takes them: join the ride's
     /// voice room through RoomManager, and when it is ready attach a call made from the voice-call prefab through
     /// VoiceRoom.Attach (the game room's host publishes). A second rider of the ride subscribes; the host's mute
     /// reaches it.</summary>
     public class VoiceChatJobTests
     {
+        [Fact]
+        public void J21_FromTheStartARiderOfAShareRideWithVoiceChatJoinsItsVoiceRoomAndPublishes()
+        {
+            using var server = new ServerFixture();
+            var countdown = Colyseus.Server.RoomServer.LobbyCountdownSeconds;
+            // Long enough to press ready (the lobby takes it while more than 60 s are left), short for a test.
+            Colyseus.Server.RoomServer.LobbyCountdownSeconds = 64;
+            string output;
+            try
+            {
+                output = CourseRun.Run(server, null,
+                    "click Canvas/HomeScreen/btnShareRide", "wait 4", "click " + CourseRun.Row(1), "wait 3",
+                    "show " + CourseRun.Detail + "/txtVoiceChat", "click " + CourseRun.Detail + "/btnRegister", "wait 4",
+                    "click " + CourseRun.Detail + "/btnJoinLobby", "wait 3", "click " + CourseRun.Lobby + "/btnReady", "wait 66", "scene");
+            }
+            finally
+            {
+                Colyseus.Server.RoomServer.LobbyCountdownSeconds = countdown;
+            }
+
+            Assert.Contains("txtVoiceChat  \"あり\"", output);
+            Assert.Contains("VOICE CHAT CONNECT SUCCESS!", output);
+            Assert.Matches("Voice publisher \\w+: publishing", output);
+            Assert.Contains("scene: GameScene", output);
+        }
+
         [Fact]
         public void TheHostOfAShareRideWithVoiceChatPublishesAndASecondRiderHearsItAndSeesTheMute()
         {
