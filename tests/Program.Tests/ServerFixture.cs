@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using Networking;
@@ -24,10 +26,20 @@ namespace Program.Tests
         /// <summary>The lines the server printed (mailed tokens, uploads, ...).</summary>
         public IReadOnlyList<string> Log { get { lock (log) return log.ToArray(); } }
 
-        public ServerFixture()
+        /// <param name="changeSeed">When given, the server starts from a copy of the seed that it changes first.</param>
+        public ServerFixture(Action<JsonNode> changeSeed = null)
         {
             if (!SpinWait.SpinUntil(() => !Engine.IsRunning, 10000)) throw new InvalidOperationException("a player is still running");
-            Server = StandInServer.Start(0, line => { lock (log) log.Add(line); });
+            var args = new List<string> { "--urls", "http://127.0.0.1:0" };
+            if (changeSeed != null)
+            {
+                var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+                changeSeed(seed);
+                var file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "program-tests")).FullName, Guid.NewGuid().ToString("N") + ".json");
+                File.WriteAllText(file, seed.ToJsonString());
+                args.AddRange(new[] { "--seed", file });
+            }
+            Server = StandInServer.Start(args.ToArray(), line => { lock (log) log.Add(line); });
             Api.Config = new ApiConfig { Domain = Server.Url };
             // The room server's hosts too: the courses (and share rides' courses) and the voice rooms.
             Colyseus.Server.RoomServer.AssetHost = Server.Url + "assets";

@@ -22,7 +22,7 @@ namespace Program.Tests
         [Fact]
         public void TheMailBoxPagesInStepsOf30()
         {
-            using var server = new SeededServer(seed =>
+            using var server = new ServerFixture(seed =>
             {
                 var mails = seed["mails"].AsArray();
                 for (var i = 1; i <= 65; i++)
@@ -100,7 +100,7 @@ namespace Program.Tests
         public async Task ARequestIsAcceptedOrDeniedOnceByTheOneWhoReceivedIt()
         {
             // Two requests wait for the rider: じろう's (in the seed) and はなこ's.
-            using var server = new SeededServer(seed =>
+            using var server = new ServerFixture(seed =>
             {
                 seed["mails"].AsArray().Add(new JsonObject
                 {
@@ -147,41 +147,6 @@ namespace Program.Tests
             Assert.Equal(new[] { 2 }, (await Api.User.GetFriendInfo()).Select(friend => friend.userId).ToArray());
             // An answered request cannot be answered again.
             Assert.False(await Api.User.PutFriendAccept(new PutFriendAccept.PutObject { ReceivedId = 3 }));
-        }
-
-        /// <summary>
-        /// As ServerFixture, on a copy of the seed that the test changes first.
-        /// </summary>
-        sealed class SeededServer : IDisposable
-        {
-            readonly IRequestConfig previous = Api.Config;
-            readonly StandInServer server;
-
-            public SeededServer(Action<JsonNode> change)
-            {
-                if (!SpinWait.SpinUntil(() => !Engine.IsRunning, 10000)) throw new InvalidOperationException("a player is still running");
-                var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
-                change(seed);
-                var file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "program-tests")).FullName, Guid.NewGuid().ToString("N") + ".json");
-                File.WriteAllText(file, seed.ToJsonString());
-                server = StandInServer.Start(new[] { "--urls", "http://127.0.0.1:0", "--seed", file }, _ => { });
-                Api.Config = new ApiConfig { Domain = server.Url };
-                RuntimeData.user = null;
-            }
-
-            /// <summary>Logs in as a seeded user, as the login screen does.</summary>
-            public async Task Login(string email = "rider@example.com", string password = "password1")
-            {
-                var (ok, message) = await Api.Auth.Login(new PostLoginRequest.PostObject { Email = email, Password = password });
-                if (!ok) throw new InvalidOperationException("login failed: " + message);
-            }
-
-            public void Dispose()
-            {
-                Api.Config = previous;
-                RuntimeData.user = null;
-                server.Dispose();
-            }
         }
     }
 }
