@@ -85,48 +85,30 @@ namespace Colyseus.Server
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
         /// <summary>The course file of that id from the asset host (RoomServer.AssetHost); null when it can't be had.</summary>
-        public static async Task<RideCourse> Load(int id)
-        {
-            var url = RoomServer.AssetHost.TrimEnd('/') + "/courses/" + id + ".json";
-            try
-            {
-                return Parse(id, await http.GetStringAsync(url));
-            }
-            catch (Exception e)
-            {
-                UnityEngine.Debug.LogWarning($"room server: no course {id} at {url}: {e.Message}");
-                return null;
-            }
-        }
+        public static Task<RideCourse> Load(int id) =>
+            FromAssetHost("/courses/" + id + ".json", "course " + id, text => Parse(id, text), null);
 
         /// <summary>The events and races still to start, as the host keeps them ({host}/world/schedule.json: [{type, startDate,
         /// body}]); none when it can't be had.</summary>
-        public static async Task<JArray> Schedule()
-        {
-            var url = RoomServer.AssetHost.TrimEnd('/') + "/world/schedule.json";
-            try
-            {
-                return JArray.Parse(await http.GetStringAsync(url));
-            }
-            catch (Exception e)
-            {
-                UnityEngine.Debug.LogWarning($"room server: no schedule at {url}: {e.Message}");
-                return new JArray();
-            }
-        }
+        public static Task<JArray> Schedule() =>
+            FromAssetHost("/world/schedule.json", "schedule", JArray.Parse, new JArray());
 
         /// <summary>The course of a share ride, as the host keeps it ({host}/share-rides/<id>.json); 0 when it can't be had.</summary>
-        public static async Task<int> ShareRideCourse(int rideId)
+        public static Task<int> ShareRideCourse(int rideId) =>
+            FromAssetHost("/share-rides/" + rideId + ".json", "share ride " + rideId, text => (int?)JObject.Parse(text)["courseId"] ?? 0, 0);
+
+        /// <summary>A file of the asset host (RoomServer.AssetHost), read; none, with a warning, when it can't be had or read.</summary>
+        static async Task<T> FromAssetHost<T>(string path, string what, Func<string, T> read, T none)
         {
-            var url = RoomServer.AssetHost.TrimEnd('/') + "/share-rides/" + rideId + ".json";
+            var url = RoomServer.AssetHost.TrimEnd('/') + path;
             try
             {
-                return (int?)JObject.Parse(await http.GetStringAsync(url))["courseId"] ?? 0;
+                return read(await http.GetStringAsync(url));
             }
             catch (Exception e)
             {
-                UnityEngine.Debug.LogWarning($"room server: no share ride {rideId} at {url}: {e.Message}");
-                return 0;
+                UnityEngine.Debug.LogWarning($"room server: no {what} at {url}: {e.Message}");
+                return none;
             }
         }
 
