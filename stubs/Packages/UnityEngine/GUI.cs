@@ -1,6 +1,13 @@
-// Stand-in for UnityEngine: the IMGUI text measure (GUIStyle.CalcSize), with a plain per-character width.
+// Stand-in for UnityEngine: the IMGUI text measure (GUIStyle.CalcSize), with a plain per-character width, and the
+// clipboard (GUIUtility.systemCopyBuffer).
 namespace UnityEngine
 {
+    /// <summary>The player's clipboard, held in the process (the stand-in has no system clipboard).</summary>
+    public static class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
+    }
+
     public class GUIContent
     {
         public string text;

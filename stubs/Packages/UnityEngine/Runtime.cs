@@ -165,12 +165,6 @@ namespace UnityEngine
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 
-    /// <summary>The player's clipboard, held in the process (the stand-in has no system clipboard).</summary>
-    public static class GUIUtility
-    {
-        public static string systemCopyBuffer { get; set; } = "";
-    }
-
     public static class Screen
     {
         public static int width { get; private set; } = 1920;
