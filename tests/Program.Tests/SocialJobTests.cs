@@ -22,7 +22,7 @@ namespace Program.Tests
         internal static string Run(string email, string password, params string[] lines)
         {
             Player.FreshData();
-            return Player.Run(Steps(LogIn(email, password).Concat(new[] { "click TopScreen/btnHome", "wait 3" }).ToArray(), lines));
+            return Player.Run(Steps(HomeJobTests.Home(email, password), lines));
         }
 
         /// <summary>What the `show` commands printed, in order.</summary>
