@@ -34,7 +34,7 @@ public class CustomPlayer : MonoBehaviour
     /// <summary>
     /// Puts the given materials on the model; a null material keeps the one it has. With
     /// useGender the model takes the gender given, otherwise the signed-in user's (gender 1 is
-    /// female). resetAlpha makes the model opaque again.
+    /// male). resetAlpha makes the model opaque again.
     /// </summary>
     public void SetupPlayer(Material body = null, Material bicycle = null, bool useGender = false, bool female = false, bool resetAlpha = false)
     {
@@ -47,7 +47,7 @@ public class CustomPlayer : MonoBehaviour
             bikeMaterial = bicycle;
         }
         var user = RuntimeData.user;
-        ChangeGender(useGender ? female : user != null && user.info != null && user.info.gender == 1);
+        ChangeGender(useGender ? female : user != null && user.info != null && user.info.gender != 1);
         if (resetAlpha)
         {
             SetAlpha(RendererMode.Normal, 1f);

@@ -31,8 +31,8 @@ public class FriendScreen : MonoBehaviour
     private void Start()
     {
         btnSearch.onClick.AddListener(() => ScreenManager.Instance.OpenSearchPlayerScreen(true));
-        btnRequestSent.onClick.AddListener(() => OpenRequests(true));
-        btnRequestReceived.onClick.AddListener(() => OpenRequests(false));
+        btnRequestSent.onClick.AddListener(() => OpenRequests(true).Forget());
+        btnRequestReceived.onClick.AddListener(() => OpenRequests(false).Forget());
         btnBack.onClick.AddListener(() => ScreenManager.Instance.OpenFriendScreen(false));
     }
 
@@ -85,8 +85,13 @@ public class FriendScreen : MonoBehaviour
         screenManager.OpenFriendScreen(false);
     }
 
-    private void OpenRequests(bool isRequestToOtherPlayer)
+    /// <summary>
+    /// Fetches the requests again first: one sent from the search or a player's card while this
+    /// screen stayed enabled is in the list that opens.
+    /// </summary>
+    private async UniTask OpenRequests(bool isRequestToOtherPlayer)
     {
+        await UpdateFriendRequest();
         ScreenManager.Instance.OpenRequestFriendScreen(true, isRequestToOtherPlayer);
         ScreenManager.Instance.OpenFriendScreen(false);
     }

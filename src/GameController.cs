@@ -332,8 +332,9 @@ public class GameController : SingletonMonoBehaviour<GameController>
     public async void SetupDomeVideo()
     {
         Debug.Log("$$$================= SetupDomeVideo");
-        // This throws DirectoryNotFoundException if the videos folder does not exist. Course
-        // videos are matched by the file name prefix "<course ID>_".
+        // The videos folder is made first, as a fresh install has none. Course videos are
+        // matched by the file name prefix "<course ID>_".
+        Directory.CreateDirectory(Application.persistentDataPath + "/Courses/Videos/");
         var allTextures = Directory.GetFiles(Application.persistentDataPath + "/Courses/Videos/").ToList();
         var videoFiles = new List<string>();
         allTextures.ForEach(file => videoFiles.Add(Path.GetFileNameWithoutExtension(file)));

@@ -10,6 +10,9 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class MapEventScreen : MonoBehaviour
 {
+    // The mode this screen rides in: event 2, race 3.
+    [SerializeField] private int mode;
+
     private void OnEnable()
     {
         RoomManager.OnGameRoomReady += OnGameRoomReady;
@@ -22,8 +25,9 @@ public class MapEventScreen : MonoBehaviour
 
     private void OnGameRoomReady()
     {
-        // Event mode is 2 and race mode 3; the other screens join their own rides.
-        if (RoomManager.mode != 2 && RoomManager.mode != 3)
+        // A screen left open underneath answers no other mode: the other screens join their own
+        // rides, and only one of the event and race screens goes on.
+        if (RoomManager.mode != mode)
         {
             return;
         }

@@ -35,9 +35,9 @@ public class PlayerInforSR : MonoBehaviour
         txtNickname.text = player.nickname ?? "";
         txtTitle.text = player.title ?? "";
         txtIntroduction.text = player.introduction ?? "";
-        // totalDistance is in metres and totalTime in seconds.
+        // totalDistance is in metres and totalTime in milliseconds.
         txtTotalDistance.text = $"{player.totalDistance / 1000f:0.0}km";
-        txtTotalTime.text = MyUtils.ConvertSecoundToTime((int)player.totalTime, true);
+        txtTotalTime.text = MyUtils.ConvertSecoundToTime((int)(player.totalTime / 1000), true);
         txtTotalCalories.text = $"{player.totalCalories:0}kcal";
     }
 }

@@ -161,7 +161,7 @@ public class RegisterScreen : MonoBehaviour
                 .CreatePopup<UIPopupBase>(StringManager.REGISTER_SUCCESS, () =>
                 {
                     PlayerPrefs.SetInt("AutoLogin", 1);
-                    PlayerPrefs.SetString("USER_EMAIL", newAccount0Screen.GetNewEmail());
+                    PlayerPrefs.SetString("USER_EMAIL", RegisterRequestData.Email);
                     PlayerPrefs.SetString("USER_PASSWORD", newAccount1.GetNewPassword());
                     PlayerPrefs.SetInt("REMEMBER_ME", 1);
                     PlayerPrefs.SetInt("UpImageRegister", newAccount3Screen.IsUploadAvatar ? 1 : 0);

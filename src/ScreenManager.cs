@@ -107,7 +107,7 @@ public class ScreenManager : SingletonMonoBehaviour<ScreenManager>
     }
     
     /// <summary>
-    /// Music only starts in HomeScene, but the HOME header setup and the mail and friend-request
+    /// Music only starts in HomeScene, but the HOME header setup and the mail, friend-request and mission
     /// fetches run in any scene.
     /// </summary>
     void Start()
@@ -122,10 +122,13 @@ public class ScreenManager : SingletonMonoBehaviour<ScreenManager>
         templateScreen.SetupScreen(ScreenName.HOME);
 
         // FindObjectOfType(true) also finds inactive objects, so mail and friend requests load
-        // while those screens are hidden. Both calls run fire-and-forget.
+        // while those screens are hidden; the missions load too, for the home's mission ads.
+        // The calls run fire-and-forget.
         FindObjectOfType<MailScreen>(true).GetMail().Forget();
 
         FindObjectOfType<FriendScreen>(true).UpdateFriendRequest().Forget();
+
+        MissionScreen.UpdateMission().Forget();
         
         DownloadImageManager.Instance.CleanTemp();
     }

@@ -1,4 +1,5 @@
 // Stand-in for the game's REST server: sign-up, e-mail and reset tokens, login and logout, profile, players, friends and mail.
+using System.Globalization;
 using System.Net;
 using System.Text.Json.Nodes;
 
@@ -71,7 +72,7 @@ namespace StandIn.Server
                         ["useBicycleId"] = bicycle,
                         ["useAvatarId"] = avatar,
                         ["useHelmetId"] = 1,
-                        ["bicycleFrameColor"] = int.TryParse(color, out _) ? color : "0",
+                        ["bicycleFrameColor"] = double.TryParse(color, NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? color : "0",
                         ["items"] = new JsonArray(),
                     },
                     ["createdAt"] = State.Now,

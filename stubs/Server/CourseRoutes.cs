@@ -12,14 +12,14 @@ namespace StandIn.Server
         public static void Map(StandInServer s)
         {
             // The room server's schedule for the world room: each event and race still to start, with
-            // the notification that announces it (EVENT_OPEN, RACE_OPEN) and the course it names.
+            // the notification that announces it (EVENT_OPEN, RACE_OPEN) and, as its body, the course as the course routes give it.
             s.Get("assets/world/schedule.json", c => c.State.Courses.Objects()
                 .Where(x => (x.Int("type") == Event || x.Int("type") == Race) && (J.ParseDate(x.Str("startDate")) ?? DateTime.MinValue) > DateTime.UtcNow)
                 .Select(x => new JsonObject
                 {
                     ["type"] = x.Int("type") == Event ? "EVENT_OPEN" : "RACE_OPEN",
                     ["startDate"] = x.Str("startDate"),
-                    ["body"] = new JsonObject { ["id"] = x.Int("id"), ["overview"] = x.Str("overview"), ["mapUrl"] = x.Str("mapUrl"), ["streamVideo"] = x.Str("streamVideo") },
+                    ["body"] = c.State.CourseView(x, 0),
                 }).ToJsonArray(), auth: false);
 
             // ---- courses

@@ -24,12 +24,14 @@ namespace Program.Tests
             var today = DateTime.Now.AddMinutes(10).Date == DateTime.Now.Date;
             var output = CourseRun.Run(server, home =>
                 {
-                    CourseRun.Notify(home, "TestRaceOpen", "RACE_OPEN", server, 8, "まもなく始まるレース");
-                    CourseRun.Notify(home, "TestEventOpen", "EVENT_OPEN", server, 7, "今日の夕方に開かれるイベント");
+                    CourseRun.Notify(home, "TestRaceOpen", "RACE_OPEN", server, 8);
+                    CourseRun.Notify(home, "TestEventOpen", "EVENT_OPEN", server, 7);
                 },
                 "click Canvas/HomeScreen/btnEvent", "wait 2", "show Canvas/MapEventScreen",
                 "click " + CourseRun.Slide + "/btnRegister", "wait 2", "show Canvas/MapEventScreen",
                 "click " + CourseRun.Slide + "/btnRegister", "wait 2", "show Canvas/MapEventScreen",
+                // The event's notification comes while the race screen is open.
+                "click TemplateScreen/btnBack", "wait 1", "click Canvas/HomeScreen/btnRace", "wait 2",
                 "click TestRaceOpen", "wait 2", "show NotificationDetection",
                 "click TestEventOpen", "wait 2", "show NotificationDetection",
                 "click NotificationDetection/btnDemo", "wait 3", "scene");
@@ -48,7 +50,11 @@ namespace Program.Tests
             Assert.Contains("headerText  \"イベントが始まる通知\"", output);
             Assert.Contains("overviewText  \"今日の夕方に開かれるイベント\"", output);
             Assert.Contains("LoadCourseData", output);
-            Assert.Contains("CONNECT EVENT ROOM SUCCESS!", output);
+            // The ride keeps the announced course's name and item flag.
+            Assert.Equal("夕方のサイクリングイベント", RuntimeData.curentFocusCourse.name);
+            Assert.Equal(1, RuntimeData.curentFocusCourse.item);
+            // Only the event screen goes on to the ride, once.
+            Assert.Single(output.Split('\n'), line => line == "CONNECT EVENT ROOM SUCCESS!");
             Assert.Contains("scene: GameScene", output);
             Assert.True(File.Exists(Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_DATA"), "Courses", "Datas", "7.json")));
         }
@@ -143,7 +149,7 @@ namespace Program.Tests
                 "click PopupManager/container/PopupDelete(Clone)/buttonYes", "wait 2", $"show {panel}/PopupNotify",
                 $"click {panel}/btnClosePopupNotify", "wait 2", "click " + CourseRun.List + "/btnBack", "wait 2",
                 "click Canvas/HomeScreen/btnShareRide", "wait 4", $"show {CourseRun.List}/txtHostCount",
-                "click " + CourseRun.List + "/btnCreateSR", "wait 2",
+                "click " + CourseRun.List + "/btnCreateSR", "wait 2", $"show {panel}",
                 $"click {panel}/SRCourseSelect/scroll/content/CourseItem[0]/btnClick", "wait 2",
                 $"click {panel}/SRCourseSelect/InfoPanel/btnNext", "wait 2",
                 $"type {CourseRun.Setting}/title 街なかを走ろう", $"type {CourseRun.Setting}/description 初めての方も歓迎",
@@ -157,6 +163,8 @@ namespace Program.Tests
 
             Assert.Contains("Text  \"シェアライドを削除しました。\"", output);
             Assert.Contains("txtHostCount  \"ホスト数 0/1\"", output);
+            // No course chosen yet: the create button waits on the settings step.
+            Assert.DoesNotContain("btnCreateCourse", SocialJobTests.Shows(output)[2]);
             Assert.Contains("シェアライドを作成に失敗しました。", output);
             Assert.Contains("startTimeWarning\n  warningBox  [button]", output);
             Assert.Contains("Text  \"シェアライドを作成しました。\"", output);
@@ -173,8 +181,8 @@ namespace Program.Tests
         public const string Slide = "Canvas/MapEventScreen/Canvas/EventSlideShow/container/EventSlide(Clone)";
         public const string List = "Canvas/MapShareRideScreen/Canvas/ListCourseSR";
         public const string Detail = "Canvas/MapShareRideScreen/Canvas/SRCourseDetail";
-        public const string Create = "Canvas/MapShareRideScreen/Canvas/CreateShareRide/mainPanel/btnCreateCourse";
         public const string Setting = "Canvas/MapShareRideScreen/Canvas/CreateShareRide/mainPanel/SRCourseSetting";
+        public const string Create = Setting + "/btnCreateCourse";
         public const string Lobby = "Canvas/MapShareRideScreen/Canvas/JoinShareRide/mainPanel";
 
         public static string Row(int index) => $"{List}/scroll/content/CourseItem[{index}]/btnClick";
@@ -210,13 +218,13 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// A button of the test's own that has the world room announce a course: the room server stand-in sends a
-        /// notification only when told.
+        /// A button of the test's own that has the world room announce a course at once, with the body that the host's
+        /// schedule gives it (the room server announces it by itself only five minutes before the start).
         /// </summary>
-        public static void Notify(Transform parent, string button, string type, ServerFixture server, int courseId, string overview)
+        public static void Notify(Transform parent, string button, string type, ServerFixture server, int courseId)
         {
-            var body = $"{{\"id\":{courseId},\"overview\":\"{overview}\",\"mapUrl\":\"{server.Server.Url}assets/courses/{courseId}.json\"," +
-                       $"\"streamVideo\":\"{server.Server.Url}assets/video/course{courseId}_1080.mp4\"}}";
+            var schedule = System.Text.Json.Nodes.JsonNode.Parse(new System.Net.Http.HttpClient().GetStringAsync(server.Server.Url + "assets/world/schedule.json").Result);
+            var body = schedule.AsArray().First(entry => (int)entry["body"]["id"] == courseId)["body"].ToJsonString();
             Scenes.Build.Object<Button>(button, parent).onClick.AddListener(() => RoomServer.Notify(type, body));
         }
     }

@@ -27,6 +27,7 @@ namespace Program.Tests
             Assert.Contains("scene: HomeScene", output);
             Assert.Contains("textNickname  \"たろう\"", output);
             Assert.Contains("Blank player(Clone)", output);
+            Assert.Matches(@"\n +maleModel", ScreensJobTests.Shown(output, "Showroom"));
             Assert.Contains("txtPoint  \"3,000\"", output);
             Assert.Contains("年", output);
             Assert.Contains("ログインボーナス", output);
@@ -71,13 +72,13 @@ namespace Program.Tests
         {
             using var server = new ServerFixture();
             Player.FreshData();
-            Player.Run(Steps(Home(), "click TemplateScreen/btnOption", "wait 1", "select Canvas/OptionScreen/musicSlider 1",
+            Player.Run(Steps(Home(), "click TemplateScreen/btnOption", "wait 1", "select Canvas/OptionScreen/musicSlider 0.6",
                 "select Canvas/OptionScreen/resolutionDropDown 2", "click Canvas/OptionScreen/btnOK", "wait 1"));
             var output = Player.Run(Steps(new[] { "wait 2", "click StartScreen/Group/RememberMe/btnStart", "wait 4", "click TopScreen/btnHome", "wait 3" },
                 "click TemplateScreen/btnOption", "wait 1", "show Canvas/OptionScreen"));
             Assert.Contains("isFullScreen: True - 1280p", output);
             Assert.Contains("[dropdown 2: \"720p\" of 4]", output);
-            Assert.Contains("musicSlider  [slider 1 of 0..1]", output);
+            Assert.Contains("musicSlider  [slider 0.6 of 0..1]", output);
         }
     }
 }

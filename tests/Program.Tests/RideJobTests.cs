@@ -37,7 +37,6 @@ namespace Program.Tests
             RoomServer.GameStartDelaySeconds = 6;
             using var courses = new TestCourses((CourseId, CourseLength));
             Player.FreshData();
-            Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_DATA"), "Courses", "Videos"));
             // Logged in, with the store lists, as the login screen leaves it.
             Task.Run(async () =>
             {

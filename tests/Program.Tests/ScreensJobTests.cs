@@ -22,7 +22,7 @@ namespace Program.Tests
         const string Popup = "show PopupManager/container";
 
         /// <summary>The text a show command printed, up to the next command.</summary>
-        static string Shown(string output, string path, int nth = 0) =>
+        internal static string Shown(string output, string path, int nth = 0) =>
             output.Split("> show " + path + "\n").Skip(1 + nth).First().Split("\n> ")[0];
 
         [Fact]
@@ -205,7 +205,9 @@ namespace Program.Tests
             using var server = new ServerFixture();
             Player.FreshData();
             const string M = "Canvas/MissionScreen/";
-            var output = Player.Run(Steps(Home(), "click BottomHomeManager/btnMission", "wait 1", "show " + M,
+            // The mission screen opens from the home's mission ad, its missions loaded with the home.
+            var output = Player.Run(Steps(Home(), "click Canvas/HomeScreen/EventPanel/btnNext", "wait 2",
+                "click Canvas/HomeScreen/EventPanel/currentAds", "wait 1", "show " + M,
                 "toggle " + M + "Tabs/dailyMissionToggle on", "wait 0.5", "show " + M + "scrollDailyMission",
                 "click " + M + "scrollDailyMission/content/Item/btnClaimPrize", "wait 2", "show " + M + "claimNotify", "show TemplateScreen",
                 "toggle " + M + "Tabs/limitMissionToggle on", "click " + M + "btnClaimAllReward", "wait 2", "show " + M, "show TemplateScreen"));
@@ -243,6 +245,7 @@ namespace Program.Tests
             Assert.Contains("txtScore  \"800\"", mine);
             Assert.Contains("txtNickname  \"たろう\"", Shown(output, R + "mainPanel/_scroll/content/Item"));
             Assert.Contains("txtIntroduction  \"よろしくお願いします\"", Shown(output, R + "PlayerInfo"));
+            Assert.Contains("txtTotalTime  \"01:41:30\"", Shown(output, R + "PlayerInfo"));
             Assert.DoesNotContain("\n  RankingScreen", Shown(output, "Canvas"));
             Assert.DoesNotContain("[Exception]", SocialJobTests.BeforeQuit(output));
 

@@ -67,7 +67,8 @@ namespace Program.Tests
                 "type " + SearchBox + "/searchBox だれもいない", "click " + SearchBox + "/btnSearch", "wait 1", "show " + SearchBox,
                 "type " + SearchBox + "/searchBox はな", "click " + SearchBox + "/btnSearch", "wait 1", "show " + SearchBox,
                 "click " + Row(SearchBox, 0), "wait 2", "click Canvas/PlayerDetailScreen/btnSendFriendReq", "wait 1",
-                "show Canvas/PlayerDetailScreen/Noti", "wait 2");
+                "show Canvas/PlayerDetailScreen/Noti", "wait 2",
+                "click TemplateScreen/btnFriend", "wait 1", "click " + FriendList + "/btnRequestSent", "wait 1", "show " + RequestList);
             var hanako = Run("hanako@example.com", "password2",
                 "show TemplateScreen", "click TemplateScreen/btnMail", "wait 1", "click " + Row(MailBox, 0), "wait 1", "show " + MailBox + "/MailDetail",
                 "click " + MailBox + "/MailDetail/panel/btnClose", "click " + MailBox + "/btnBack", "wait 1",
@@ -88,6 +89,8 @@ namespace Program.Tests
             Assert.DoesNotContain("NoneText", r[2]);
             Assert.Contains("Nickname  \"はなこ\"", r[2]);
             Assert.Contains("spriteRank  [image: rank_02]", r[2]);
+            // The sent list that opens at once holds the request just sent.
+            Assert.Contains("Nickname  \"はなこ\"", r[4]);
 
             Assert.Contains("txtMailCount  \"1\"", h[0]);
             Assert.Contains("txtTitle  \"フレンド申請\"", h[1]);

@@ -101,8 +101,9 @@ namespace Program.Tests
             var known = Script.Run("wait 3", "click " + Login + "Google", "wait 1", "show StartScreen/Webview",
                 "type " + page + "email rider@example.com", "click " + page + "login", "wait 3", "scene");
             Player.FreshData();
-            var fresh = Script.Run("wait 3", "click " + Login + "Twitter", "wait 1",
-                "type " + page + "email someone.new@example.com", "click " + page + "login", "wait 2", "scene", "show RegisterScreen");
+            var fresh = Script.Run(new object[] { "wait 3", "click " + Login + "Twitter", "wait 1",
+                "type " + page + "email someone.new@example.com", "click " + page + "login", "wait 2", "scene", "show RegisterScreen" }
+                .Concat(FromPassword("けんた")).ToArray());
 
             Assert.Contains("Title  \"Google にログイン\"", known);
             Assert.Contains("res: {\"email\":\"rider@example.com\",\"provider\":\"google\"}", known);
@@ -110,6 +111,23 @@ namespace Program.Tests
             Assert.Contains("scene: Register", fresh);
             Assert.Contains("  NewAccount1Screen", fresh);
             Assert.DoesNotContain("NewAccount0Screen", fresh);
+            // Registered with the signed-in e-mail, the new account logs in with it.
+            Assert.Contains("<b>けんた</b>", fresh);
+            Assert.Contains("scene: TopScene", fresh);
+        }
+
+        /// <summary>The registration's steps from the password on, through the register button and its popup.</summary>
+        static object[] FromPassword(string nickname)
+        {
+            const string r = "RegisterScreen/";
+            const string next = "click RegisterScreen/btnNext";
+            return new object[] {
+                "type " + r + "NewAccount1Screen/inputPassword Sakura1!", "type " + r + "NewAccount1Screen/inputConfirmPassword Sakura1!", next, "wait 0.5",
+                "click " + r + "NewAccount2_0Screen/female", next, "wait 0.5",
+                "select " + r + "NewAccount2Screen/dpYear 30", "select " + r + "NewAccount2Screen/dpMonth 4", "select " + r + "NewAccount2Screen/dpDay 1", next, "wait 0.5",
+                next, "wait 0.5", "type " + r + "NewAccount3Screen/inputNickname " + nickname, "click " + r + "NewAccount3Screen/scrollIcon/content/IconItem[2]/btnClick",
+                next, "wait 1", next, "wait 1", "select " + r + "NewAccount4Screen_Bike/slider_color 0.6",
+                "click " + r + "btnRegister", "wait 2", Popup, Ok, "wait 4", "scene" };
         }
 
         [Fact]
@@ -119,20 +137,18 @@ namespace Program.Tests
             using var server = new ServerFixture();
             const string r = "RegisterScreen/";
             const string next = "click RegisterScreen/btnNext";
-            var output = Script.Run("wait 3", "click " + Login + "btnRegister", "wait 1",
+            var output = Script.Run(new object[] { "wait 3", "click " + Login + "btnRegister", "wait 1",
                 "type " + r + "NewAccount0Screen/inputEmail sakura@example", "type " + r + "NewAccount0Screen/inputConfirmEmail sakura@example", next, "wait 1", Popup, Ok,
                 "type " + r + "NewAccount0Screen/inputEmail sakura@example.com", "type " + r + "NewAccount0Screen/inputConfirmEmail sakura@example.com", next, "wait 1",
-                Script.Type(r + "NewAccount0_1Screen/inputToken", () => server.Server.MailToken("sakura@example.com")), next, "wait 1",
-                "type " + r + "NewAccount1Screen/inputPassword Sakura1!", "type " + r + "NewAccount1Screen/inputConfirmPassword Sakura1!", next, "wait 0.5",
-                "click " + r + "NewAccount2_0Screen/female", next, "wait 0.5",
-                "select " + r + "NewAccount2Screen/dpYear 30", "select " + r + "NewAccount2Screen/dpMonth 4", "select " + r + "NewAccount2Screen/dpDay 1", next, "wait 0.5",
-                next, "wait 0.5", "type " + r + "NewAccount3Screen/inputNickname さくら", "click " + r + "NewAccount3Screen/scrollIcon/content/IconItem[2]/btnClick",
-                next, "wait 1", next, "wait 1", "click " + r + "btnRegister", "wait 2", Popup, Ok, "wait 4", "scene");
+                Script.Type(r + "NewAccount0_1Screen/inputToken", () => server.Server.MailToken("sakura@example.com")), next, "wait 1" }
+                .Concat(FromPassword("さくら")).ToArray());
 
             Assert.Contains("message  \"メールアドレスの形式が正しくありません\"", output);
             Assert.Contains("message  \"登録に成功しました！\"", output);
             Assert.Contains("<b>さくら</b>", output);
             Assert.Contains("scene: TopScene", output);
+            // The bike's frame colour is the hue chosen.
+            Assert.Equal("0.6", RuntimeData.user.info.garage.bicycleFrameColor);
             // The register scene shows its rider model (the shipped characters hold its avatar).
             Assert.DoesNotContain("[Exception]", SocialJobTests.BeforeQuit(output));
         }

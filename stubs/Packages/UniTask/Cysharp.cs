@@ -138,7 +138,26 @@ namespace Cysharp.Threading.Tasks
 
     public static class UnityAsyncExtensions
     {
+        /// <summary>Awaiting a web request gives it once it succeeded; any other result throws UnityWebRequestException.</summary>
         public static UniTask<UnityEngine.Networking.UnityWebRequest>.Awaiter GetAwaiter(this UnityEngine.Networking.UnityWebRequestAsyncOperation operation) =>
-            new UniTask<UnityEngine.Networking.UnityWebRequest>(Waits.Operation(operation, () => operation.webRequest)).GetAwaiter();
+            new UniTask<UnityEngine.Networking.UnityWebRequest>(Waits.Operation(operation, () =>
+                operation.webRequest.result == UnityEngine.Networking.UnityWebRequest.Result.Success
+                    ? operation.webRequest : throw new UnityWebRequestException(operation.webRequest))).GetAwaiter();
+    }
+
+    /// <summary>A web request that ended in an error, with its error, response code and text.</summary>
+    public class UnityWebRequestException : Exception
+    {
+        public UnityWebRequestException(UnityEngine.Networking.UnityWebRequest request)
+            : base(request.error + (string.IsNullOrEmpty(request.downloadHandler?.text) ? "" : Environment.NewLine + request.downloadHandler.text))
+        {
+            Error = request.error;
+            ResponseCode = request.responseCode;
+            Text = request.downloadHandler?.text;
+        }
+
+        public string Error { get; }
+        public long ResponseCode { get; }
+        public string Text { get; }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI: the UI components hold their state and raise their events; they draw nothing.
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -404,10 +405,10 @@ namespace UnityEngine.UI
         public void Show() { }
         public void Hide() { }
         public virtual void OnPointerClick(PointerEventData eventData) { }
-        void IHostSelectTarget.Select(int index)
+        void IHostSelectTarget.Select(string index)
         {
             if (!IsInteractable()) { Console.Out.WriteLine($"select: {name} is not interactable"); return; }
-            value = index;
+            value = int.Parse(index, CultureInfo.InvariantCulture);
         }
         string IHostDescribe.Describe() => $"[dropdown {selected}: \"{(selected < optionList.Count ? optionList[selected].text : "")}\" of {optionList.Count}]";
     }
@@ -435,7 +436,7 @@ namespace UnityEngine.UI
             current = input;
             if (notify) onValueChanged.Invoke(current);
         }
-        void IHostSelectTarget.Select(int v) => value = v;
+        void IHostSelectTarget.Select(string v) => value = float.Parse(v, CultureInfo.InvariantCulture);
         string IHostDescribe.Describe() => $"[slider {current:0.##} of {minValue:0.##}..{maxValue:0.##}]";
     }
 

@@ -18,7 +18,7 @@ namespace UnityEngine.Host
     /// <summary>The target of `toggle`.</summary>
     internal interface IHostToggleTarget { void SetOn(bool on); }
     /// <summary>The target of `select`.</summary>
-    internal interface IHostSelectTarget { void Select(int index); }
+    internal interface IHostSelectTarget { void Select(string value); }
 
     internal sealed class CommandInput
     {
@@ -73,7 +73,7 @@ namespace UnityEngine.Host
                 case "click": Click(rest); break;
                 case "type": WithTarget(rest, true, (go, text) => Each<IHostTypeTarget>(go, "type", t => t.Type(text))); break;
                 case "toggle": WithTarget(rest, false, (go, v) => Each<IHostToggleTarget>(go, "toggle", t => t.SetOn(v == "on" || v == "true" || v == "1"))); break;
-                case "select": WithTarget(rest, false, (go, v) => Each<IHostSelectTarget>(go, "select", t => t.Select(int.Parse(v, CultureInfo.InvariantCulture)))); break;
+                case "select": WithTarget(rest, false, (go, v) => Each<IHostSelectTarget>(go, "select", t => t.Select(v))); break;
                 case "key":
                     if (Enum.TryParse<KeyCode>(rest, true, out var key)) Input.Press(key);
                     else Console.Out.WriteLine("key: unknown key " + rest);

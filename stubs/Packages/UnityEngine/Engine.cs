@@ -706,13 +706,16 @@ namespace UnityEngine.Host
                 if (first == null) throw new InvalidOperationException("No scene is registered at build index 0.");
                 LoadSceneNow(first);
                 var frame = Stopwatch.StartNew();
+                var started = false;
                 while (running)
                 {
                     Time.NextFrame();
                     Input.NextFrame();
-                    input.RunDue();
+                    // Commands begin once the first scene's first frame has run (its Starts), as a user's input does.
+                    if (started) input.RunDue();
                     context.Drain();
                     Frame();
+                    started = true;
                     var wait = 1000 / FrameRate - (int)frame.ElapsedMilliseconds;
                     if (wait > 0) Thread.Sleep(wait);
                     frame.Restart();
