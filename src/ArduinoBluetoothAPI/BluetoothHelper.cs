@@ -569,6 +569,8 @@ namespace ArduinoBluetoothAPI
                 }
                 catch (Exception)
                 {
+                    flagScan = false;
+                    scanThread = null;
                     throw new InvalidOperationException("Start scan error, maybe bluetooth off ?");
                 }
 
@@ -1315,14 +1317,17 @@ namespace ArduinoBluetoothAPI
             if (scanThread != null)
             {
                 scanThread.Abort();
+                scanThread = null;
             }
             if (connectThread != null)
             {
                 connectThread.Abort();
+                connectThread = null;
             }
             if (syncDataThread != null)
             {
                 syncDataThread.Abort();
+                syncDataThread = null;
             }
             isConnected = false;
         }
