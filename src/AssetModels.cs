@@ -235,6 +235,12 @@ public class AssetModels
         // The shared countdown completes on the last successful icon load.
         var count = _userIconAssetLoaderCollection.Count;
 
+        if (count == 0)
+        {
+            synchronizingObject.Complete();
+            return;
+        }
+
         foreach (var loader in _userIconAssetLoaderCollection.Values)
         {
             loader.Load(_ => {
