@@ -232,13 +232,13 @@ public class BLEManager : SingletonMonoBehaviour<BLEManager>
                     cycleSpeed = _lastSpeed;
                     countTime = Time.time;
                 }
-                var θ = Mathf.Abs(CourseDataEncoder.Instance.CurrentAngleSlope) * Math.PI/180;
+                var θ = CourseDataEncoder.Instance.CurrentAngleSlope * Math.PI/180;
                 const double g = 9.8;
                 var rate = CourseDataEncoder.Instance.CurrentAngleSlope > 0 ? 1 : 0.5f;
                 // Gravity plus a rolling term of 0.08 cos θ, with the full term uphill and half of
                 // it otherwise. On a 5° climb the result is about -1.64 m/s², so 36 km/h falls to
                 // about 24.2 km/h after 2 s. On the flat it is about -0.39 m/s².
-                var deRate = -g * (Math.Sin(θ) + 0.08f * Math.Cos(θ)  * Mathf.Sign(CourseDataEncoder.Instance.CurrentAngleSlope) * rate);
+                var deRate = -g * (Math.Sin(θ) + 0.08f * Math.Cos(θ) * rate);
                 var t = (Time.time - countTime);
                 var newSpeed = (float)(cycleSpeed * 1000 / 3600 + deRate * t) * 3.6f;
                 // The clamp keeps the result from going below 0.
