@@ -258,9 +258,9 @@ public class BikePlayer : MonoBehaviour, IComparer<BikePlayer>, IComparable<Bike
 
     void Update()
     {
-        // Remote riders at or past the second-to-last point switch to the run-out. Setting this
-        // flag stops Move and PlayerRotate below.
-        if (IndexRoad >= pathPoints.Count - 1 && !IsLocal)
+        // Remote riders at the last point switch to the run-out once the finish has fired. Setting
+        // this flag stops Move and PlayerRotate below.
+        if (IndexRoad >= pathPoints.Count - 1 && !IsLocal && _isFinalRoadComplete)
         {
             isNeedMovingMoreWhenFinish = true;
             MovingMoreWhenFinish();
@@ -273,7 +273,8 @@ public class BikePlayer : MonoBehaviour, IComparer<BikePlayer>, IComparable<Bike
             controller.IsSelected();
             return;
         }
-        if (!isPrepare || !IsRunning) return;
+        // A remote rider on its last point settles there even at speed 0, so the finish can fire.
+        if (!isPrepare || (!IsRunning && !_isFinalRoadPoint)) return;
 
         if (pathPoints == null || pathPoints.Count == 0) return;
         if (!isNeedMovingMoreWhenFinish)
@@ -606,7 +607,7 @@ public class BikePlayer : MonoBehaviour, IComparer<BikePlayer>, IComparable<Bike
     {
         if (modelPlayer)
         {
-            modelPlayer.ChangeRoadLane(indexRoadStart, indexLane, isLaneLeft);
+            modelPlayer.ChangeRoadLane(indexRoad, indexLane, isLaneLeft);
         }
         // Entries are keyed by sessionId, so repeated calls never add a rider twice. Sorting after
         // each add keeps the lane in distance order. Lanes outside 0 to 2 are not registered.

@@ -208,6 +208,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void J18AGhostFasterThanTheRiderFinishesAtTheEnd()
+        {
+            var finished = Ride<bool>(8000, async done =>
+            {
+                await Until(() => GameController.Instance != null && GameController.Instance.IsRacing && PlayerManager.Instance.LocalBiker != null, "the start");
+                var ghost = Object.FindObjectsOfType<BikePlayer>().First(b => b.controller.Player.type == "ghost");
+                await Until(() => ghost.controller.Player.state == "finish", "the ghost at the end", 30);
+                await Until(() => ghost.isFinish, "the ghost's finish", 10);
+                done.TrySetResult(true);
+            });
+
+            Assert.True(finished);
+        }
+
+        [Fact]
         public void J19TheMenuEndsTheRideTheResultShowsAndSharesAndTheMenuLeavesAndQuits()
         {
             var seen = Ride<Dictionary<string, object>>(null, async done =>
