@@ -185,6 +185,7 @@ namespace BluetoothDevicesAPI {
             }
             catch (Exception e) {
                 Debug.Log(e);
+                mlock = false;
             }
         }
 
@@ -737,7 +738,9 @@ namespace BluetoothDevicesAPI {
                     if (found == true) {
                         Debug.Log($"Remove device {ListDevices[index].GetDeviceName()}");
                         // DeviceInfo is filled by OnFoundDevice or by the reconnect loop below.
-                        BluetoothHelper.RemovePushedDevice(ListDevices[index].DeviceInfo.DeviceID);
+                        if (ListDevices[index].DeviceInfo != null) {
+                            BluetoothHelper.RemovePushedDevice(ListDevices[index].DeviceInfo.DeviceID);
+                        }
 
                         ListDevices[index].Disconnect();
                         OnConnectionChanged?.Invoke(ListDevices[index]);
