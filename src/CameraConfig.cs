@@ -38,7 +38,7 @@ public class CameraConfig
 
     public CameraConfig(string courseId, RotationBehaviorProperties defaultProperty, TextAsset configFile, Transform cameraTransform)
     {
-        this.courseId = "247";
+        this.courseId = courseId;
 
         _defaultProperty = defaultProperty;
         _configFile = configFile;
@@ -199,7 +199,7 @@ public class CameraConfig
                 _jsonNode["viewPosition"] =  _viewTransform.localPosition;
                 foundKey = false; foundConfig = true;
             }
-            else if (kvp.Key.Key == courseId) { foundKey = true; foundConfig = true; }
+            else if (kvp.Key.Key == courseId && !foundConfig) { foundKey = true; foundConfig = true; }
                 
 
             jsonArray.Add(_jsonNode);
