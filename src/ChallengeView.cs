@@ -169,6 +169,7 @@ public class ChallengeView : MonoBehaviour
         {
             Destroy(item);
         }
+        cur_model.Clear();
 
         if (def)
         {
