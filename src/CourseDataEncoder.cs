@@ -180,7 +180,7 @@ public class CourseDataEncoder : SingletonMonoBehaviour<CourseDataEncoder>
                      current = dir;
                     lastInfo = courseInfo.GeometryList[i-1];
                     result.Add(lastInfo);
-                    slopePaths.Add(paths[i]);
+                    slopePaths.Add(paths[i - 1]);
                     if (i == courseInfo.GeometryList.Count - 1)
                     {
                         result.Add(courseInfo.GeometryList[i]);
