@@ -13,8 +13,9 @@ public class CourseLoaderHelper : MonoBehaviour
 
     public async Task DownloadListImageAsync(List<UIItemListCourse> listCourse)
     {
-        // Each call replaces the shared static semaphore, so the limit of 8 is counted per call.
-        semaphore = new SemaphoreSlim(8, 8);
+        // The shared static semaphore is created once, so the limit of 8 is counted across calls.
+        if (semaphore == null)
+            semaphore = new SemaphoreSlim(8, 8);
         var tasks = new List<Task>();
         for (int i = 0; i < listCourse.Count; i++)
         {
@@ -33,15 +34,27 @@ public class CourseLoaderHelper : MonoBehaviour
     public async Task LoadShareRide(UIItemListCourse course)
     {
         await semaphore.WaitAsync();
-        await Task.WhenAll(new List<Task>() { course.LoadAvatar(), course.LoadThumbanil() });
-        // A load that throws skips Release and keeps its slot.
-        semaphore.Release(1);
+        try
+        {
+            await Task.WhenAll(new List<Task>() { course.LoadAvatar(), course.LoadThumbanil() });
+        }
+        finally
+        {
+            // The slot is returned even when a load throws.
+            semaphore.Release(1);
+        }
     }
 
     public async Task LoadTrainning(UIItemListCourse course)
     {
         await semaphore.WaitAsync();
-        await Task.WhenAll(new List<Task>() { course.LoadThumbanil() });
-        semaphore.Release(1);
+        try
+        {
+            await Task.WhenAll(new List<Task>() { course.LoadThumbanil() });
+        }
+        finally
+        {
+            semaphore.Release(1);
+        }
     }
 }
