@@ -397,8 +397,7 @@ public class CourseMapScreen : MonoBehaviour
         }
 
         RuntimeData.currentFocusShareRide = shareRideInfos[index].Clone() as ShareRideCourse;
-        // ReloadCourseInfo re-reads shareRideInfos at this index, so the list order must not
-        // change between selecting and reloading.
+        // ReloadCourseInfo looks the focused ride up by id and falls back to this index.
         RuntimeData.currentSRIndex = index;
 
         RuntimeData.courseInfo = await DownloadCourseInfo(shareRideInfos[index].course.mapUrl);
@@ -445,6 +444,15 @@ public class CourseMapScreen : MonoBehaviour
     public async UniTask ReloadCourseInfo()
     {
         var index = RuntimeData.currentSRIndex;
+        if (RuntimeData.currentFocusShareRide != null)
+        {
+            var focusedIndex = shareRideInfos.FindIndex(x => x.id == RuntimeData.currentFocusShareRide.id);
+            if (focusedIndex >= 0)
+            {
+                index = focusedIndex;
+                RuntimeData.currentSRIndex = index;
+            }
+        }
         RuntimeData.currentFocusShareRide = shareRideInfos[index].Clone() as ShareRideCourse;
 
         RuntimeData.courseInfo = await DownloadCourseInfo(shareRideInfos[index].course.mapUrl);
@@ -477,7 +485,9 @@ public class CourseMapScreen : MonoBehaviour
         RuntimeData.courseInfo.Overview = trainingsInfos[index].overview;
         RuntimeData.courseInfo.ID = trainingsInfos[index].id.ToString();
         RuntimeData.courseInfo.StreamVideo = trainingsInfos[index].streamVideo;
-        RuntimeData.courseInfo.listResolution = trainingsInfos[index].resolutions.ToList();
+        RuntimeData.courseInfo.listResolution = trainingsInfos[index].resolutions != null
+                                                                  ? trainingsInfos[index].resolutions.ToList()
+                                                                  : new List<Resolution>();
         RuntimeData.courseInfo.listIdSound = trainingsInfos[index].musicId.ToList();
         if (selectedLogo != null)
         {
