@@ -168,11 +168,13 @@ public class DailyMissionProgressionController : MonoBehaviour
     }
 
     /// <summary>
-    /// The field starts as a new instance, so the zero-target branch runs only after a fetch has
-    /// stored null. Otherwise the summary is fetched again before the chosen panel is formatted.
+    /// The field starts as a new instance. After a fetch has stored null, the next click fetches
+    /// again first, and the zero-target branch runs only if that fetch is null too. Otherwise the
+    /// summary is fetched again before the chosen panel is formatted.
     /// </summary>
     async private void setupPanel(int missionType)
     {
+        if (_missionSummaryData == null) await GetSummaryDatas();
         if (_missionSummaryData == null)
         {
             switch (missionType)
@@ -197,6 +199,7 @@ public class DailyMissionProgressionController : MonoBehaviour
         {
             case (int)MissionType.DISTANCE:
                 await GetSummaryDatas();
+                if (_missionSummaryData == null) return;
                 // Mileages are in metres. Above 1000 they show as km with two decimals, e.g. 2500
                 // gives 2.50 km; below 1000 they show as metres.
                 if (_missionSummaryData.score.mileages > 1000)
@@ -219,6 +222,7 @@ public class DailyMissionProgressionController : MonoBehaviour
 
             case (int)MissionType.TIME:
                 await GetSummaryDatas();
+                if (_missionSummaryData == null) return;
                 // Time values are milliseconds; dividing by 1000 and then by 60 gives minutes,
                 // e.g. 1,800,000 gives 30 分.
                 NextMission.text = $"目標  <size=53>{Mathf.Floor(_missionSummaryData.target.time / 1000 / 60)}</size> 分";
@@ -238,6 +242,7 @@ public class DailyMissionProgressionController : MonoBehaviour
 
             case (int)MissionType.CALORIES:
                 await GetSummaryDatas();
+                if (_missionSummaryData == null) return;
                 NextMission.text = $"目標  <size=53>{Mathf.Floor(_missionSummaryData.target.calories)} </size> kcal";
                 if (_missionSummaryData.score.calories > 0)
                 {
