@@ -135,7 +135,11 @@ public class DownloadImageManager : SingletonMonoBehaviour<DownloadImageManager>
         {
             try
             {
-                imageDownloadStatus[url] = DownloadStatus.Downloading;
+                // A no-cache download fills no cache, so nothing waits on it.
+                if (isCache)
+                    imageDownloadStatus[url] = DownloadStatus.Downloading;
+                else if (!imageDownloadStatus.ContainsKey(url))
+                    imageDownloadStatus[url] = DownloadStatus.Notyet;
                 var request = UnityWebRequestTexture.GetTexture(url);
                 StartCoroutine(DownloadImage(url, request, callback, parameters));
             }
@@ -377,6 +381,7 @@ public class DownloadImageManager : SingletonMonoBehaviour<DownloadImageManager>
         {
             imageDownloadStatus[url] = DownloadStatus.Notyet;
             Destroy(texColor32);
+            return null;
         }
 
         Debug.Log("Download Image: " + url);
