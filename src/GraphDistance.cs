@@ -110,5 +110,6 @@ public class GraphDistance : MonoBehaviour
         var ratioOfWidth = distance / maxDistance;
         item.localPosition = new Vector3(ratioOfWidth * lengthChart,item.localPosition.y,item.localPosition.z);
         lineRenderer.Points[1].x = item.localPosition.x;
+        lineRenderer.SetVerticesDirty();
     }
 }
