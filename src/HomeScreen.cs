@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using WELVOVEX;
@@ -222,11 +223,12 @@ public class HomeScreen : MonoBehaviour
 
         string bicycleColorStr = RuntimeData.user.info.garage.bicycleFrameColor;
         // The stored colour is parsed as a hue for HSVToRGB, which expects 0 to 1, with saturation
-        // and value fixed at 1. "string" and "a" are skipped; any other non-numeric text makes
-        // float.Parse throw.
-        if (string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") != 0 && string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0)
+        // and value fixed at 1. "string" and "a" are skipped; any other non-numeric text is
+        // skipped too.
+        if (string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") != 0 && string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0
+            && float.TryParse(bicycleColorStr?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var hue))
         {
-            var resultHSV = Color.HSVToRGB(float.Parse(bicycleColorStr), 1, 1);
+            var resultHSV = Color.HSVToRGB(hue, 1, 1);
             customPlayer.ChangeBikeColor(resultHSV);
         }
 
