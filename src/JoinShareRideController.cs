@@ -179,11 +179,14 @@ public class JoinShareRideController : MonoBehaviour
 
         if (item != null)
             _playerInforSr.SetImageAvatar(item.AvatarSprite);
-        _playerInforSr.btnBack.onClick.AddListener(() =>
-        {
-            StartCoroutine(FadeController.Instance.ScreenTransit(_playerInforSr.gameObject, mainPanel, true, 0));
-        });
+        _playerInforSr.btnBack.onClick.RemoveListener(OnPlayerInforBack);
+        _playerInforSr.btnBack.onClick.AddListener(OnPlayerInforBack);
         GetPlayerInfor(m_sharePlayerList[index].userId).Forget();
+    }
+
+    private void OnPlayerInforBack()
+    {
+        StartCoroutine(FadeController.Instance.ScreenTransit(_playerInforSr.gameObject, mainPanel, true, 0));
     }
 
     void OnCreateItem(UIScrollItemBase item)
@@ -865,7 +868,7 @@ public class JoinShareRideController : MonoBehaviour
     }
 
     /// <summary>
-    /// This hides the panel but stays in the lobby with the handlers still attached, while
+    /// This hides the panel but stays in the lobby. The handlers are detached before
     /// currentFocusShareRide is cleared.
     /// </summary>
     public void HideJoinPanelWithoutLeave()
@@ -876,6 +879,7 @@ public class JoinShareRideController : MonoBehaviour
         SingletonMonoBehaviour<ScreenManager>.Instance.OpenGarageScreen(false);
         SingletonMonoBehaviour<ScreenManager>.Instance.OpenConnectDevicePopup(false);
         listSRController.ListSRInit();
+        UnRegisterHandler();
         RuntimeData.currentFocusShareRide = null;
     }
 
