@@ -671,7 +671,7 @@ public class ListPlayerPanel : SingletonMonoBehaviour<ListPlayerPanel>
                 yield return new WaitForSeconds(0.25f);
                 foreach (var playerItem in playerItems)
                 {
-                    if (!playerItem.player.isLocalPlayer)
+                    if (!playerItem.player.isLocalPlayer && currentPlayer != null)
                     {
                         // Non-local riders stay visible from 14 ranks ahead to 15 behind the
                         // current rider. Example: current rank 20 shows ranks 6 to 35. The local
