@@ -175,7 +175,7 @@ public class LivestreamController : MonoBehaviour
     protected virtual void ClickOneVideo(int index)
     {
         HideAllMenu();
-        OnClickVideo(index, true).Forget();
+        OnClickVideoLive(index, true).Forget();
         SoundManager.Instance.StopBackgroundMusic();
     }
 
@@ -417,14 +417,18 @@ public class LivestreamController : MonoBehaviour
                 scrollLive.Initialize(syncData);
             }
         }
+        if (Videos.data.Length == 0 || ListVideos.Count == 0)
+        {
+            LoadingPanel.SetActive(false);
+        }
 
     }
     
     private async void InitVideoVimeoData()
     {
         Debug.Log("INIT LIST VIDEO VIMEO");   
-        // Runs only once per controller. Later visits to the archive tab reuse what was built the
-        // first time.
+        // Runs until a non-empty archive has been built once. Later visits to the archive tab reuse
+        // what was built then.
         if(IsVideoVimeoDataLoaded)
             return;
         if(LoadingPanel)
@@ -440,7 +444,9 @@ public class LivestreamController : MonoBehaviour
             _archiveThumbnail = RuntimeData.ArchiveThumbnail;
         }
         GenData();
-        IsVideoVimeoDataLoaded = true;
+        IsVideoVimeoDataLoaded = _archiveVideos != null && _archiveVideos.Count != 0;
+        if (!IsVideoVimeoDataLoaded && LoadingPanel)
+            LoadingPanel.SetActive(false);
     }
 
     private void GenData()
@@ -500,18 +506,23 @@ public class LivestreamController : MonoBehaviour
                 }
             });
             load.SetInfor(item.name+"\n"+item.overview);
-            load.downloadSource.onClick.AddListener(() => ShowDownLoad(load.index));
+            load.downloadSource.onClick.AddListener(() => ShowDownLoad(listContent.IndexOf(load.gameObject)));
             load.join.onClick.AddListener(() =>
             {
+                if (load.course == null) return;
                 RuntimeData.courseInfo = load.course;
                 Debug.LogWarning("<color=red>joinRoom</color>");
                 joinRoom();
             });
         }
+        if (listCourse.Count == 0)
+        {
+            LoadingPanel.SetActive(false);
+        }
 
         // Course info is downloaded one course at a time. Until this loop reaches an element, its
         // index keeps its default and its course is unset. The download and join listeners read
-        // both at click time, not at creation.
+        // the course at click time, not at creation.
         for (var i = 0; i < listContent.Count; i++)
         {
             var load = listContent[i].GetComponent<VRContentElement>();
@@ -574,9 +585,12 @@ public class LivestreamController : MonoBehaviour
     private void ShowDownLoad(int index)
     {
         var course = listContent[index].GetComponent<VRContentElement>().course;
+        if (course == null) return;
         // Resolutions come from the server course list and are attached to the downloaded course,
         // so that course must already be loaded.
-        course.listResolution = listCourse[index].resolutions.ToList();
+        course.listResolution = listCourse[index].resolutions != null
+                                    ? listCourse[index].resolutions.ToList()
+                                    : new List<Resolution>();
         downloadScreen.SetupScreen(course);
         StartCoroutine(FadeController.Instance.ScreenFadeIn(downloadScreen.gameObject, 0f, null));
     }

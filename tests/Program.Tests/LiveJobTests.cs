@@ -26,6 +26,8 @@ namespace Program.Tests
             Player.FreshData();
             var output = Player.Run(Steps(Live("hanako@example.com", "password2"), "scene",
                 "click liveButton", "wait 2", "show LiveSection",
+                // The list's row opens the stream it shows.
+                "click LiveItem", "wait 3", "click " + Watch + "btnBackToTop", "wait 1", "click liveButton", "wait 2",
                 "click LiveSection/LiveNow/Panel/Info/btnWatchLive", "wait 3", "show " + Watch + "VimeoScreen",
                 "type " + Chat + "inputChat こんにちは", "click " + Chat + "BtnSendChat", "wait 1", "show " + Chat + "LiveChat",
                 "click " + Watch + "btnBackToTop", "wait 1", "click ArchiveButton", "wait 2", "show ArchiveSection/Categories",
@@ -35,6 +37,9 @@ namespace Program.Tests
             Assert.Contains("scene: LiveStreamScene", output);
             Assert.Contains("LiveTitle  \"夕方のライブトレーニング\"", output);
             Assert.Contains("upcomingTitle  \"まもなく配信：峠ライド\"", output);
+            var row = output.Split("> click LiveItem")[1].Split("> click")[0];
+            Assert.Contains("/live3.html", row);
+            Assert.DoesNotContain("live1", row);
             Assert.Contains("Chat Room Joined", output);
             Assert.Contains("Title  \"ライブ配信：夕方のライブトレーニング\"", output);
             Assert.Contains("\"はなこ: こんにちは\"", output);
