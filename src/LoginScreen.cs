@@ -51,6 +51,7 @@ public class LoginScreen : MonoBehaviour
 
     private string PageUrl;
     private bool isTwitterLogin = false;
+    private bool isOauthHandlerAdded = false;
 
     [SerializeField]
     private RawImage WebRenderer;
@@ -311,6 +312,8 @@ public class LoginScreen : MonoBehaviour
     }
     private void CheckOauthLogin()
     {
+        if (isOauthHandlerAdded) return;
+        isOauthHandlerAdded = true;
         canvasWebViewPrefab.WebView.LoadProgressChanged += (sender, eventArgs) =>
         {
             switch (eventArgs.Type)

@@ -98,7 +98,9 @@ namespace Program.Tests
             Player.FreshData();
             using var server = new ServerFixture();
             const string page = "StartScreen/Webview/CanvasWebViewPrefab/Page/";
-            var known = Script.Run("wait 3", "click " + Login + "Google", "wait 1", "show StartScreen/Webview",
+            // Closed and opened again, the sign-in page still logs in once.
+            var known = Script.Run("wait 3", "click " + Login + "Google", "wait 1", "click StartScreen/Webview/btnClose", "wait 0.5",
+                "click " + Login + "Google", "wait 1", "show StartScreen/Webview",
                 "type " + page + "email rider@example.com", "click " + page + "login", "wait 3", "scene");
             Player.FreshData();
             var fresh = Script.Run(new object[] { "wait 3", "click " + Login + "Twitter", "wait 1",
@@ -106,7 +108,7 @@ namespace Program.Tests
                 .Concat(FromPassword("けんた")).ToArray());
 
             Assert.Contains("Title  \"Google にログイン\"", known);
-            Assert.Contains("res: {\"email\":\"rider@example.com\",\"provider\":\"google\"}", known);
+            Assert.Single(known.Split("res: {\"email\":\"rider@example.com\",\"provider\":\"google\"}").Skip(1));
             Assert.Contains("scene: TopScene", known);
             Assert.Contains("scene: Register", fresh);
             Assert.Contains("  NewAccount1Screen", fresh);
