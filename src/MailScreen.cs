@@ -72,6 +72,7 @@ public class MailScreen : MonoBehaviour
         {
             if (item.status == 0)
             {
+                isReadOnly = true;
                 if (item.point == 1)
                 {
                     if (item.pointReceiptStatus == 0)
