@@ -44,6 +44,7 @@ public class MapTrainningScreen : CourseMapScreen
     private void OnDisable()
     {
         RoomManager.OnGameRoomReady -= OnGameRoomReady;
+        isLoadingTransit = false;
         // Leaves the overlay fully opaque so the next enable starts covered until a hide fades it.
         loading.SetActive(true);
         var canvas = loading.GetComponent<CanvasGroup>();
@@ -134,7 +135,7 @@ public class MapTrainningScreen : CourseMapScreen
     public IEnumerator HideQuickLoad()
     {
         // Several paths call this (auto-hide, empty list, empty records); only one fade runs at a
-        // time. The flag is cleared only in the fade callback.
+        // time. The flag is cleared in the fade callback, and in OnDisable, which stops the fade.
         if (isLoadingTransit)
             yield break;
 
@@ -161,7 +162,9 @@ public class MapTrainningScreen : CourseMapScreen
 
         // music + resolution
         RuntimeData.courseInfo.listIdSound = trainingsInfos[index].musicId.ToList();
-        RuntimeData.courseInfo.listResolution = trainingsInfos[index].resolutions.ToList();
+        RuntimeData.courseInfo.listResolution = trainingsInfos[index].resolutions != null
+                                                                  ? trainingsInfos[index].resolutions.ToList()
+                                                                  : new List<Resolution>();
 
         if (selectedLogo != null)
             selectedLogo.UnSelect();
@@ -327,19 +330,19 @@ public class MapTrainningScreen : CourseMapScreen
         async UniTask LoadUserGhost()
         {
             var arrResult = await Networking.Api.Courses.GetTraningBestResults(courseId);
-            userGhost = arrResult;
+            userGhost = arrResult ?? new ResultGame[0];
         }
 
         async UniTask LoadGhostPro()
         {
             var ghostResult = await Networking.Api.Courses.GetGhost(courseId);
-            ghostPro = ghostResult;
+            ghostPro = ghostResult ?? new GhostInfo[0];
         }
 
         async UniTask LoadCourseRecord()
         {
             var recordResult = await Networking.Api.Courses.GetCourseRecord(courseId, -1, 10);
-            courseRecord = recordResult;
+            courseRecord = recordResult ?? new PlayerRecord[0];
         }
 
         // The three requests run in parallel, and all must finish before any list is built.
