@@ -191,7 +191,7 @@ public class MarkerFollowPlayer : MonoBehaviour
                         RoadTileTargetY) - 90;
             OnlineMapsUtils.GetCoordinateInDistance(
                 newplayer.DataCourse.courseInfo.GeometryList[newplayer.IndexRoad].Longitude,
-                newplayer.DataCourse.courseInfo.GeometryList[newplayer.IndexRoad].Latitude, distance, yaw, out lng, out lat);
+                newplayer.DataCourse.courseInfo.GeometryList[newplayer.IndexRoad].Latitude, distance, yaw + 180, out lng, out lat);
             SetMarkerPos();
         }
         // A rider who has finished the road is put on the last route point, overriding the
