@@ -43,7 +43,7 @@ public class Menu : MonoBehaviour
             return;
         if (isShowEnd)
             return;
-        if (isShowQuit)
+        if (isShowQuit && popupQuit.activeSelf)
             return;
 
         if (Input.GetMouseButtonDown(0) && !isMouseOverUI())
