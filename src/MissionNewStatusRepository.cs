@@ -89,9 +89,8 @@ public class MissionNewStatusRepository: PlayerPrefsRepository, IReadOnlyMission
     {
         MissionContainer = missionIds;
         ((IPlayerPrefsRepository)this).SetBool(HasNewMissionItemKey, false);
-        var _ = HasNewMission;
-        
         hasMissionComplete = hasNewComplete;
+        var _ = HasNewMission;
 
         // Saved under the current user's id so Load can restore it after DeleteData.
         Save(RuntimeData.user.info.userId, missionIds);
