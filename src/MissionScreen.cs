@@ -229,7 +229,7 @@ public class MissionScreen : MonoBehaviour
             missionPlayer.priority
             select missionPlayer;
 
-        scrollLimitMission.OnClickOneItem = OnClickItemDaily;
+        scrollLimitMission.OnClickOneItem = index => SelectItem(scrollLimitMission, index);
         scrollLimitMission.OnCreateOneItem = CreateOneItemDaily;
         scrollLimitMission.Initialize(sortedList.Cast<ItemDataBase>().ToList());
     }
@@ -248,7 +248,7 @@ public class MissionScreen : MonoBehaviour
             missionPlayer.priority
             select missionPlayer;
 
-        scrollGeneralMission.OnClickOneItem = OnClickItemDaily;
+        scrollGeneralMission.OnClickOneItem = index => SelectItem(scrollGeneralMission, index);
         scrollGeneralMission.OnCreateOneItem = CreateOneItemDaily;
         scrollGeneralMission.Initialize(sortedList.Cast<ItemDataBase>().ToList());
     }
@@ -336,9 +336,14 @@ public class MissionScreen : MonoBehaviour
     /// </summary>
     void OnClickItemDaily(int index)
     {
+        SelectItem(scrollDailyMission, index);
+    }
+
+    private void SelectItem(UIScrollBase scroll, int index)
+    {
         Debug.Log($"Click Item {index}");
         if (selectedMisionDaily != null) selectedMisionDaily.UnSelect();
-        selectedMisionDaily = (UIScrollItemMission)scrollDailyMission.ListItems[index];
+        selectedMisionDaily = (UIScrollItemMission)scroll.ListItems[index];
         selectedMisionDaily.Select();
     }
 
