@@ -558,7 +558,7 @@ public class ModelPlayerComponent : MonoBehaviour
 
     public void UpdateAngle(float angle, bool isReset = false)
     {
-        if (-10 < angle && angle < speedAnimationNormal)
+        if (!isReset && -10 < angle && angle < speedAnimationNormal)
             return;
 
         if ((bool) (UnityEngine.Object) currentModel)
@@ -593,7 +593,9 @@ public class ModelPlayerComponent : MonoBehaviour
             if (currentModel.transform.localEulerAngles == euler)
                 return;
 
-            currentModel.transform.localEulerAngles = Vector3.MoveTowards(currentModel.transform.localEulerAngles, euler, Time.deltaTime * (biker.Speed / 30 * speedAnimationNormal));
+            var currentEuler = currentModel.transform.localEulerAngles;
+            euler.z = currentEuler.z + Mathf.DeltaAngle(currentEuler.z, euler.z);
+            currentModel.transform.localEulerAngles = Vector3.MoveTowards(currentEuler, euler, Time.deltaTime * (biker.Speed / 30 * speedAnimationNormal));
         }
     }
 
