@@ -236,7 +236,7 @@ public class MyUtils
         List<GameObject> list = new List<GameObject>();
         foreach (RaycastHit rh in raycastHits)
         {
-            rh.collider.GetComponentInParent<GameObject>();
+            list.Add(rh.collider.gameObject);
         }
         return list;
     }
@@ -387,7 +387,7 @@ public class MyUtils
         velocity.y = Mathf.Sqrt((deltaMaxY - deltaStart) * 2 * unitGravity);
         // Total flight time is the rise time vy/g plus the fall time from the apex down to end.
         velocity.x = deltaX / (velocity.y / unitGravity + Mathf.Sqrt(2 * (start.y >= end.y ? deltaMaxY : maxY) / unitGravity));
-        velocity.z = deltaX / (velocity.y / unitGravity + Mathf.Sqrt(2 * (start.y >= end.y ? deltaMaxY : maxY) / unitGravity));
+        velocity.z = (end.z - start.z) / (velocity.y / unitGravity + Mathf.Sqrt(2 * (start.y >= end.y ? deltaMaxY : maxY) / unitGravity));
 
     }
 
