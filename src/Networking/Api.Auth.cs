@@ -38,7 +38,9 @@ namespace Networking
                 {
                     // The body is parsed whenever one exists, but its message is used only for 403
                     // and 400. Other statuses return the transport error text.
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    ForbiddenStatusCode errorBody = null;
+                    try { errorBody = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data) : null; } catch (JsonException) { }
+                    var errorMessage = errorBody?.Message;
                     var errorResponse = (int)req.ErrorCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
 
                     // This check runs second, so for 400 the body message replaces whatever the
@@ -106,7 +108,7 @@ namespace Networking
                 }
                 else
                 {
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    var errorMessage = req.Data != null && (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
                     var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
 
                     return new Tuple<bool, string>(false, errorResponse);
