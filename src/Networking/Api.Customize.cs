@@ -15,8 +15,8 @@ namespace Networking
             /// <summary>
             /// Every Change, Buy and Use call here returns (true, null) on success. On failure it
             /// returns the server's message for a 403 and the transport error text otherwise. The
-            /// 403 value comes from the PostLoginRequest status enum, and the body is parsed before
-            /// the status is checked.
+            /// 403 value comes from the PostLoginRequest status enum, and the body is parsed only
+            /// when the status is 403.
             /// </summary>
             public static async UniTask<Tuple<bool, string>> ChangeBicycle(PutCustomizeBicycleRequest.PutObject putData)
             {
@@ -29,7 +29,7 @@ namespace Networking
                 }
                 else
                 {
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    var errorMessage = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
                     var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
 
                     return new Tuple<bool, string>(false, errorResponse);
@@ -50,7 +50,7 @@ namespace Networking
                 }
                 else
                 {
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    var errorMessage = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
                     var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
 
                     return new Tuple<bool, string>(false, errorResponse);
@@ -70,7 +70,7 @@ namespace Networking
                 }
                 else
                 {
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    var errorMessage = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
                     var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
 
                     return new Tuple<bool, string>(false, errorResponse);
@@ -92,7 +92,7 @@ namespace Networking
                 }
                 else
                 {
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    var errorMessage = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
                     var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
 
                     return new Tuple<bool, string>(false, errorResponse);
@@ -112,7 +112,7 @@ namespace Networking
                 }
                 else
                 {
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    var errorMessage = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
                     var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
                     return new Tuple<bool, string>(false, errorResponse);
                 }
@@ -131,7 +131,7 @@ namespace Networking
                 }
                 else
                 {
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    var errorMessage = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
                     var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
                     return new Tuple<bool, string>(false, errorResponse);
                 }
@@ -151,7 +151,7 @@ namespace Networking
                 }
                 else
                 {
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    var errorMessage = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
                     var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
                     return new Tuple<bool, string>(false, errorResponse);
                 }
@@ -170,7 +170,7 @@ namespace Networking
                 }
                 else
                 {
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    var errorMessage = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 && req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
                     var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
                     return new Tuple<bool, string>(false, errorResponse);
                 }
