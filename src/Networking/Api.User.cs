@@ -264,7 +264,7 @@ namespace Networking
             public static async UniTask<UserInfo[]> SearchPlayerId(int id)
             {
                 var req = CreateRequest<SearchPlayer>();
-                req.AddHeader("id", "394");
+                req.AddHeader("id", id.ToString());
                 await req.Send();
                 if (req.ErrorMessage == null)
                 {
