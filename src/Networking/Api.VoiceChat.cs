@@ -33,7 +33,14 @@ namespace Networking
                 }
                 else
                 {
-                    var errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data).Message : null;
+                    string errorMessage = null;
+                    try
+                    {
+                        errorMessage = req.Data != null ? JsonConvert.DeserializeObject<ForbiddenStatusCode>(req.Data)?.Message : null;
+                    }
+                    catch (JsonException)
+                    {
+                    }
                     var errorResponse = (int)req.StatusCode == (int)PostLoginRequest.StatusCode.ERROR_CODE_403 ? errorMessage : req.ErrorMessage;
 
                     return new Tuple<bool, string>(false, errorResponse);
