@@ -46,6 +46,7 @@ public class NewAccount2Screen : MonoBehaviour
 			List<int> listDay = Enumerable.Range(1, DateTime.DaysInMonth(year, month)).ToList();
 			int dayIndex = dpDay.value;
 			MyUtils.AddDataDropdown(dpDay, 1, listDay.Count + 1, false);
+			dpDay.value = Mathf.Min(dayIndex, dpDay.options.Count - 1);
 		}
 		CheckDate();
 	}
@@ -57,7 +58,7 @@ public class NewAccount2Screen : MonoBehaviour
 
 	void OnYearChange(int year)
 	{
-		CheckDate();
+		OnMonthChange(dpMonth.value);
 	}
 
 	/// <summary>
