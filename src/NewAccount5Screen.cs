@@ -110,8 +110,9 @@ public class NewAccount5Screen : MonoBehaviour
         {
             selectedLogo.UnSelect();
         }
-        selectedLogo = allButonTeams[index];
-        selectedLogo.Select();
+        selectedLogo = index < allButonTeams.Length ? allButonTeams[index] : null;
+        if (selectedLogo != null)
+            selectedLogo.Select();
 
         if (currentLogo)
         {
