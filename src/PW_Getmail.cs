@@ -7,10 +7,10 @@ public class PW_Getmail : MonoBehaviour
     private InputField inputMail;
 
     /// <summary>
-    /// No ignore-case option is set, so only lowercase letters match, and the domain needs at least
+    /// The ignore-case option is set, so letters of either case match, and the domain needs at least
     /// one dot.
     /// </summary>
-    Regex mailFormat = new Regex(@"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$");
+    Regex mailFormat = new Regex(@"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$", RegexOptions.IgnoreCase);
 
     public string GetMail()
     {

@@ -161,14 +161,14 @@ namespace Program.Tests
             Player.FreshData();
             using var server = new ServerFixture();
             var output = Script.Run("wait 3", "click " + Login + "btnResetPassword", "wait 1",
-                "type " + Reset + "PW_Getmail/inputMail hanako@example.com", "click " + Reset + "btnNext", "wait 1",
+                "type " + Reset + "PW_Getmail/inputMail Hanako@example.com", "click " + Reset + "btnNext", "wait 1",
                 Script.Type(Reset + "Token/inputToken", () => server.Server.MailToken("hanako@example.com")), "click " + Reset + "btnNext", "wait 1",
                 "show " + Reset + "PW_GetPassword", "type " + Reset + "PW_GetPassword/newPW Hanako2!", "type " + Reset + "PW_GetPassword/confirmPW Hanako2!",
                 "click " + Reset + "btnNext", "wait 1", Popup, Ok, "wait 1",
                 "type " + Login + "inputUserID hanako@example.com", "type " + Login + "inputPassword password2", "click " + Login + "btnLogin", "wait 2", Popup, Ok,
                 "wait 0.5", "type " + Login + "inputPassword Hanako2!", "click " + Login + "btnLogin", "wait 3", "scene");
 
-            Assert.Contains("RecoveryMail  \"hanako@example.com\"", output);
+            Assert.Contains("RecoveryMail  \"Hanako@example.com\"", output);
             Assert.Contains("message  \"パスワードを変更しました。新しいパスワードでログインしてください。\"", output);
             Assert.Contains("message  \"メールアドレスまたはパスワードが正しくありません\"", output);
             Assert.Contains("<b>はなこ</b>", output);
