@@ -99,6 +99,8 @@ public class PlayerItem : MonoBehaviour
     public static float CurrentNormalDistance = 8;
 
     private ModelPlayerComponent _playerModel;
+    // Set while the model is faded by distance, so full alpha is given back once, on return.
+    private bool _fadedByDistance;
     #region Constants
 
         public const float NORMAL_DISTANCE = 8;
@@ -365,7 +367,7 @@ public class PlayerItem : MonoBehaviour
             public void UpdateData(float deltaTime = 0f)
             {
                 new_rank = player.rank - 1;
-                if (playerModel.IsFinishRoad)
+                if (playerModel != null && playerModel.IsFinishRoad)
                 {
                     if (speed != null)
                         speed.text = "0km/h";
@@ -517,6 +519,12 @@ public class PlayerItem : MonoBehaviour
         if (distance > fade) {
             float alpha = Mathf.Clamp01(1 - (distance - fade)/fadeTime);
             playerModel.SetAlpha(alpha, true);
+            _fadedByDistance = true;
+        }
+        else if (_fadedByDistance)
+        {
+            _fadedByDistance = false;
+            playerModel.SetAlpha(1f, true);
         }
         if (RBLib.GameObjectExtensions.IsActive(gameObject))
         {
