@@ -44,7 +44,9 @@ public class PositionPlayerOnMapComponent : MonoBehaviour {
             myPos.SetData(bike.IsLocal, assets.Logo, bike.MyColor);
         }
 
-        myPos.UpdateAvatar(RuntimeData.user.info.iconId);
+        if (bike.IsLocal) {
+            myPos.UpdateAvatar(RuntimeData.user.info.iconId);
+        }
     }
 
     public void UpdateAvatar(int indexAvatar) {
