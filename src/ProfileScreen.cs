@@ -396,8 +396,8 @@ public class ProfileScreen : MonoBehaviour
         {
             return;
         }
-        DateTime.Parse(birthDay);
         DateTime nowDay = DateTime.Now;
+        correctDate = DateTime.Parse(birthDay) <= nowDay;
     }
     /// <summary>
     /// "0" in a field means unset. Returns "yyyy-MM-dd" only when all three parse to non-zero, e.g.
@@ -664,7 +664,9 @@ public class ProfileScreen : MonoBehaviour
                 : new DateTime(int.Parse(year.text), int.Parse(month.text), int.Parse(day.text)).ToString("yyyy-MM-dd"),
             Height = int.Parse(height.captionText.text),
             Introduction = PR.text,
-            Weight = (float)Math.Round(double.Parse(weightIF.text.Replace(',', '.')), 2),
+            Weight = double.TryParse(weightIF.text.Replace(',', '.'), out var parsedWeight)
+                ? (float)Math.Round(parsedWeight, 2)
+                : RuntimeData.user.info.weight,
             Gender = string.Compare(gender.captionText.text, "男性") == 0 ? 1 : 0,
             NationalityId = 0,
             Title = "a",
@@ -706,7 +708,7 @@ public class ProfileScreen : MonoBehaviour
             }
             playerDetailScreen.SetupData(true, null, 0, 0, 0, null, 0, 0, 0, 0, 0, null, 0);
             // Shows the same rounded weight that was sent.
-            weightIF.text = Math.Round(double.Parse(weightIF.text.Replace(',', '.')), 2).ToString();
+            weightIF.text = PutRequestData.Weight.ToString();
         }
         else
         {

@@ -37,6 +37,8 @@ namespace Program.Tests
                 "click Canvas/PlayerDetailScreen/btnProfile", "wait 1",
                 // An introduction over 30 characters is refused.
                 "type " + P + "PR " + new string('あ', 31), "click " + P + "applyChange", "wait 0.5", Popup, Ok, "wait 0.5",
+                // A negative weight is cleared; the save keeps the weight held.
+                "type " + P + "weightIF -5",
                 "type " + P + "Nickname タロウ", "type " + P + "PR 坂道が好きです", "select " + P + "dpYear 52", "select " + P + "dpMonth 5",
                 "select " + P + "dpDay 20", "click " + P + "applyChange", "wait 2",
                 "click Canvas/PlayerDetailScreen/btnProfile", "wait 1", "click " + P + "openPicker", "wait 0.5", "click " + P + "selectAvatarPanel/pickerImage",
@@ -57,6 +59,7 @@ namespace Program.Tests
             Assert.Equal("タロウ", info.nickname);
             Assert.Equal("坂道が好きです", info.introduction);
             Assert.StartsWith("1991-05-20", info.birthDay);
+            Assert.Equal(65.5f, info.weight);
             Assert.Contains("/uploads/", info.iconUrl);
         }
 
