@@ -393,7 +393,7 @@ public class ResultScreen : SingletonMonoBehaviour<ResultScreen>
 
         string imagePath = currentTime + ".png";
 
-        DirectoryInfo screenshotDir = Directory.CreateDirectory("Screenshots");
+        DirectoryInfo screenshotDir = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Screenshots"));
         string fullPath = Path.Combine(Application.persistentDataPath, screenshotDir.FullName, imagePath);
 
         Debug.Log(fullPath + " Taked!");
@@ -551,7 +551,7 @@ public class ResultScreen : SingletonMonoBehaviour<ResultScreen>
         SoundManager.Instance.PlayBackgroundMusic(3); // hien thi ket qua
         var localPlayer = SingletonMonoBehaviour<PlayerManager>.Instance.LocalBiker.controller.Player;
 
-        float distanceFloat = 0;
+        float distanceFloat = localPlayer.distance;
 
         if (bestResult != null)
         {
@@ -587,7 +587,7 @@ public class ResultScreen : SingletonMonoBehaviour<ResultScreen>
         #region CAL
 
         totalKcal.text = string.Format("{0}", (CalToday + localPlayer.calories).ToString("N1")) + " <size=50>kcal</size>";
-        totalTime.text = FloatToStringTime(((TimeToday / 1000) + localPlayer.time) / 60);         // sec => minute
+        totalTime.text = FloatToStringTime(((TimeToday + localPlayer.time) / 1000) / 60);         // ms => minute
 
         // Totals under 100 m show "0.0 km". Otherwise metres are shown as km with N1 in the
         // current culture, so 2,350 m becomes "2.4 km".
@@ -596,14 +596,14 @@ public class ResultScreen : SingletonMonoBehaviour<ResultScreen>
 
 
         monthlyKcal.text = string.Format("{0}", (result.monthly.calories + localPlayer.calories).ToString("N1")) + " <size=50>kcal</size>";
-        monthlyTime.text = FloatToStringTime((result.monthly.time / 1000 + localPlayer.time) / 60);        // sec => minute
+        monthlyTime.text = FloatToStringTime((result.monthly.time + localPlayer.time) / 1000 / 60);        // ms => minute
 
         monthlyMileages.text = ((result.monthly.mileages + localPlayer.distance) < 100) ? ("0.0" + " km") :
             (string.Format("{0}", ((result.monthly.mileages + localPlayer.distance)/1000).ToString("N1")) + " <size=50>km</size>");
 
 
         weeklyKcal.text = string.Format("{0}", (result.weekly.calories + localPlayer.calories).ToString("N1")) + " <size=50>kcal</size>";
-        weeklyTime.text = FloatToStringTime((result.weekly.time / 1000 + localPlayer.time) / 60);       // sec => minute
+        weeklyTime.text = FloatToStringTime((result.weekly.time + localPlayer.time) / 1000 / 60);       // ms => minute
 
         weeklyMileages.text = ((result.weekly.mileages + localPlayer.distance) < 100) ? ("0.0" + " km") :
             (string.Format("{0}", ((result.weekly.mileages + localPlayer.distance)/1000).ToString("N1")) + " km");
@@ -905,8 +905,8 @@ public class ResultScreen : SingletonMonoBehaviour<ResultScreen>
             Debug.Log($"<color=lime>UpdateEventResult slot: {player.name} - _isFinish: false</color>");
             return;
         }
-        // Duplicates are detected by session id against the slots already listed.
-        if (SingletonMonoBehaviour<GameController>.Instance.newListPlayer.All(x => x.SessionId != player.sessionId))
+        // Duplicates are detected by session id against the slots already listed and the sessions already given a slot.
+        if (SingletonMonoBehaviour<GameController>.Instance.newListPlayer.All(x => x.SessionId != player.sessionId) && !createdResult.Contains(player.sessionId))
         {
             PlayerResultSlot playerSlot = Instantiate(playerResultSlot, rightPanelEvent.transform).GetComponent<PlayerResultSlot>();
             createdResult.Add(player.sessionId);

@@ -245,11 +245,12 @@ namespace Program.Tests
 
                 // Share: the picture is written and the share page opens in the web view.
                 var web = Object.FindObjectOfType<Vuplex.WebView.CanvasWebViewPrefab>(true);
-                var shots = Directory.Exists("Screenshots") ? Directory.GetFiles("Screenshots").Length : 0;
+                var dir = Path.Combine(Application.persistentDataPath, "Screenshots");
+                var shots = Directory.Exists(dir) ? Directory.GetFiles(dir).Length : 0;
                 Click("CanvasResult/FBShare");
                 await Until(() => web.WebView != null && web.WebView.Url != "about:blank", "the share page");
                 seen["shareUrl"] = web.WebView.Url;
-                seen["pictures"] = Directory.GetFiles("Screenshots", "*.png").Length - shots;
+                seen["pictures"] = Directory.GetFiles(dir, "*.png").Length - shots;
 
                 // The menu's leave, then its quit.
                 var leave = Find("CanvasMain/Menu").GetComponentsInChildren<Button>(true).First(b => b.name == "btnLeave");
