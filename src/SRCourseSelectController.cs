@@ -53,6 +53,8 @@ public class SRCourseSelectController : MonoBehaviour
 
     private UIScrollItemBase selectedLogo;
 
+    private int loadCourseRequest;
+
     private void Start()
     {
         scroll.OnCreateOneItem = CreateOneItem;
@@ -191,7 +193,12 @@ public class SRCourseSelectController : MonoBehaviour
     {
         string temp;
 
+        int request = ++loadCourseRequest;
         var currentCourseInfo = await DownloadCourseInfo(freeRideInfos[index].mapUrl);
+        if (request != loadCourseRequest)
+        {
+            return;
+        }
         selectedCourse = currentCourseInfo;
 
         Debug.LogError("mapurl: " + freeRideInfos[index].mapUrl);
