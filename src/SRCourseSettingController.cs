@@ -596,9 +596,11 @@ public class SRCourseSettingController : MonoBehaviour
         title.text = currentData.title;
         description.text = currentData.description;
         // Setting a dropdown fires its listener, which updates the caption text and enables the
-        // create button.
+        // create button, but only when the index changes, so the captions are copied below too.
         SetDropdownValue(max, currentData.maxPlayer.ToString());
         SetDropdownValue(min, currentData.minPlayer.ToString());
+        ChangeMaxValue();
+        ChangeMinValue();
         txtVoiceChat.text = currentData.isActiveVoiceChat == false ? "なし" : "あり";
         toggleVoiceChat.isOn = currentData.isActiveVoiceChat;
         thumbnailImageUrl = currentData.thumbnailUrl;
@@ -777,7 +779,7 @@ public class SRCourseSettingController : MonoBehaviour
         DateTime gDate = DateTime.Parse(GetStartDate());
         DateTime cDate = DateTime.Now.ToLocalTime();
         var dateLength = gDate.Subtract(cDate);
-        if (dateLength.TotalDays == 0)
+        if ((int)dateLength.TotalDays == 0)
         {
             if (!(dateLength.TotalMinutes >= 5))
             {

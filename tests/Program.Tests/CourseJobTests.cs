@@ -111,6 +111,9 @@ namespace Program.Tests
                     "type " + CourseRun.Setting + "/description 海風を感じて走ります",
                     "select " + CourseRun.Setting + "/min 1", "click " + CourseRun.Create, "wait 3", "show PopupManager",
                     "click PopupManager/container/PopupOnlyOK(Clone)/buttonYes", "wait 1",
+                    // Edited again, the ride shows the numbers it holds.
+                    "click " + CourseRun.List + "/btnEditSR", "wait 2", "show " + CourseRun.Setting + "/txtMax",
+                    "click Canvas/MapShareRideScreen/Canvas/CreateShareRide/mainPanel/btnBackEdit", "wait 2",
                     "click " + CourseRun.Row(1), "wait 3", "click " + CourseRun.Detail + "/btnRegister", "wait 4",
                     "show " + CourseRun.List + "/txtRegistedCount", "show " + CourseRun.Detail,
                     "click " + CourseRun.Row(0), "wait 3", "click " + CourseRun.Detail + "/btnJoinLobby", "wait 3",
@@ -124,6 +127,7 @@ namespace Program.Tests
             Assert.Contains("txtHostCount  \"ホスト数 1/1\"", output);
             Assert.Contains("シェアライドを作成に失敗しました。", output);
             Assert.Contains("シェアライドを編集に成功しました。", output);
+            Assert.Contains("> show " + CourseRun.Setting + "/txtMax\ntxtMax  \"5\"", output);
             Assert.Contains("txtRegistedCount  \"予約数 3/3\"", output);
             Assert.Contains("btnCancelRegister  [button]", output);
             Assert.Contains("LOBBY CONNECTED: SHARE_RIDE_LOBBY_2", output);
