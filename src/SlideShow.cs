@@ -34,6 +34,7 @@ public class SlideShow : MonoBehaviour
     {
         totalItem = data.Length;
         allItems = data;
+        currentIndex = 0;
         
         if(totalItem > 0)
         {
