@@ -48,11 +48,11 @@ public class TextScrollerController : MonoBehaviour
             return;
         }
         LayoutRebuilder.ForceRebuildLayoutImmediate(TextContent);
-        tweenSequence?.Kill();
+        StopTween();
         var contentRectWidth = TextContent.rect.width;
         var containerRectWidth = Container.rect.width;
 
-        // A fitting text gets no tween; the kill above has already stopped any earlier scroll.
+        // A fitting text gets no tween; the stop above has already stopped and reset any earlier scroll.
         if (contentRectWidth <= containerRectWidth)
         {
             return;
