@@ -25,6 +25,7 @@ public class UIItemEventSlide : MonoBehaviour
 
     private int playerCount;
     private bool isRegistered;
+    private bool countdownEnded;
 
     public void SetupEvent()
     {
@@ -51,7 +52,7 @@ public class UIItemEventSlide : MonoBehaviour
     private void CheckData()
     {
         // Registration is disabled once the reserved count reaches capacity.
-        btnRegister.interactable = playerCount >= RuntimeData.curentFocusCourse.reservedPlayerNumber ? false : true;
+        btnRegister.interactable = countdownEnded || playerCount >= RuntimeData.curentFocusCourse.reservedPlayerNumber ? false : true;
     }
 
     /// <summary>
@@ -98,22 +99,17 @@ public class UIItemEventSlide : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the hour, minute and second of both times are compared. E.g. start 15:30:00 and now
-    /// 14:10:20 give 3600 + 1200 - 20 = 4780 s. A start not later than now skips the loop.
+    /// The full date and time of both values are compared. E.g. start 15:30:00 and now
+    /// 14:10:20 on the same day give 4780 s. A start not later than now skips the loop.
     /// </summary>
     IEnumerator CountdownTime(string Time)
     {
+        countdownEnded = false;
         var curentTime = WorldTimeAPI.Instance.GetCurrentDateTime();
-        var currentHour = curentTime.Hour;
-        var currentMin = curentTime.Minute;
-        var currentSec = curentTime.Second;
 
         var time = WorldTimeAPI.Instance.ParseDateTime(Time);
-        var hour = time.Hour - currentHour;
-        var min = time.Minute - currentMin;
-        var sec = time.Second - currentSec;
 
-        var totalSecond = sec + (min * 60) + (hour * 3600);
+        var totalSecond = (int)(time - curentTime).TotalSeconds;
 
         while (totalSecond > 0)
         {
@@ -130,6 +126,7 @@ public class UIItemEventSlide : MonoBehaviour
                 TimeRemain.text = $" <size=27>{(totalSecond)}</size>秒";
         }
         // Registration closes once the countdown reaches zero.
+        countdownEnded = true;
         btnRegister.interactable = false;
     }
 
