@@ -19,6 +19,10 @@ public class UIItemListEvent : UIScrollItemBase
     {
         text.text = textStr;
         star = star > 5 ? 5 : star;
+        for (int i = 0; i < stars.Count; i++)
+        {
+            stars[i].SetActive(false);
+        }
         if(star > 0)
         {
             for (int i = 1; i <= star; i++)
