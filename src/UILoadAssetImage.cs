@@ -42,7 +42,13 @@ public class UILoadAssetImage : MonoBehaviour
     }
     public void Set(Sprite sprite)
     {
+        if (loadInstance != null)
+        {
+            loadInstance.Unload();
+            loadInstance = null;
+        }
         image.sprite = sprite;
+        image.enabled = sprite != null;
     }
 
     private void Load()
