@@ -60,7 +60,11 @@ public class UIPopupOverlayFull : UIPopupBase
 
     protected override void Update()
     {
-        base.Update();
+        // While the yes button is locked, Return does not reach the base's yes handler.
+        if (buttonYes.interactable || !Input.GetKeyDown(KeyCode.Return))
+        {
+            base.Update();
+        }
         if (loadingIndicator.activeSelf)
         {
             // 720 degrees per second is two turns per second; Vector3.back makes it turn clockwise
