@@ -28,6 +28,7 @@ public class UIScrollUp : MonoBehaviour
     private void OnScrollBtnClick()
     {
         Debug.Log("OnScrollBtnClick");
+        StopAllCoroutines();
         if (isShow)
         {
             ImageArrow.localEulerAngles = Vector3.forward * 0;
