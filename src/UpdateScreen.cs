@@ -133,6 +133,14 @@ public class UpdateScreen : MonoBehaviour
             }
             await DownloadFileAsync(item, m_cancellationTokenSource.Token);
         }
+        if (!IsValidAsset())
+        {
+            m_currentSizeDownloaded = 0;
+            downloadPanel.SetActive(false);
+            container.SetActive(true);
+            OpenDownloadPopup(null);
+            return;
+        }
         SetProgress(1);
         await UniTask.Delay(TimeSpan.FromSeconds(0.5));
 
