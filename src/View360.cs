@@ -54,6 +54,8 @@ public class View360 : MonoBehaviour
             // inspector.
             image360Texture = RenderTexture.GetTemporary(4096, 4096);
         }
-        Graphics.Blit(await MyUtils.GetTextureFromLocalFile(path, null), image360Texture);
+        var loadedTexture = await MyUtils.GetTextureFromLocalFile(path, null);
+        Graphics.Blit(loadedTexture, image360Texture);
+        Destroy(loadedTexture);
     }
 }
