@@ -208,6 +208,7 @@ namespace jp.co.galvivio.Application.RoomManagement
         private void OnUpdateEntityHandler(string key, Entity entity)
         {
             LSLog.Log("OnUpdateEntityHandler: " + entity.id + "\n" + JsonConvert.SerializeObject(entity));
+            OnPublisherUpdateEnity?.Invoke(entity);
         }
         private void OnUpdateAttributeHandler(string key, Attribute entity)
         {
