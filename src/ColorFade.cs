@@ -28,7 +28,7 @@ public class ColorFade : MonoBehaviour
     {
         var saved = RuntimeData.user?.info?.garage?.bicycleFrameColor;
         float hue;
-        if (!float.TryParse(saved, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out hue))
+        if (!float.TryParse(saved?.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out hue))
         {
             hue = 0f;
         }

@@ -1100,11 +1100,12 @@ public class GameController : SingletonMonoBehaviour<GameController>
         var master_color = RuntimeData.user.info.garage.bicycleFrameColor;
         // The literal values "string" and "a" mean no frame colour is set.
         if (string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") !=0 &&
-            string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") !=0 )
+            string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") !=0 &&
+            float.TryParse(master_color?.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var hue))
         {
-	        // The value is read as a hue in 0..1 at full saturation and brightness; "0.5" gives
-	        // cyan (0, 1, 1). A non-numeric value throws FormatException.
-	        Color c = Color.HSVToRGB(float.Parse(master_color), 1, 1);
+	        // The value is read as a hue in 0..1 at full saturation and brightness; "0.5" (or "0,5")
+	        // gives cyan (0, 1, 1). A non-numeric value is skipped.
+	        Color c = Color.HSVToRGB(hue, 1, 1);
 	        customPlayer.ChangeBikeColor(c);
         }
 

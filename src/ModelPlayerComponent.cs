@@ -222,11 +222,12 @@ public class ModelPlayerComponent : MonoBehaviour
         }
 
         // "string" (the initial value) and "a" leave the bike colour untouched. Anything else is
-        // parsed as a hue for HSVToRGB at full saturation and value, so "0.5" gives cyan. A
-        // non-numeric string throws FormatException.
-        if (String.Compare(currentBicycleColor, "string") != 0 && String.Compare(currentBicycleColor, "a") != 0)
+        // parsed as a hue for HSVToRGB at full saturation and value, so "0.5" (or "0,5") gives
+        // cyan. A non-numeric string leaves it untouched too.
+        if (String.Compare(currentBicycleColor, "string") != 0 && String.Compare(currentBicycleColor, "a") != 0
+            && float.TryParse(currentBicycleColor?.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var hue))
         {
-            var colorBikePlayer = Color.HSVToRGB(float.Parse(currentBicycleColor), 1, 1);
+            var colorBikePlayer = Color.HSVToRGB(hue, 1, 1);
             customPlayer.ChangeBikeColor(colorBikePlayer);
         }
 
@@ -283,9 +284,10 @@ public class ModelPlayerComponent : MonoBehaviour
             customPlayer.SetupPlayer(texture, textureBike, true, gender != 1);
             customPlayer.SetupPlayerWithHelmet(textureHelmet);
 
-            if (String.Compare(currentBicycleColor, "string") != 0 && String.Compare(currentBicycleColor, "a") != 0)
+            if (String.Compare(currentBicycleColor, "string") != 0 && String.Compare(currentBicycleColor, "a") != 0
+                && float.TryParse(currentBicycleColor?.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var hue))
             {
-                var colorBikePlayer = Color.HSVToRGB(float.Parse(currentBicycleColor), 1, 1);
+                var colorBikePlayer = Color.HSVToRGB(hue, 1, 1);
                 customPlayer.ChangeBikeColor(colorBikePlayer);
             }
         }

@@ -329,11 +329,12 @@ public class PlayerInformationController : MonoBehaviour
         }
         customPlayer.SetupPlayer(bodyMat, bikeMat, true, gender, false);
 
-        // The values "string" and "a" leave the bike color unchanged. Any other value goes to
-        // float.Parse, so null or non-numeric text throws, and the number is used as the HSV hue.
-        if (string.Compare(color, "string") != 0 && string.Compare(color, "a") != 0)
+        // The values "string" and "a" leave the bike color unchanged, and so do null and
+        // non-numeric text. The number, with a point or a comma, is used as the HSV hue.
+        if (string.Compare(color, "string") != 0 && string.Compare(color, "a") != 0
+            && float.TryParse(color?.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var hue))
         {
-            Color newColor = Color.HSVToRGB(float.Parse(color), 1, 1);
+            Color newColor = Color.HSVToRGB(hue, 1, 1);
             customPlayer.ChangeBikeColor(newColor);
         }
     }

@@ -288,11 +288,12 @@ public class PlayerManager : SingletonMonoBehaviour<PlayerManager> {
             customPlayer.SetupPlayer(body, bike, true, !(RuntimeData.user.info.gender == 1), false);
             string bicycleColor = RuntimeData.user.info.garage.bicycleFrameColor;
 
-            // The frame colour is read as an HSV hue; the values "string" and "a" are skipped. Any
-            // other non-numeric text makes float.Parse throw.
+            // The frame colour is read as an HSV hue, with a point or a comma; the values "string"
+            // and "a" are skipped, and so is any other non-numeric text.
             if (String.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") != 0 &&
-                String.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0) {
-                Color hsvColor = Color.HSVToRGB(float.Parse(bicycleColor), 1f, 1f);
+                String.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0 &&
+                float.TryParse(bicycleColor?.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var hue)) {
+                Color hsvColor = Color.HSVToRGB(hue, 1f, 1f);
                 customPlayer.ChangeBikeColor(hsvColor);
             }
 

@@ -264,11 +264,12 @@ public class ResultScreen : SingletonMonoBehaviour<ResultScreen>
         customPlayer.SetAlpha(CustomPlayer.RendererMode.Normal, 1);
         string pp = RuntimeData.user.info.garage.bicycleFrameColor;
         // The frame colour string is parsed as a hue, and HSVToRGB expects hue in 0–1. The two
-        // sentinel strings skip the tint. Any other non-numeric text makes float.Parse throw, and
-        // parsing follows the current culture.
-        if (string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") != 0 && string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0)
+        // sentinel strings skip the tint, and so does any other non-numeric text. A point or a
+        // comma is the decimal mark.
+        if (string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") != 0 && string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0
+            && float.TryParse(pp?.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var hue))
         {
-         Color color =   Color.HSVToRGB( float.Parse(pp), 1, 1);
+         Color color =   Color.HSVToRGB( hue, 1, 1);
          customPlayer.ChangeBikeColor(color);
         }
         cloneObj.transform.localScale = Vector3.one * 0.6f;

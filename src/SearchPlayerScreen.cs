@@ -149,10 +149,11 @@ public class SearchPlayerScreen : MonoBehaviour
 
         string color = RuntimeData.user.info.garage.bicycleFrameColor;
         // The values "string" and "a" skip tinting. Any other value must parse as a float hue (0
-        // to 1 for HSVToRGB), or float.Parse throws.
-        if (string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") != 0 && string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0)
+        // to 1 for HSVToRGB), with a point or a comma, or it skips tinting too.
+        if (string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "string") != 0 && string.Compare(RuntimeData.user.info.garage.bicycleFrameColor, "a") != 0
+            && float.TryParse(color?.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var hue))
         {
-            Color cl = Color.HSVToRGB(float.Parse(color), 1f, 1f);
+            Color cl = Color.HSVToRGB(hue, 1f, 1f);
             player.ChangeBikeColor(cl);
         }
         
