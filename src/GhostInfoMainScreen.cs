@@ -114,9 +114,12 @@ public class GhostInfoMainScreen : MonoBehaviour
         }
     }
 
+    // Set while the ghost is faded by distance, so full alpha is given back once, on return.
+    private bool fadedByDistance;
+
     /// <summary>
     /// Fades the ghost over the last third of CurrentNormalDistance. For example, with 30: alpha is
-    /// 1 at 20, 0.5 at 25 and 0 from 30 on. Below 20 alpha is left unchanged.
+    /// 1 at 20, 0.5 at 25 and 0 from 30 on. Back below 20 the ghost gets alpha 1 once.
     /// </summary>
     private void UpdateAlphaByDistance(float distance)
     {
@@ -127,6 +130,12 @@ public class GhostInfoMainScreen : MonoBehaviour
         {
             float currentAlpha = Mathf.Clamp01(1 - ((distance - distance1) / distance2));
             ghost.modelPlayer.SetAlpha(currentAlpha, true);
+            fadedByDistance = true;
+        }
+        else if (fadedByDistance)
+        {
+            fadedByDistance = false;
+            ghost.modelPlayer.SetAlpha(1f, true);
         }
     }
 
