@@ -235,8 +235,8 @@ public class MapFreeRideScreen : CourseMapScreen
     public IEnumerator HideQuickLoad()
     {
 
-        // The flag is cleared only in the fade-out callback, so calls made while a fade is running
-        // are ignored.
+        // The flag is cleared in the fade-out callback, and in OnDisable, which stops the fade, so
+        // calls made while a fade is running are ignored.
         if (isLoadingTransit) yield break;
         isLoadingTransit = true;
         yield return (FadeController.Instance.ScreenFadeOut(
@@ -260,6 +260,7 @@ public class MapFreeRideScreen : CourseMapScreen
     private void OnDisable() {
         RoomManager.OnGameRoomReady  -= OnGameRoomReady;
         RoomManager.OnLobbyRoomReady -= OnLobbyRoomReady;
+        isLoadingTransit = false;
 
         if (ScreenManager.Instance) {
             ScreenManager.Instance.OpenGarageScreen(false);
