@@ -9,10 +9,9 @@ public class NewAccount0Screen : MonoBehaviour
 	[SerializeField] InputField inputEmail;
 	[SerializeField] InputField inputConfirmEmail;
 	/// <summary>
-	/// Case-sensitive with no ignore-case option, so an address containing uppercase letters fails
-	/// the match.
+	/// The ignore-case option is set, so letters of either case match.
 	/// </summary>
-	Regex mailFormat = new Regex(@"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$");
+	Regex mailFormat = new Regex(@"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$", RegexOptions.IgnoreCase);
 
 	public string GetNewEmail()
 	{

@@ -26,7 +26,7 @@ namespace Program.Tests
             string Mail(string a, string b) => $"type {R}NewAccount0Screen/inputEmail {a}\ntype {R}NewAccount0Screen/inputConfirmEmail {b}";
             string Pw(string a, string b) => $"type {R}NewAccount1Screen/inputPassword {a}\ntype {R}NewAccount1Screen/inputConfirmPassword {b}";
             var lines = new object[] { "wait 0.5" }
-                .Concat(Step()).Concat(Step(Mail("a@example.com", "b@example.com"))).Concat(Step(Mail("Kei@example.com", "Kei@example.com")))
+                .Concat(Step()).Concat(Step(Mail("a@example.com", "b@example.com"))).Concat(Step(Mail("kei@example", "kei@example")))
                 .Concat(Step(Mail("rider@example.com", "rider@example.com")))
                 .Concat(new object[] { Mail("kei@example.com", "kei@example.com"), Next, "wait 1" })
                 .Concat(Step($"type {R}NewAccount0_1Screen/inputToken 000000x"))
