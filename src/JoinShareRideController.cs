@@ -302,13 +302,13 @@ public class JoinShareRideController : MonoBehaviour
     {
         if (isReady)
         {
-            RoomManagerSingleton.Instance.LobbyRoom.Send("UNDO_READY", new ac());
+            RoomManagerSingleton.Instance.LobbyRoom.Send("UNDO_READY", new EmptyMsg());
 
             btnReady.GetComponentInChildren<Text>().text = "準備完了";
         }
         else
         {
-            RoomManagerSingleton.Instance.LobbyRoom.Send("READY", new ac());
+            RoomManagerSingleton.Instance.LobbyRoom.Send("READY", new EmptyMsg());
 
             btnReady.GetComponentInChildren<Text>().text = "解除";
 

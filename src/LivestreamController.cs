@@ -645,7 +645,7 @@ public class LivestreamController : MonoBehaviour
         // OnReceivedChat, and that is what shows it in the chat view.
         if (string.IsNullOrWhiteSpace(ChatContents.text))
             return;
-        RoomManager.Instance.LiveRoom.Send("sendChat", new aa<string>(ChatContents.text));
+        RoomManager.Instance.LiveRoom.Send("sendChat", new ContentMsg<string>(ChatContents.text));
         ChatContents.text = string.Empty;
         // Refocuses the field so the next message can be typed straight away after pressing Enter.
         ChatContents.Select();

@@ -33,7 +33,7 @@ public class ShareRideLikeController : MonoBehaviour
             {
                 RoomManager.Instance.GameRoom.Send(
                     "LIKE_PLAYER",
-                    new ab<string>(
+                    new SessionIdMsg<string>(
                         PlayerManager.Instance.HostBiker.controller.Player.sessionId
                     )
                 );

@@ -14,7 +14,7 @@ namespace Program.Tests
             {
                 var chat = new ChatRoom(RoomConfig.Room.mainRoomDomain);
                 chat.OnReceivedChat = m => done.TrySetResult((m, Engine.IsMainThread));
-                await chat.JoinRoomByNameAsync("LIVE_CHAT_ROOM", () => chat.Send("sendChat", new aa<string>("こんにちは")), null,
+                await chat.JoinRoomByNameAsync("LIVE_CHAT_ROOM", () => chat.Send("sendChat", new ContentMsg<string>("こんにちは")), null,
                     new Dictionary<string, object> { { "name", "viewer" }, { "userId", 3 }, { "liveId", 12 } });
             });
             Assert.Equal("こんにちは", message.content);

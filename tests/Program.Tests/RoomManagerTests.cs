@@ -54,7 +54,7 @@ namespace Program.Tests
                         RoomManager.OnGameRoomReady = () => done.TrySetResult((roomId, RoomManager.Instance.GameRoom.RoomID));
                         RoomManager.QuickConnectId(roomId, options, Room.GAME_ROOM);
                     };
-                    RoomManager.OnLobbyRoomReady = () => lobby.Send("READY", new ac());
+                    RoomManager.OnLobbyRoomReady = () => lobby.Send("READY", new EmptyMsg());
                     RoomManager.QuickConnect("SHARE_RIDE_LOBBY_7", options, Room.LOBBY_ROOM);
                 });
                 Assert.False(string.IsNullOrEmpty(created));

@@ -6,7 +6,7 @@ namespace jp.co.galvivio.Application.RoomManagement
     /// Empty payload (the lobby's READY and UNDO_READY).
     /// </summary>
     [Serializable]
-    public class ac
+    public class EmptyMsg
     {
     }
 }

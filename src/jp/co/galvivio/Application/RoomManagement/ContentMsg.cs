@@ -6,11 +6,11 @@ namespace jp.co.galvivio.Application.RoomManagement
     /// Payload with one content value (the chat's "sendChat").
     /// </summary>
     [Serializable]
-    public class aa<T>
+    public class ContentMsg<T>
     {
         public T content;
 
-        public aa(T content)
+        public ContentMsg(T content)
         {
             this.content = content;
         }

@@ -6,11 +6,11 @@ namespace jp.co.galvivio.Application.RoomManagement
     /// Payload naming a session (the game room's LIKE_PLAYER).
     /// </summary>
     [Serializable]
-    public class ab<T>
+    public class SessionIdMsg<T>
     {
         public T sessionId;
 
-        public ab(T sessionId)
+        public SessionIdMsg(T sessionId)
         {
             this.sessionId = sessionId;
         }
