@@ -31,7 +31,7 @@ namespace Scenes
             return slot.gameObject;
         }
 
-        // ---- store (J10)
+        // ---- store
 
         /// <summary>
         /// The store: a main panel with the five category buttons (frame, shirt and helmet with their "new"
@@ -118,7 +118,7 @@ namespace Scenes
             return scroll;
         }
 
-        // ---- ranking (J12)
+        // ---- ranking
 
         /// <summary>
         /// The leaderboard: the user's own rank above the list of places (RankingItem rows), a click on a row opens
@@ -157,7 +157,7 @@ namespace Scenes
                 "imgRank", B.Object<Image>("imgRank", t, false));
         }
 
-        // ---- subscription (J10)
+        // ---- subscription
 
         /// <summary>IAPManager with the payment page of a subscription and its close button.</summary>
         public static GameObject Subscription()
@@ -169,7 +169,7 @@ namespace Scenes
             return manager.gameObject;
         }
 
-        // ---- profile (J8)
+        // ---- profile
 
         /// <summary>
         /// The profile editor: nickname, introduction, weight, height and gender, the birthday as three dropdowns
@@ -224,7 +224,7 @@ namespace Scenes
             return screen.gameObject;
         }
 
-        // ---- garage (J9)
+        // ---- garage
 
         /// <summary>
         /// The garage: a main panel with the four category buttons (frame, shirt, helmet with their "new" badges,
@@ -275,7 +275,7 @@ namespace Scenes
             return panel;
         }
 
-        // ---- missions (J11)
+        // ---- missions
 
         /// <summary>
         /// The missions: three tabs (limited, daily, total) whose toggles show their lists, the mission count and
