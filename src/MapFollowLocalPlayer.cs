@@ -212,7 +212,7 @@ public class MapFollowLocalPlayer : MonoBehaviour
                         minimapRacingPath.LoadOverviewPath(remainingGeometriesList);
                     }
 
-                    // route Distance is in m, CurrentLength is in km
+                    // route Distance and CurrentLength are in m
                     RealDistance = (currentplayer.DataCourse.courseInfo.GeometryList[currentplayer.IndexRoad + 1].Distance - currentplayer.CurrentLength) / 1000f;
                     Realspeed = currentplayer.Speed;
                 }

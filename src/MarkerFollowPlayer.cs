@@ -125,7 +125,7 @@ public class MarkerFollowPlayer : MonoBehaviour
                 targetLat = currentplayer.DataCourse.courseInfo.GeometryList[currentplayer.IndexRoad + 1].Latitude;
             }
 
-            // route Distance is in m, CurrentLength is in km
+            // route Distance and CurrentLength are in m
             RealDistance = (currentplayer.DataCourse.courseInfo.GeometryList[currentplayer.IndexRoad + 1].Distance - currentplayer.CurrentLength) / 1000f;
             Realspeed = currentplayer.Speed;
         }
