@@ -64,6 +64,12 @@ namespace Program.Tests
                 "type " + Login + "inputUserID rider@example.com", "type " + Login + "inputPassword wrong", "click " + Login + "btnLogin", "wait 2", Popup, Ok,
                 "wait 0.5", "type " + Login + "inputPassword password1", "click " + Login + "btnLogin", "wait 3", "scene");
             var again = Script.Run("wait 3", "show StartScreen/Group", "click StartScreen/Group/RememberMe/btnStart", "wait 3", "scene");
+            Assert.Equal("password1", UnityEngine.PlayerPrefs.GetString("USER_PASSWORD", ""));
+            // Without remember-me, the login keeps no password.
+            Player.FreshData();
+            Script.Run("wait 3", "toggle " + Login + "toggleRememberMe off", "type " + Login + "inputUserID rider@example.com",
+                "type " + Login + "inputPassword password1", "click " + Login + "btnLogin", "wait 3");
+            Assert.Equal("", UnityEngine.PlayerPrefs.GetString("USER_PASSWORD", ""));
 
             Assert.Contains("  Login  [image]", first);
             Assert.DoesNotContain("  RememberMe  [image]", first);
