@@ -22,7 +22,7 @@ public class UpdateScreen : MonoBehaviour
     private Action m_onCompleteUpdate;
     private CancellationTokenSource m_cancellationTokenSource;
 
-    private const string ASSET_URL = "http://203.0.113.10";
+    private const string ASSET_URL = "https://203.0.113.10";
     /// <summary>
     /// The asset host: the assetDomain setting of StreamingAssets/ApiConfig.json; a config set by
     /// hand (the tests') has its assets under assets/ of its Domain. ASSET_URL when none is set.
