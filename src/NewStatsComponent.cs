@@ -111,7 +111,7 @@ public class NewStatsComponent : MonoBehaviour
         // later changes.
         OnCadenceChange(GameController.playerStats.Cadence);
 		OnSpeedChange(GameController.playerStats.Speed);
-		OnCaloChange(GameController.playerStats.Watt);
+		OnCaloChange((int)(GameController.playerStats.Watt * 0.8598452f));
 		OnPowerChange(GameController.playerStats.power);
 
 		btnSwitch1.onClick.AddListener(() => OnBtnSwitchClicked(true));

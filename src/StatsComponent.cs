@@ -72,7 +72,7 @@ public class StatsComponent : MonoBehaviour
         // preSpeed starts at 0, a non-zero starting speed starts the sound.
         OnSpeedChange(GameController.playerStats.Speed);
         OnCadenceChange(GameController.playerStats.Cadence);
-        OnCaloChange(GameController.playerStats.Watt);
+        OnCaloChange((int)(GameController.playerStats.Watt * 0.8598452f));
         OnHeartRateChange(GameController.playerStats.HeartRate);
     }
 
