@@ -54,6 +54,8 @@ public class PlayerInformationController : MonoBehaviour
     float todayKcal;
     float todayDistance;
     private int resultCount;
+    private int historyRequest;
+    private IDisposable iconSubscription;
 
     // Use this for initialization
     void Start()
@@ -71,9 +73,10 @@ public class PlayerInformationController : MonoBehaviour
 
     private void OnEnable()
     {
-        remoteResourceResolver.AvatarIconProperty.Subscribe(icon =>
+        // The user's own icon; another rider's, set in SetupData, stays.
+        iconSubscription = remoteResourceResolver.AvatarIconProperty.Subscribe(icon =>
         {
-            if (icon != null && imgIcon != null)
+            if (icon != null && imgIcon != null && pointBox.activeSelf)
                 imgIcon.sprite = icon;
         });
         // Today's figures are read once per enable, so later changes show only after the panel is
@@ -222,6 +225,8 @@ public class PlayerInformationController : MonoBehaviour
 
             txtPoint.text = RuntimeData.user.info.point.ToString("N0");
             txtNickname.text = RuntimeData.user.info.nickname;
+            if (remoteResourceResolver.AvatarIconProperty.Value != null)
+                imgIcon.sprite = remoteResourceResolver.AvatarIconProperty.Value;
             // The total is divided by 1000 and shown with two decimals, e.g. 2500 gives 2.50.
             txtCaloriesValue.text = ((float)((RuntimeData.user.info.totalCalories / 1000f))).ToString("N2").Replace(',', '.') + "<size=25> kcal</size>";
             txtDistanceValue.text = ((float)((RuntimeData.user.info.totalDistance / 1000f))).ToString("N2").Replace(',', '.') + "<size=25> km</size>";
@@ -348,14 +353,19 @@ public class PlayerInformationController : MonoBehaviour
 
     protected virtual async UniTask SetupHistory(int userId)
     {
-        // Old rows are destroyed before the await so rows from a previously shown rider never mix
-        // with the new list.
+        // Old rows are destroyed before the await, and a list that a later call has replaced is
+        // dropped, so rows from a previously shown rider never mix with the new list.
         foreach (Transform child in historyContentTransform)
         {
             Destroy(child.gameObject);
         }
 
+        var request = ++historyRequest;
         ResultGame[] history = await Api.Courses.GetResultHistory(userId);
+        if (request != historyRequest)
+        {
+            return;
+        }
         resultCount = history.Length;
         // RuntimeData.history receives every result, while rows are created only for courses of
         // type 2.
@@ -385,6 +395,6 @@ public class PlayerInformationController : MonoBehaviour
 
     private void OnDisable()
     {
-
+        iconSubscription?.Dispose();
     }
 }

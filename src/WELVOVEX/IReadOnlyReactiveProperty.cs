@@ -4,12 +4,12 @@ namespace WELVOVEX
 {
 	/// <summary>
 	/// Read side of ReactiveProperty. Subscribing with the handler alone also hands it the current
-	/// value first.
+	/// value first. Disposing what Subscribe gives removes the handler.
 	/// </summary>
 	public interface IReadOnlyReactiveProperty<T>
 	{
 		T Value { get; }
 
-		void Subscribe(Action<T> onValueChanged, bool subscribeInitialValue = true);
+		IDisposable Subscribe(Action<T> onValueChanged, bool subscribeInitialValue = true);
 	}
 }

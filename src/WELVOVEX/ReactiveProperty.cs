@@ -47,7 +47,7 @@ namespace WELVOVEX
 		}
 
 
-		public void Subscribe(Action<T> onValueChanged, bool subscribeInitialValue)
+		public IDisposable Subscribe(Action<T> onValueChanged, bool subscribeInitialValue)
 		{
 			// The new handler gets the current value before it joins the event.
 			if (true == subscribeInitialValue)
@@ -56,6 +56,18 @@ namespace WELVOVEX
 			}
 
 			OnValueChanged += onValueChanged;
+			return new Subscription { property = this, handler = onValueChanged };
+		}
+
+		private class Subscription : IDisposable
+		{
+			public ReactiveProperty<T> property;
+			public Action<T> handler;
+
+			public void Dispose()
+			{
+				property.OnValueChanged -= handler;
+			}
 		}
 
 		public void Dispose()

@@ -68,7 +68,12 @@ namespace Program.Tests
                 "type " + SearchBox + "/searchBox はな", "click " + SearchBox + "/btnSearch", "wait 1", "show " + SearchBox,
                 "click " + Row(SearchBox, 0), "wait 2", "click Canvas/PlayerDetailScreen/btnSendFriendReq", "wait 1",
                 "show Canvas/PlayerDetailScreen/Noti", "wait 2",
-                "click TemplateScreen/btnFriend", "wait 1", "click " + FriendList + "/btnRequestSent", "wait 1", "show " + RequestList);
+                "click TemplateScreen/btnFriend", "wait 1", "click " + FriendList + "/btnRequestSent", "wait 1", "show " + RequestList,
+                // じろう's detail, then at once the rider's own: his icon, then only the rider's history.
+                "click Canvas/PlayerDetailScreen/btnClose", "wait 1", "click TemplateScreen/btnFriend", "wait 1", "click " + FriendList + "/btnSearch",
+                "wait 1", "type " + SearchBox + "/searchBox ろう",
+                "click " + SearchBox + "/btnSearch", "wait 1", "click " + Row(SearchBox, 0), "wait 2", "show Canvas/PlayerDetailScreen",
+                "click " + Row(SearchBox, 0), "click BottomHomeManager/btnPlayer", "wait 2", "show Canvas/PlayerDetailScreen");
             var hanako = Run("hanako@example.com", "password2",
                 "show TemplateScreen", "click TemplateScreen/btnMail", "wait 1", "click " + Row(MailBox, 0), "wait 1", "show " + MailBox + "/MailDetail",
                 "click " + MailBox + "/MailDetail/panel/btnClose", "click " + MailBox + "/btnBack", "wait 1",
@@ -91,6 +96,9 @@ namespace Program.Tests
             Assert.Contains("spriteRank  [image: rank_02]", r[2]);
             // The sent list that opens at once holds the request just sent.
             Assert.Contains("Nickname  \"はなこ\"", r[4]);
+            Assert.Contains("imgIcon  [image: user_icon_04]", r[5]);
+            Assert.Single(r[6].Split("HistorySlot(Clone)").Skip(1));
+            Assert.Contains("imgIcon  [image: user_icon_01]", r[6]);
 
             Assert.Contains("txtMailCount  \"1\"", h[0]);
             Assert.Contains("txtTitle  \"フレンド申請\"", h[1]);
