@@ -338,10 +338,10 @@ public class GameController : SingletonMonoBehaviour<GameController>
         var allTextures = Directory.GetFiles(Application.persistentDataPath + "/Courses/Videos/").ToList();
         var videoFiles = new List<string>();
         allTextures.ForEach(file => videoFiles.Add(Path.GetFileNameWithoutExtension(file)));
-        var video_exist = videoFiles.Any(x => x.StartsWith(RuntimeData.courseInfo.ID + "_"));
         Func<bool> condition = () => RuntimeData.courseInfo != null;
         
         await UniTask.WaitUntil(condition);
+        var video_exist = videoFiles.Any(x => x.StartsWith(RuntimeData.courseInfo.ID + "_"));
 
         if (!video_exist)
         {
@@ -941,7 +941,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
 
     public void SpectatorViewChange(string PlayerName = null, Player player = null)
     {
-        // An empty name returns to the free spectator view. It restores the lowered child of the
+        // An empty name returns to the free spectator view. It restores the lowered children of the
         // viewed player, clears the selection and resets the video to time 0.
         if (String.IsNullOrEmpty(PlayerName))
         {
@@ -955,6 +955,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
             if (currentView && currentView.transform.GetChild(0))
             {
                 currentView.transform.GetChild(0).transform.localPosition = originViewPos;
+                currentView.transform.GetChild(1).transform.localPosition = originViewPos;
             }
 
             currentView = null;

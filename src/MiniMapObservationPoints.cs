@@ -90,11 +90,11 @@ public class MiniMapObservationPoints : MonoBehaviour
         OnlineMapsCameraOrbit.instance.OnCameraControl += UpdateMarkers;
 
         markers = new List<PointInstance>();
-        CreateMarker();
 
-        // BaseMapComponent is set up only after the course info is loaded.
+        // The markers and BaseMapComponent are set up only after the course info is loaded.
         await UniTask.WaitUntil(
                 () => RuntimeData.courseInfo != null);
+        CreateMarker();
 
         baseMapComponent.SetMapListener();
         baseMapComponent.OnCreateDataVideoSuccess(RuntimeData.courseInfo);
