@@ -252,7 +252,7 @@ public class PlayerController : MonoBehaviour
         updatePlayerState.calories = (int)(GameController.playerStats.Watt * 0.8598452f);
         updatePlayerState.cadence = GameController.playerStats.Cadence;
         updatePlayerState.heartRate = GameController.playerStats.heartRate;
-        updatePlayerState.lacticAcid = GameController.playerStats.Cadence;
+        updatePlayerState.lacticAcid = 0;
         updatePlayerState.pwr = GameController.playerStats.GetPWR(RuntimeData.user.info.weight);
         // The three item fractions are summed, not compounded: Speed 20 with fractions 0.5 and
         // -0.2 gives 20 * 1.3 = 26. Rounding away from zero turns 24.5 into 25, where the default
