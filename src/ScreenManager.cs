@@ -97,7 +97,7 @@ public class ScreenManager : SingletonMonoBehaviour<ScreenManager>
     {
         // Gives the MissionScreen component of missionScreen, or null when the field is
         // unassigned.
-        get { return missionScreen?.GetComponent<MissionScreen>(); }
+        get { return missionScreen != null ? missionScreen.GetComponent<MissionScreen>() : null; }
     }
 
     public StoreScreen StoreScreen
