@@ -119,7 +119,7 @@ public class AssetModels
     }
 
     /// <summary>
-    /// A failed load is only logged. It does not count toward completion.
+    /// Logs a failed load. The loader still counts toward completion, its asset left null.
     /// </summary>
     private void onFailed(Exception exception)
     {
@@ -204,19 +204,20 @@ public class AssetModels
         }
 
         // This counter is shared by all the callbacks below. With 3 loaders it goes 3, 2, 1, 0,
-        // and only the third success calls Complete.
+        // and only the third load, loaded or failed, calls Complete.
         var count = _characterAvatarAssetLoaderCollection.Count;
 
         foreach (var loader in _characterAvatarAssetLoaderCollection.Values)
         {
-            loader.Load(_ => {
+            Action<IAssetLoader<CharacterAvatarAsset>> onLoaded = _ => {
                 count--;
 
                 if (count == 0)
                 {
                     synchronizingObject.Complete();
                 }
-            }, onFailed);
+            };
+            loader.Load(onLoaded, e => { onFailed(e); onLoaded(loader); });
         }
     }
 
@@ -232,7 +233,7 @@ public class AssetModels
             onAddUserIconLoader(character.MasterUserIconId, character.IconPath);
         }
 
-        // The shared countdown completes on the last successful icon load.
+        // The shared countdown completes on the last icon load, loaded or failed.
         var count = _userIconAssetLoaderCollection.Count;
 
         if (count == 0)
@@ -243,14 +244,15 @@ public class AssetModels
 
         foreach (var loader in _userIconAssetLoaderCollection.Values)
         {
-            loader.Load(_ => {
+            Action<IAssetLoader<Sprite>> onLoaded = _ => {
                 count--;
 
                 if (count == 0)
                 {
                     synchronizingObject.Complete();
                 }
-            }, onFailed);
+            };
+            loader.Load(onLoaded, e => { onFailed(e); onLoaded(loader); });
         }
     }
 

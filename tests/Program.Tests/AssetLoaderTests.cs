@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using AsyncOperationLoader;
+using FlatBuffers;
+using WELVOVEX;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -47,6 +49,22 @@ namespace Program.Tests
 
             Assert.Equal("bike_01", shown);
             Assert.True(enabled);
+        }
+
+        [Fact]
+        public void AnAvatarThatFailsToLoadLeavesItsAssetEmptyAndTheRestLoads()
+        {
+            var builder = new FlatBufferBuilder(64);
+            builder.Finish(MasterCharacter.CreateMasterCharacter(builder, 999, builder.CreateString("Character/Avatars/missing")).Value);
+            var missing = MasterCharacter.GetRootAsMasterCharacter(new ByteBuffer(builder.SizedByteArray()));
+
+            Player.FreshData();
+            Scenes.GameMain.Register();
+            AssetModels.Instance.LoadAsset(new[] { missing }, new MasterUserIcon[0]);
+
+            Assert.True(AssetModels.Instance.IsLoaded);
+            Assert.NotNull(AssetModels.Instance.BlankPlayerModel);
+            Assert.Null(AssetModels.Instance.GetCharacterAvatarAsset(999));
         }
     }
 }
